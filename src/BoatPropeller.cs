@@ -1,0 +1,35 @@
+using UnityEngine;
+
+public class BoatPropeller : HKBehaviour {
+	public WaterVehicleController waterVehicle;
+	private float distanceTraveled;
+	private Transform cachedTransform;
+
+	// Use this for initialization
+	public void Start () {
+		Transform cameFromHere = transform.parent;
+		while(waterVehicle == null && cameFromHere != null){
+			WaterVehicleController wvc = cameFromHere.GetComponent<WaterVehicleController>();
+			if(wvc){
+				waterVehicle = wvc;
+			}else{
+				cameFromHere = cameFromHere.parent;
+			}
+		}
+		renderer.material.shader = Shader.Find ("Custom/Specular Probed");
+		cachedTransform = transform;
+	}
+	
+	// Update is called once per frame
+	protected override void OnUpdate () {
+		if(waterVehicle){
+			if(waterVehicle.enabled){
+				distanceTraveled = waterVehicle.DistanceTraveledLastFrame();
+			}else{
+				distanceTraveled = waterVehicle.maxSpeed;
+			}
+			distanceTraveled *= 26.17994f;
+			cachedTransform.RotateAround (cachedTransform.forward, -distanceTraveled * 10.0f * Time.deltaTime);
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using Spine.Unity;
+using CustomSaveData;
+
+public enum PurchaseType
+{
+    Coin
+}
+
+public enum PurchaseMode { Adventure, Tour, Character, Plane, Boat, Car }
+public struct PurchaseProxy
+{
+    public PurchaseMode mode;
+    public int id;
+}

@@ -1,0 +1,1 @@
+public enum VolumeType { UI, FX, Music, Overlay}
