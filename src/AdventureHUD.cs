@@ -115,7 +115,7 @@ public sealed class AdventureHUD : HKBehaviour
 		// Scans the first ten player slots, so data.players must hold at least ten entries.
 		for (int i = 0; i < 10; i++)
 		{
-			if (data.players[i].type == SetupPlayerType.Human)
+			if (data.players[i].type == PlayerType.Human)
 				humanPlayers.Add(data.players[i]);
 		}
 	}

@@ -43,7 +43,7 @@ public sealed class CharacterOption : Option
         PersistentData persist = PersistentData.Sing;
         CharacterCostumeSelection selection = selections.First(c => c.player == player);
 
-        if (selection.state == ModelDisplay.MenuState.Character)
+        if (selection.state == ModelDisplay.MenuState.ModelSelect)
         persist.players[player].playerCharacter = character;
         selection.Show(character);
     }

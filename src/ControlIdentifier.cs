@@ -84,8 +84,8 @@ public sealed class ControlIdentifier : MonoBehaviour
         if (!HasAccelerometer())
             return;
 
-        GamepadStyle newStyle = PersistentData.Sing.players[player].gamepadStyle == GamepadStyle.Button
-            ? GamepadStyle.Tilt : GamepadStyle.Button;
+        GamepadStyle newStyle = PersistentData.Sing.players[player].gamepadStyle == GamepadStyle.Stick
+            ? GamepadStyle.Tilt : GamepadStyle.Stick;
         PersistentData.Sing.players[player].gamepadStyle = newStyle;
         iTween.Stop(sprite.gameObject);
         time = 0f;

@@ -43,6 +43,10 @@ public static class SystemExtensions {
         return str.Replace(string.Empty, "0", "1", "2", "3", "4", "5", "6", "7", "8", "9");
     }
     
+    public static bool IsOneOf<T>(this T value, params T[] values) {
+        return System.Array.IndexOf(values, value) >= 0;
+    }
+    
     public static string Replace(this string str, string replacement, params string[] toReplace) {
         // Runs string.Replace once per entry, each on the previous result; an empty toReplace
         // returns str unchanged.
@@ -125,6 +129,33 @@ public static class TransformExtensions {
         lhs.transform.localPosition = localPosition;
         lhs.transform.localRotation = localRotation;
         lhs.transform.localScale = localScale;
+    }
+    
+    /// <summary>
+    /// SetX, SetY and SetZ change one coordinate of the local position (Space.Self) or of the
+    /// world position (Space.World).
+    /// </summary>
+    public static void SetX(this UnityEngine.Transform transform, float x, UnityEngine.Space space = UnityEngine.Space.Self) {
+        UnityEngine.Vector3 p = space == UnityEngine.Space.Self ? transform.localPosition : transform.position;
+        SetPosition(transform, new UnityEngine.Vector3(x, p.y, p.z), space);
+    }
+    
+    public static void SetY(this UnityEngine.Transform transform, float y, UnityEngine.Space space = UnityEngine.Space.Self) {
+        UnityEngine.Vector3 p = space == UnityEngine.Space.Self ? transform.localPosition : transform.position;
+        SetPosition(transform, new UnityEngine.Vector3(p.x, y, p.z), space);
+    }
+    
+    public static void SetZ(this UnityEngine.Transform transform, float z, UnityEngine.Space space = UnityEngine.Space.Self) {
+        UnityEngine.Vector3 p = space == UnityEngine.Space.Self ? transform.localPosition : transform.position;
+        SetPosition(transform, new UnityEngine.Vector3(p.x, p.y, z), space);
+    }
+    
+    private static void SetPosition(UnityEngine.Transform transform, UnityEngine.Vector3 position, UnityEngine.Space space) {
+        if (space == UnityEngine.Space.Self) {
+            transform.localPosition = position;
+        } else {
+            transform.position = position;
+        }
     }
     
     /// <summary>

@@ -63,7 +63,7 @@ public sealed class HUD : MonoBehaviour
 			throw new InvalidOperationException(string.Format("Unsupported number of players: {0}", players.Count));
 		}
 
-		if (pd.Mode == Mode.Racing || pd.Mode == Mode.Tournament)
+		if (pd.Mode == Mode.QuickPlay || pd.Mode == Mode.Tournament)
 			InstantiateRacingHud();
 		if (pd.Mode == Mode.Adventure)
 			InstantiateAdventureHud();

@@ -27,7 +27,7 @@ public sealed class IngameConfirmMenu : IngameMenuPanel
         persist.players.ForEach(p => p.tourPlaceholder = 0);
         persist.players.ForEach(p => p.tourPlaceholderLastRace = 0);
         MenuController.Back(); // Destroy ConfirmMenu
-        if (persist.Mode == Mode.Single)
+        if (persist.Mode == Mode.QuickPlay)
             while (persist.Menu != Menus.TrackSelect)
                 MenuController.Back();
         if (persist.Mode == Mode.Tournament)

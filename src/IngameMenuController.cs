@@ -68,7 +68,7 @@ public sealed class IngameMenuController : MonoBehaviour {
     titleDefault = title.transform.localPosition;
     backNavDefault = backNav.transform.localPosition;
 
-    if (data.IngameMenu == IngameMenus.None || data.IngameMenu == IngameMenus.Intro) {
+    if (data.IngameMenu == IngameMenus.Game || data.IngameMenu == IngameMenus.Intro) {
       uiCamera.enabled    = data.IngameMenu == IngameMenus.Game;
       background.alpha = 0f;
 
@@ -114,9 +114,9 @@ public sealed class IngameMenuController : MonoBehaviour {
   }
 
   void SwitchMenu(IngameMenus menuType) {
-    float alpha = (PersistentData.Sing.IngameMenu == IngameMenus.None || PersistentData.Sing.IngameMenu == IngameMenus.Intro) ? 0f : 0.5f;
+    float alpha = (PersistentData.Sing.IngameMenu == IngameMenus.Game || PersistentData.Sing.IngameMenu == IngameMenus.Intro) ? 0f : 0.5f;
     TweenAlpha.Begin(background.gameObject, 0.5f, alpha);
-    if (menuType == IngameMenus.None) {
+    if (menuType == IngameMenus.Game) {
       if (currentMenuInstance) {
         lastMenuCount = 0;
         MenuHistory.Clear();
@@ -194,7 +194,7 @@ public sealed class IngameMenuController : MonoBehaviour {
 
   void UpdatePanelLayout() {
     int t = MenuHistory.Count > 1 ? 0 : 1;
-    int b = PersistentData.Sing.IngameMenu == IngameMenus.None || PersistentData.Sing.IngameMenu == IngameMenus.Intro
+    int b = PersistentData.Sing.IngameMenu == IngameMenus.Game || PersistentData.Sing.IngameMenu == IngameMenus.Intro
               ? 1
               : 0;
     backNav.gameObject.MoveTo(backNavDefault + 500 * t * Vector3.left + DISPERSE_DISTANCE * b* Vector3.down, 0.5f, 0);

@@ -58,7 +58,7 @@ public class IngameSettingsPanel : IngameMenuPanel {
 
   void OnGamePadToggle() {
     PersistentData pd = PersistentData.Sing;
-    pd.players[0].gamepadStyle =  (pd.players[0].gamepadStyle == GamepadStyle.invert) ? GamepadStyle.normal : GamepadStyle.invert;
+    pd.players[0].gamepadStyle =  (pd.players[0].gamepadStyle == GamepadStyle.Tilt) ? GamepadStyle.Stick : GamepadStyle.Tilt;
     gamePadLabel.text = LocalisationUtility.GetGamepadStyleName(pd.players[0].gamepadStyle, pd.players[0].ControllerType);
   }
 

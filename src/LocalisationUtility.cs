@@ -216,11 +216,11 @@ public static class LocalisationUtility {
 	}
 
 	public static string GetGamepadStyleName(GamepadStyle style, uint controllerType) {
-		return GetLabel(LabelID.Steering) + " : " + (style == GamepadStyle.Pad ? GetLabel(LabelID.Pad) : GetLabel(LabelID.Accelerometer));
+		return GetLabel(LabelID.Steering) + " : " + (style == GamepadStyle.Stick ? GetLabel(LabelID.Pad) : GetLabel(LabelID.Accelerometer));
 	}
 
 	public static string GetShortGamepadStyleName(GamepadStyle style) {
-		return (style == GamepadStyle.Pad ? GetLabel(LabelID.Pad) : GetLabel(LabelID.Accelerometer));
+		return (style == GamepadStyle.Stick ? GetLabel(LabelID.Pad) : GetLabel(LabelID.Accelerometer));
 	}
 
 	public static string GetAdventureTypeName(MissionType mission) {

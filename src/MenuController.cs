@@ -123,7 +123,7 @@ public sealed class MenuController : MonoBehaviour
 		}
 
 		// get the current instance...
-		MenuPanel current = FindMany<MenuPanel>().FirstOrDefault(m => m.MenuType == menuType);
+		MenuPanel current = this.FindMany<MenuPanel>().FirstOrDefault(m => m.MenuType == menuType);
 
 		// ... and hide it
 		if (currentMenuInstance && currentMenuInstance != current)

@@ -21,7 +21,7 @@ public class MultiPlayerAudioListener : HKBehaviour
 		// Find all human racers
 		foreach (PlayerData player in data.players)
 		{
-			if(player.type == RacerType.Human)
+			if(player.type == PlayerType.Human)
 			{
 				numberOfHumanRacers++;
 			}
@@ -30,7 +30,7 @@ public class MultiPlayerAudioListener : HKBehaviour
 		racerTransformArray = new Transform[numberOfHumanRacers];
 		for (i = 0; i < racer.Length; i++)
 		{
-			if(data.players[racer[i].id].type == RacerType.Human)
+			if(data.players[racer[i].id].type == PlayerType.Human)
 			{
 				racerTransformArray[humanRacer] = racer[i].transform;
 				humanRacer++;

@@ -236,7 +236,7 @@ public class PersistentData : MonoBehaviour
 			{
 				try
 				{
-					user = SaveSystem.RetrievePlayerDataLocal((uint)i);
+					user = SaveSystem.RetrievePlayerDataLocal(i);
 				}
 				catch(Exception)
 				{
@@ -248,13 +248,13 @@ public class PersistentData : MonoBehaviour
 			{
 				try
 				{
-					user = SaveSystem.RetrievePlayerData((uint)i);
+					user = SaveSystem.RetrievePlayerData(i);
 				}
 				catch(Exception)
 				{
 					try
 					{
-						user = SaveSystem.RetrievePlayerDataLocal((uint)i);
+						user = SaveSystem.RetrievePlayerDataLocal(i);
 					}
 					catch(Exception)
 					{
@@ -432,7 +432,7 @@ public class PersistentData : MonoBehaviour
 			missionScores = new List<int>(),
 			tourScores = new List<int>(),
 			powerupsEnabled = true,
-			gamepadStyle = GameUtility.IsTablet() ? GamepadStyle.TabletStyle : GamepadStyle.ControllerStyle,
+			gamepadStyle = GameUtility.IsTablet() ? GamepadStyle.Tilt : GamepadStyle.Stick,
 			fxVolume = 1.0f,
 			uiVolume = 1.0f,
 			musicVolume = 1.0f

@@ -116,7 +116,7 @@ public sealed class PlayerHUD : HKBehaviour {
         //Only counting local players, since we're not going to support online split-screen.
         var localPlayerDataItems = new List<PlayerData>();
         for(int i = 0; i < 10; i++)
-            if(data.players[i].type == PlayerType.Local)
+            if(data.players[i].type == PlayerType.Human)
                 localPlayerDataItems.Add(data.players[i]);
 
         //Calculate layout arguments

@@ -15,7 +15,7 @@ public static class Prefs
   public const bool TEST_MODE = false;
   public const bool OVERRIDE_FIRST_TRACK = false;
   public const int OVERRIDE_FIRST_TRACK_ID = 2;
-  public const VehicleMode OVERRIDE_FIRST_TRACK_MODE = VehicleMode.Hang_Glide;
+  public const VehicleMode OVERRIDE_FIRST_TRACK_MODE = VehicleMode.Air;
 
   // Gameplay Options
   public const float SCROLL_SPEED = 0.5f;
@@ -89,7 +89,7 @@ public static class Prefs
   // Defaults
   public const Language DEFAULT_LANGUAGE = Language.English;
   public const Menus DEFAULT_MENU = Menus.MainMenu;
-  public const Mode DEFAULT_MODE = Mode.Kart_Road;
-  public const VehicleMode DEFAULT_VEHICLE_MODE = VehicleMode.Kart_Road;
-  public const Tour DEFAULT_TOUR = Tour.Dreaming;
+  public const Mode DEFAULT_MODE = Mode.QuickPlay;
+  public const VehicleMode DEFAULT_VEHICLE_MODE = VehicleMode.Land;
+  public const Tour DEFAULT_TOUR = Tour.One;
 }

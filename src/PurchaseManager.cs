@@ -1,6 +1,4 @@
 using UnityEngine;
-using Spine.Unity;
-using CustomSaveData;
 
 public enum PurchaseType
 {

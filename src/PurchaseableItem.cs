@@ -23,7 +23,7 @@ public sealed class PurchaseableItem : MonoBehaviour
         
         label.alpha = 1f;
         background.alpha = 1f;
-        if (type == PurchaseType.coins)
+        if (type == PurchaseType.Coin)
         {
             background.spriteName = "Coins0" + (id + 1);
         }

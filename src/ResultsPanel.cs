@@ -58,7 +58,7 @@ public sealed class ResultsPanel : IngameMenuPanel
                 GameUtility.FinishLevelAndGoBackToMenu(Menus.VehicleSelect);
             }
         }
-        else if (pd.Mode == Mode.Versus)
+        else if (pd.Mode == Mode.QuickPlay)
         {
             GameUtility.FinishLevelAndGoBackToMenu(Menus.TrackSelect);
         }
@@ -96,7 +96,7 @@ public sealed class ResultsPanel : IngameMenuPanel
             player = new string(Social.localUser.userName.Take(17).ToArray()) + " ";
         }
 
-        result.player.text = playerData.type == PlayerData.Type.Human ? player: string.Format(LocalisationUtility.GetCharacterName(playerData.Character));
+        result.player.text = playerData.type == PlayerType.Human ? player: string.Format(LocalisationUtility.GetCharacterName(playerData.Character));
 
         var placeholder = (4 - pd.selectedTracks.Count + 1) * 10 - playerData.tourPlaceholder;
         var pointsToday = (10 - playerData.position) + GameUtility.GetTourWeight(playerData.position);
@@ -140,7 +140,7 @@ public sealed class ResultsPanel : IngameMenuPanel
             player = new string(Social.localUser.userName.Take(17).ToArray()) + " ";
         }
 
-        result.player.text = playerData.type == PlayerData.Type.Human ? player : string.Format(LocalisationUtility.GetCharacterName(playerData.Character));
+        result.player.text = playerData.type == PlayerType.Human ? player : string.Format(LocalisationUtility.GetCharacterName(playerData.Character));
 
         string Best = LocalisationUtility.GetLabel(LabelID.Best);
         string Lap = LocalisationUtility.GetLabel(LabelID.Lap);

@@ -69,7 +69,7 @@ public class SettingsPanel : MenuPanel
     void OnGamePadToggle()
     {
         var persistentData = PersistentData.Sing;
-        persistentData.players[0].gamepadStyle = (persistentData.players[0].gamepadStyle == GamepadStyle.BButton) ? GamepadStyle.Triggers : GamepadStyle.BButton;
+        persistentData.players[0].gamepadStyle = (persistentData.players[0].gamepadStyle == GamepadStyle.Stick) ? GamepadStyle.Tilt : GamepadStyle.Stick;
         gamePadLabel.text = LocalisationUtility.GetGamepadStyleName(persistentData.players[0].gamepadStyle, persistentData.players[0].ControllerType);
     }
 
@@ -137,11 +137,11 @@ public class SettingsPanel : MenuPanel
     {
         // Update sliders by continuous inputs
         float input = 0;
-        if (InputManager.MenuRight())
+        if (InputManager.MenuRight(0))
         {
             input += 1;
         }
-        if (InputManager.MenuLeft())
+        if (InputManager.MenuLeft(0))
         {
             input -= 1;
         }

@@ -5,7 +5,6 @@
  * CleanUpPreview, which stops any running fade and copies the clone's sprite and alpha onto the
  * shared preview. That way only one crossfade runs at a time and no clone is left behind.
  */
-using MarchingBytes;
 using UnityEngine;
 
 public sealed class TrackButton : MonoBehaviour
@@ -20,7 +19,7 @@ public sealed class TrackButton : MonoBehaviour
 
     private void OnClick()
     {
-        if (PersistentData.Sing.Mode == GameMode.TimeTrial)
+        if (PersistentData.Sing.Mode == Mode.QuickPlay)
         {
             Select();
         }
@@ -138,7 +137,7 @@ public sealed class TrackButton : MonoBehaviour
         // entry in this list.
         PersistentData.Sing.selectedTracks.Add(new Track() { mode = mode, name = name, trackNumber = trackNumber, tour = (int)PersistentData.Sing.Tour });
 
-        if (PersistentData.Sing.Mode == GameMode.TimeTrial)
+        if (PersistentData.Sing.Mode == Mode.QuickPlay)
         {
             PersistentData.Sing.Menu = Menus.VehicleSelect;
         }

@@ -176,7 +176,7 @@ public static class UnlockUtility {
 
 		// Four named characters are always available; any other character is locked while its
 		// Characters purchase flag is false.
-		if(character == Character.Hello || character == Character.Keroppi || character == Character.BadtzMaru || character == Character.Cinnamoroll)
+		if(character == Character.HelloKitty || character == Character.Keroppi || character == Character.BadtzMaru || character == Character.Cinnamoroll)
 			return false;
 
 		return !PersistentData.Sing.purchases.Characters.ToList()[i];

@@ -55,7 +55,7 @@ public class WaterVehicleController : Vehicle
 
             audioController.PlayOneShot(1, spinOutAudio);
 
-            if (PersistentData.Sing.players[playerID].type == ControllerType.HUMAN
+            if (PersistentData.Sing.players[playerID].type == PlayerType.Human
                 && !PersistentData.Sing.players[playerID].hasFinishedRace)
             {
                 InputManager.Rumble((uint)playerID);
