@@ -459,7 +459,7 @@ public sealed class PurchaseHistory : IXmlSerializable
 
         reader.ReadEndElement();
 
-        for(int i = adventures.Count - 1; i < 20; ++i)
+        for(int i = adventures.Count; i < 20; ++i)
         {
             adventures.Add(false);
         }

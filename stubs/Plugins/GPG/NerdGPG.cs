@@ -12,6 +12,7 @@ public class NerdGPG {
 	readonly Dictionary<int, byte[]> cloud = new Dictionary<int, byte[]>();
 	readonly Dictionary<int, byte[]> loaded = new Dictionary<int, byte[]>();
 	readonly Queue<Action> pending = new Queue<Action>();
+	readonly List<KeyValuePair<int, bool>> answered = new List<KeyValuePair<int, bool>>();
 	NerdGPGCallbacks pump;
 	bool signedIn;
 
@@ -53,8 +54,7 @@ public class NerdGPG {
 			bool found = signedIn && cloud.ContainsKey(slot);
 			if (found) loaded[slot] = cloud[slot];
 			else loaded.Remove(slot);
-			EventHandler<EventArgs<KeyValuePair<int, bool>>> handler = LoadComplete;
-			if (handler != null) handler(this, new EventArgs<KeyValuePair<int, bool>>(new KeyValuePair<int, bool>(slot, found)));
+			answered.Add(new KeyValuePair<int, bool>(slot, found));
 		});
 	}
 
@@ -67,6 +67,7 @@ public class NerdGPG {
 		if (pump == null) {
 			// A new run of the engine: answers owed to the previous one are dropped with it.
 			pending.Clear();
+			answered.Clear();
 			GameObject go = new GameObject("NerdGPG");
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			pump = go.AddComponent<NerdGPGCallbacks>();
@@ -76,6 +77,13 @@ public class NerdGPG {
 
 	internal void Answer() {
 		for (int n = pending.Count; n > 0 && pending.Count > 0; n--) pending.Dequeue()();
+		// Loads asked for together are answered together: every slot's data is in before the first LoadComplete.
+		var done = answered.ToArray();
+		answered.Clear();
+		foreach (var slot in done) {
+			EventHandler<EventArgs<KeyValuePair<int, bool>>> handler = LoadComplete;
+			if (handler != null) handler(this, new EventArgs<KeyValuePair<int, bool>>(slot));
+		}
 	}
 }
 
