@@ -15,7 +15,7 @@ public sealed class CharacterCostumeSelection : ModelDisplay {
 
 	protected override Menus NextMenu {
 		get {
-			return Menus.TourSelect;
+			return PersistentData.Sing.Mode == Mode.Tournament ? Menus.TourSelect : Menus.TrackSelect;
 		}
 	}
 

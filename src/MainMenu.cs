@@ -19,7 +19,7 @@ public sealed class MainMenu : MenuPanel
 
 	public override Menus MenuType
 	{
-		get { return Menus.ModeSelect; }
+		get { return Menus.MainMenu; }
 	}
 	
 	public override void Show(int delta)

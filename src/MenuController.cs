@@ -201,7 +201,7 @@ public sealed class MenuController : MonoBehaviour
 		var dismissedByDefault = MenuHistory.Count > 1 && !this.backHidden ? 0 : -1;
 		this.backNav.gameObject.MoveTo(this.backNav.transform.localPosition.ScaleBy(0, 1, 1) + (500 * dismissedByDefault) * Vector3.right, 0.5f, 0f);
 		this.backBar.gameObject.MoveTo(this.backBar.transform.localPosition.ScaleBy(0, 1, 1) + (500 * dismissedByDefault) * Vector3.right, 0.5f, 0f);
-		this.backTab.gameObject.MoveTo(this.backBar.transform.localPosition.ScaleBy(0, 1, 1) + (500 * dismissedByDefault) * Vector3.right, 0.5f, 0f);
+		this.backTab.gameObject.MoveTo(this.backTab.transform.localPosition.ScaleBy(0, 1, 1) + (500 * dismissedByDefault) * Vector3.right, 0.5f, 0f);
 	}
 
 	public void SetTitle(string titleName)

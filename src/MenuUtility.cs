@@ -123,7 +123,7 @@ public static class MenuUtility
         for (var i = 0; i < pData.HumanPlayers.Count; i++)
             foreach (var option in existingOptions)
                 if (pData.players[i].playerVehicles[pData.VehicleMode] == ((VehicleOption)option).vehicle && !((VehicleOption)option).locked)
-                    ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(i);
+                    ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(i, ((VehicleOption)option).GetComponent<MultiInputButton>());
         
         if (existingOptions.Any()) return;
 
@@ -144,7 +144,7 @@ public static class MenuUtility
 
                 for (var j = 0; j < pData.HumanPlayers.Count; j++)
                     if (pData.players[j].playerVehicles[pData.VehicleMode] == option.vehicle && !option.locked)
-                        ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(j);
+                        ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(j, optionBKeys);
                 
                 ArrangeOption(r, c, option.gameObject);
             }
@@ -165,7 +165,7 @@ public static class MenuUtility
         for (var i = 0; i < pData.HumanPlayers.Count; i++)
             foreach (var option in existingOptions)
                 if (pData.players[i].Character == ((CharacterOption)option).character && !((CharacterOption)option).locked)
-                    ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(i);
+                    ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(i, ((CharacterOption)option).GetComponent<MultiInputButton>());
 
 
         if (existingOptions.Any()) return;
@@ -187,7 +187,7 @@ public static class MenuUtility
 
                 for (int j = 0; j < pData.HumanPlayers.Count; j++)
                     if (pData.players[j].Character == option.character && !option.locked)
-                        ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(j);
+                        ((MultiInputController)Object.FindObjectOfType(typeof(MultiInputController))).SetSelection(j, optionBKeys);
                 ArrangeOption(r, c, option.gameObject);
             }
         }

@@ -11,7 +11,7 @@ public sealed class MultiInputButton : MonoBehaviour
     {
         if (rollover && MultiInputController.selected[MultiInputController.lastPlayerInput] != this)
         {
-            this.Find<MultiInputController>().SetSelection(MultiInputController.lastPlayerInput);
+            this.Find<MultiInputController>().SetSelection(MultiInputController.lastPlayerInput, this);
         }
     }
 }

@@ -48,7 +48,7 @@ public sealed class MultiInputController : MonoBehaviour
         enabled = false;
     }
 
-    public void SetSelection(int player)
+    public void SetSelection(int player, MultiInputButton button = null)
     {
         lastPlayerInput = player;
         MultiInputButton selectedButton = selected[player];
@@ -56,6 +56,8 @@ public sealed class MultiInputController : MonoBehaviour
         {
             selectedButton.SendMessage("OnHover", false, SendMessageOptions.DontRequireReceiver);
         }
+        selected[player] = button ?? newSelection;
+        if (selected[player]) selected[player].SendMessage("OnHover", true, SendMessageOptions.DontRequireReceiver);
     }
 
     void Update()
