@@ -53,7 +53,9 @@ public class HKStopwatch : IDisposable {
 			return;
 		}
 		
-		PersistentData.Sing.UpdateCalled -= Update;
+		if(PersistentData.Sing){ // the finalizer may run after the data is gone
+			PersistentData.Sing.UpdateCalled -= Update;
+		}
 		isDisposed = true;
 	}
 	

@@ -1,7 +1,8 @@
 /*
  * Builds the in-race overlay when the scene loads. It places a minimap copy under mapAnchor,
  * anchored left for one or two human players and centred for three or four. In racing or
- * tournament mode it creates one PlayerHUD per human, and in adventure mode a single AdventureHUD.
+ * tournament mode it creates one PlayerHUD per human, and in adventure mode a single AdventureHUD;
+ * in every mode one GamepadHUD (the top-down second screen) from gamepad1HudPrefab.
  * The HUD camera and each gamepad HUD's cameras are enabled only while the in-game menu is Game,
  * both at start and on every menu change.
  */
@@ -67,6 +68,7 @@ public sealed class HUD : MonoBehaviour
 			InstantiateRacingHud();
 		if (pd.Mode == Mode.Adventure)
 			InstantiateAdventureHud();
+		gamepadHuds.Add(gamepad1HudPrefab.InstantiateToParentLocal(transform));
 
 		hudCamera.enabled = pd.IngameMenu == IngameMenus.Game;
 		gamepadHuds.ForEach(h =>

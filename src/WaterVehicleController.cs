@@ -106,7 +106,6 @@ public class WaterVehicleController : Vehicle
         {
             water = this.Find<Water>();
         }
-        maxDriftSpeed = convertFromMilesToMeters(maxDriftSpeed);
         childTransform = vehicleMeshTransform.GetComponent<WaterVehicleMesh>().child.transform;
     }
 
