@@ -24,12 +24,6 @@ public class LoadScreen : MonoBehaviour
 		async = Application.LoadLevelAsync(level);
 
 		LoadLevel(level);
-
-		// set intro menu state after click play
-		var p = PersistentData.Sing;
-
-		if (p.Mode == Mode.Adventure) p.IngameMenu = IngameMenus.Instructions;
-		else p.IngameMenu = IngameMenus.Intro;
 	}
 
 	private static void LoadLevel(string level)

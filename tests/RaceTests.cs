@@ -25,18 +25,6 @@ public class RaceTests
 		return Enumerable.Range(0, n.Length).Min(i => (VectorExtensions.ClosestPointOnLine(p.ScaleBy(1, 0, 1), n[i], n[(i + 1) % n.Length]) - p.ScaleBy(1, 0, 1)).magnitude);
 	}
 
-	/// <summary>Steers a car as a player would: the stick towards the next node of the path; returns the node aimed at.</summary>
-	static int Steer(Vehicle car, int next)
-	{
-		var nodes = Scene.TrackNodes;
-		Vector3 at = car.transform.position.ScaleBy(1, 0, 1), node = nodes[next % nodes.Length];
-		if (Vector3.Dot(at - node, nodes[(next + 1) % nodes.Length] - node) >= 0f || (at - node).magnitude < 6f) next++;
-		Vector3 to = nodes[next % nodes.Length] - at;
-		float angle = Vector3.Angle(car.transform.forward, to) * Mathf.Sign(Vector3.Cross(car.transform.forward, to).y);
-		Input.SetAxis("Horizontal", Mathf.Clamp(angle / 10f, -1f, 1f));
-		return next;
-	}
-
 	static readonly Rect[][] Splits = {
 		null,
 		new[] { new Rect(0, 0, 1280, 720) },
@@ -204,7 +192,7 @@ public class RaceTests
 		float finishedAt = 0f;
 		for (int frame = 0; frame < 2000 && data.IngameMenu == IngameMenus.Game; frame++)
 		{
-			next = Steer(human, next);
+			next = Scene.Steer(human, next);
 			EngineLoop.Frame(1f / 30f);
 			if (finishedAt == 0f && finished.Any()) finishedAt = Time.time;
 		}

@@ -277,4 +277,16 @@ public static partial class Scene
 	static Mesh RaceBox(Vector3 size) => new Mesh { vertices = new[] { -size * 0.5f, size * 0.5f } };
 
 	static AudioClip RaceClip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
+	/// <summary>Steers a car as a player would: the stick towards the next node of the path; returns the node aimed at.</summary>
+	public static int Steer(Vehicle car, int next)
+	{
+		var nodes = TrackNodes;
+		Vector3 at = car.transform.position.ScaleBy(1, 0, 1), node = nodes[next % nodes.Length];
+		if (Vector3.Dot(at - node, nodes[(next + 1) % nodes.Length] - node) >= 0f || (at - node).magnitude < 6f) next++;
+		Vector3 to = nodes[next % nodes.Length] - at;
+		float angle = Vector3.Angle(car.transform.forward, to) * Mathf.Sign(Vector3.Cross(car.transform.forward, to).y);
+		Input.SetAxis("Horizontal", Mathf.Clamp(angle / 10f, -1f, 1f));
+		return next;
+	}
 }
