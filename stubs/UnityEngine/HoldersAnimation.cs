@@ -20,7 +20,6 @@ namespace UnityEngine
 		Animator owner;
 		Dictionary<string, object> P { get { if ((object)owner != this) { parameters = new Dictionary<string, object>(parameters); owner = this; } return parameters; } }
 		public void SetBool(string name, bool value) => P[name] = value;
-		public bool GetBool(string name) => P.TryGetValue(name, out var v) && v is bool b && b;
 		public void SetFloat(string name, float value) => P[name] = value;
 		public float GetFloat(string name) => P.TryGetValue(name, out var v) && v is float f ? f : 0f;
 	}
@@ -48,7 +47,6 @@ namespace UnityEngine
 		}
 		public float speed { get { return rate; } set { time = time; rate = value; } }
 		public bool enabled { get { return on && !(Ends && time >= length); } set { time = time; on = value; } }
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		internal AnimationState Copy() => (AnimationState)MemberwiseClone();
 	}
 

@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
 		public bool orthographic;
-		public int cullingMask = -1;
 		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public TransparencySortMode transparencySortMode;
 		/// <summary>Viewport rectangle in screen fractions.</summary>

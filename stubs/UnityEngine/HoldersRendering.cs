@@ -45,20 +45,16 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
 		public void SetColor(string name, Color value) => Props[name] = value;
 		/// <summary>Unset colours read white, the usual shader default.</summary>
 		public Color GetColor(string name) => Get(name, Color.white);
 		public void SetFloat(string name, float value) => Props[name] = value;
 		public float GetFloat(string name) => Get(name, 0f);
 		public void SetVector(string name, Vector4 value) => Props[name] = value;
-		public Vector4 GetVector(string name) => Get(name, default(Vector4));
 		public void SetTexture(string name, Texture value) => Props[name] = value;
 		public Texture GetTexture(string name) => Get<Texture>(name, null);
 		public void SetTextureOffset(string name, Vector2 value) => Props[name + "#offset"] = value;
 		public Vector2 GetTextureOffset(string name) => Get(name + "#offset", Vector2.zero);
-		public void SetTextureScale(string name, Vector2 value) => Props[name + "#scale"] = value;
-		public Vector2 GetTextureScale(string name) => Get(name + "#scale", Vector2.one);
 	}
 
 	public class Texture : Object
@@ -80,7 +76,6 @@ namespace UnityEngine
 		}
 		/// <summary>Row by row from the bottom: pixel (x, y) is index x + y * width.</summary>
 		public void SetPixels32(Color32[] colors) { if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be width*height"); pixels = (Color32[])colors.Clone(); }
-		public Color32[] GetPixels32() => (Color32[])pixels.Clone();
 		public Color GetPixel(int x, int y) => pixels[Index(x, y)];
 		int Index(int x, int y) => wrapMode == TextureWrapMode.Clamp
 			? Mathf.Clamp(x, 0, width - 1) + Mathf.Clamp(y, 0, height - 1) * width
@@ -110,7 +105,6 @@ namespace UnityEngine
 				tris = (int[])value.Clone();
 			}
 		}
-		public int vertexCount => verts.Length;
 		public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; bounds = default(Bounds); }
 		public void RecalculateBounds()
 		{
@@ -118,17 +112,6 @@ namespace UnityEngine
 			var b = new Bounds(verts[0], Vector3.zero);
 			foreach (var v in verts) b.Encapsulate(v);
 			bounds = b;
-		}
-		/// <summary>Each vertex gets the normalised sum of the normals of the triangles using it (clockwise front faces).</summary>
-		public void RecalculateNormals()
-		{
-			var n = new Vector3[verts.Length];
-			for (int i = 0; i + 2 < tris.Length; i += 3)
-			{
-				Vector3 f = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]).normalized;
-				n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-			}
-			norms = n.Select(v => v.normalized).ToArray();
 		}
 		internal Mesh Copy() => new Mesh { name = name + " Instance", verts = verts, norms = norms, uvs = uvs, cols = cols, tris = tris, bounds = bounds };
 	}
@@ -157,7 +140,7 @@ namespace UnityEngine
 		Material[] shared = new Material[0];
 		Renderer owner;
 		bool instanced { get { return (object)owner == this; } set { owner = value ? this : null; } }
-		public bool enabled = true, useLightProbes, castShadows = true, receiveShadows = true;
+		public bool enabled = true, useLightProbes;
 		public Material sharedMaterial
 		{
 			get { return shared.Length > 0 ? shared[0] : null; }
@@ -204,6 +187,5 @@ namespace UnityEngine
 	{
 		/// <summary>Seconds a trail segment lasts.</summary>
 		public float time = 5f, startWidth = 1f, endWidth = 1f;
-		public bool autodestruct;
 	}
 }
