@@ -169,14 +169,7 @@ namespace UnityEngine
 			{
 				var filter = GetComponent<MeshFilter>();
 				if (filter == null || filter.sharedMesh == null) return new Bounds(transform.position, Vector3.zero);
-				Bounds local = filter.sharedMesh.bounds;
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 e = local.extents;
-				var ext = new Vector3(
-					Math.Abs(m.m00) * e.x + Math.Abs(m.m01) * e.y + Math.Abs(m.m02) * e.z,
-					Math.Abs(m.m10) * e.x + Math.Abs(m.m11) * e.y + Math.Abs(m.m12) * e.z,
-					Math.Abs(m.m20) * e.x + Math.Abs(m.m21) * e.y + Math.Abs(m.m22) * e.z);
-				return new Bounds(m.MultiplyPoint3x4(local.center), ext * 2f);
+				return filter.sharedMesh.bounds.Through(transform.localToWorldMatrix);
 			}
 		}
 	}

@@ -32,14 +32,8 @@ namespace UnityEngine
 		{
 			get
 			{
-				Bounds local = LocalBox;
-				Matrix4x4 m = transform.localToWorldMatrix;
-				Vector3 e = local.extents;
-				var ext = new Vector3(
-					Mathf.Abs(m.m00) * e.x + Mathf.Abs(m.m01) * e.y + Mathf.Abs(m.m02) * e.z,
-					Mathf.Abs(m.m10) * e.x + Mathf.Abs(m.m11) * e.y + Mathf.Abs(m.m12) * e.z,
-					Mathf.Abs(m.m20) * e.x + Mathf.Abs(m.m21) * e.y + Mathf.Abs(m.m22) * e.z);
-				return Upright(m.MultiplyPoint3x4(local.center), ext);
+				Bounds world = LocalBox.Through(transform.localToWorldMatrix);
+				return Upright(world.center, world.extents);
 			}
 		}
 		internal virtual Bounds LocalBox => new Bounds(Vector3.zero, Vector3.zero);
