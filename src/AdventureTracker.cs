@@ -68,6 +68,9 @@ public sealed class AdventureTracker : HKBehaviour
 
     private void OnFinishedRace(object sender, EventArgs<PlayerData> e)
     {
+        if (!timer.IsRunning)
+            return;
+
         PersistentData data = PersistentData.Sing;
         var missionType = data.CurrentTrack.missionType;
         if ((missionType == MissionType.TimeAttack) ||

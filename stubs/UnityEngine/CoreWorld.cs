@@ -81,7 +81,7 @@ namespace UnityEngine
 	public static class EngineLoop
 	{
 		/// <summary>One frame: Start, fixed steps (FixedUpdate, physics, WaitForFixedUpdate), Update, coroutines,
-		/// LateUpdate, WaitForEndOfFrame, then pending Destroy()s and level loads.</summary>
+		/// LateUpdate, OnGUI, WaitForEndOfFrame, then pending Destroy()s and level loads.</summary>
 		public static void Frame(float deltaTime)
 		{
 			Time.frameCount++;
@@ -104,6 +104,8 @@ namespace UnityEngine
 			World.Phase("Update");
 			World.Resume(World.Ready);
 			World.Phase("LateUpdate");
+			GUI.Drawn.Clear();
+			World.Phase("OnGUI", () => GUILayout.top = 0f);
 			World.Resume(c => c.wait is WaitForEndOfFrame);
 			World.EndOfFrame();
 		}
@@ -136,6 +138,7 @@ namespace UnityEngine
 			World.coroutines.Clear();
 			World.pending.Clear();
 			World.loads.Clear();
+			GUI.Drawn.Clear();
 			Time.now = Time.fixedNow = 0;
 			Time.deltaTime = 0f;
 			Time.frameCount = 0;
@@ -246,10 +249,10 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Phase(string method)
+		internal static void Phase(string method, Action before = null)
 		{
 			foreach (var c in live.ToArray())
-				if (c.started && !c.destroyed && c.IsOn && c.hostObject.activeInHierarchy) Messages.Call(c, method);
+				if (c.started && !c.destroyed && c.IsOn && c.hostObject.activeInHierarchy) { before?.Invoke(); Messages.Call(c, method); }
 		}
 
 		// Destroy
