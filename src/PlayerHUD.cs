@@ -433,7 +433,7 @@ public sealed class PlayerHUD : HKBehaviour {
             }
             case "Traffic Cone":
             case "Traffic Cone Air":
-            case "Traffic Cone water": {
+            case "Traffic Cone Water": {
                 powerup.spriteName = "Cone 0" + powerupLeft;
                 break;
             }

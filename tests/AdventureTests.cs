@@ -9,8 +9,6 @@ public class AdventureTests
 {
 	static PersistentData Data => PersistentData.Sing;
 
-	static void NoExceptions() => Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
-
 	static T Find<T>() where T : Object => (T)Object.FindObjectOfType(typeof(T));
 
 	/// <summary>A mission entered from the menus: its pieces are laid before the first frame, then the instructions are
@@ -78,7 +76,7 @@ public class AdventureTests
 		Assert.Equal(70.0, tracker.bonus.TotalSeconds, 3);
 		Saved(tracker);
 		Results(3);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -97,7 +95,7 @@ public class AdventureTests
 		Assert.All(gates, g => Assert.False(g.visible));
 		Saved(tracker);
 		Results(2);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -113,7 +111,7 @@ public class AdventureTests
 		Assert.All(items, i => Assert.False(i.gameObject.activeSelf));
 		Saved(tracker);
 		Results(3);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -166,7 +164,7 @@ public class AdventureTests
 		Assert.Equal(best, info.bestTotalTime);
 		Assert.True(info.totalTimeLastRace > best + 1f);
 		Assert.Same(record, players[0].mission3GhostPositions);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Rule tests: a mission scene without menus, awake, the human held on the brake; the adventure's ends are recorded.</summary>
@@ -191,7 +189,7 @@ public class AdventureTests
 		if (timesOut) Assert.Equal(2.0, Data.players[0].lapInfo["Adventure 01"].bestTotalTime, 1);
 		Scene.Frames(90);
 		Assert.Equal(timesOut ? IngameMenus.MissionResults : IngameMenus.Game, Data.IngameMenu);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -210,7 +208,7 @@ public class AdventureTests
 		pauser.UnPause();
 		Scene.Frames(40);
 		Assert.Equal(new[] { AdventureState.TimedOut }, ends);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -225,7 +223,7 @@ public class AdventureTests
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Equal(2, tracker.gatesEntered);
 		Assert.InRange(Find<StartingLine>().controllers[0].transform.position.z, 18f, 20f);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>The ghost's record is replaced only by a run at least as fast as the best before it.</summary>
@@ -248,6 +246,6 @@ public class AdventureTests
 		var record = Data.players[0].mission7GhostPositions;
 		if (replaced) Assert.InRange(record.Count, 15, 20);
 		else Assert.Same(old, record);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 }

@@ -1,18 +1,9 @@
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class ControlsTests
 {
-	static void NoExceptions() => Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
-
-	static Vehicle Started(StartingLine line)
-	{
-		Assert.True(Scene.Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
-		return line.controllers[0];
-	}
-
 	static (float, float) TouchAxes => (InputManager.touchHorizontalAxis, InputManager.touchVerticalAxis);
 
 	/// <summary>Presses the mouse at a point of GUI space (origin top-left) for a frame, then releases it for one.</summary>
@@ -30,7 +21,7 @@ public class ControlsTests
 		var line = Scene.Race();
 		var stick = Scene.TouchControls();
 		var knob = stick.sprite.transform;
-		var car = Started(line);
+		var car = Scene.Started(line);
 		Scene.Frames(20);
 		stick.SendMessage("OnPress", true);
 		stick.SendMessage("OnDrag", new Vector2(5f, -2f));
@@ -49,11 +40,8 @@ public class ControlsTests
 		reverse.SendMessage("OnPress", false);
 		Assert.True(Scene.Until(() => car.GetForwardVelocity() > 2f, 120));
 
-		foreach (var p in car.powerUps.Select(p => p.GetComponent<Powerup>())) { p.chanceOfPickup = p.name == "Speed Boost" ? 100 : 0; p.weightBasedOnPosition = 0; }
-		var box = Scene.Add<BoxCollider>("Box");
-		box.isTrigger = true; box.tag = "Pickup"; box.size = Vector3.one * 3f; box.transform.position = car.transform.position;
+		Scene.PickupBox(car.transform.position, car, "Speed Boost");
 		Scene.Frames(1);
-		Object.Destroy(box.gameObject);
 		Assert.Equal("Speed Boost", car.GetCurrentItemName());
 		var button = GameObject.Find("Powerup Button");
 		button.SendMessage("OnPress", true);
@@ -63,7 +51,7 @@ public class ControlsTests
 		Scene.Frames(2);
 		Assert.True(car.heldPowerup == null);
 		Assert.True(Scene.Until(() => car.GetForwardVelocity() > 40f, 60));
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Drags add up; the axes and the knob stop at full travel (one threshold's drag) while the drag beyond it is
@@ -93,7 +81,7 @@ public class ControlsTests
 		PersistentData.Sing.players[0].gamepadStyle = GamepadStyle.Tilt;
 		pause.UnPause();
 		Assert.False(stick.sprite.activeSelf);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -119,7 +107,7 @@ public class ControlsTests
 		var line = Scene.Race();
 		Scene.MenusLeadToRace(Mode.QuickPlay);
 		Scene.RaceOverlays(line.controllers[0]);
-		var car = Started(line);
+		var car = Scene.Started(line);
 		Scene.Frames(20);
 		EngineLoop.Frame(1f / 32f);
 		float speed = car.GetForwardVelocity();
@@ -133,7 +121,7 @@ public class ControlsTests
 		Click(new Vector2(100f, 55f));
 		Assert.Equal(("Menu", MenuController.LastMenu), (Application.loadedLevelName, PersistentData.Sing.Menu));
 		Assert.Empty(GUI.Drawn);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>MenuGUI's first button shows the land vehicle menu in its place; the second loads the air vehicle test.</summary>
@@ -150,6 +138,6 @@ public class ControlsTests
 		gui.gameObject.SetActive(true);
 		Click(gui.playAirVehicleRect.center);
 		Assert.Equal("Air Vehicle Test", Application.loadedLevelName);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 }

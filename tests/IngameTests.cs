@@ -26,8 +26,6 @@ public class IngameTests
 		Scene.Frames(20);
 	}
 
-	static void NoExceptions() => Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
-
 	static bool Driving(StartingLine line) => line.controllers[0].GetComponent<PlayerController>().enabled;
 
 	/// <summary>The race entered from the menus, past its intro (or instructions) and countdown.</summary>
@@ -71,7 +69,7 @@ public class IngameTests
 		Assert.False(line.IsPaused);
 		Assert.True(Scene.Until(() => Driving(line), 150));
 		Assert.NotEmpty(All<VehicleCameraController>());
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	static void Pause() => Click((PauseButton)Object.FindObjectOfType(typeof(PauseButton)));
@@ -111,7 +109,7 @@ public class IngameTests
 		Assert.True(fountain.isPlaying);
 		Assert.True(flag["Wave"].time > still.Item3 && tracker.GetCurrentLapTime(0) > still.Item2);
 		Assert.NotEqual(car, line.controllers[0].transform.position);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -133,7 +131,7 @@ public class IngameTests
 		Assert.Equal(LocalisationUtility.GetGamepadStyleName(GamepadStyle.Tilt, 8u), settings.gamePadLabel.text);
 		Click(settings, "gamePadButton");
 		Assert.Equal(GamepadStyle.Stick, player.gamepadStyle);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -157,7 +155,7 @@ public class IngameTests
 		Scene.Frames(20);
 		Assert.Empty(All<IngameMenuPanel>());
 		Assert.False(menus.uiCamera.enabled || menus.uiCamera.GetComponent<UICamera>().enabled);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Theory]
@@ -177,7 +175,7 @@ public class IngameTests
 		Assert.Equal((back, "Menu", 1), (Data.Menu, Application.loadedLevelName, Application.levelLoadCount));
 		Assert.All(Data.players, p => Assert.Equal((0, 0, 0), (p.position, p.tourPlaceholder, p.tourPlaceholderLastRace)));
 		Assert.Empty(All<StartingLine>());
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -206,7 +204,7 @@ public class IngameTests
 		Click(results, "continueButton");
 		Assert.Equal((Menus.TrackSelect, "Menu", 1), (Data.Menu, Application.loadedLevelName, Application.levelLoadCount));
 		Assert.True(MenuController.didCompleteTrack);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Drives the human round the laps as a player would (the stick towards the next node of the path) until
@@ -254,7 +252,7 @@ public class IngameTests
 		Assert.Equal((Menus.ModeSelect, "Menu", 1), (Data.Menu, Application.loadedLevelName, Application.levelLoadCount));
 		Assert.Equal(3, players[0].tourScores[1]);
 		Assert.Empty(tracks);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Theory, InlineData(false, 3, LabelID.WellDone), InlineData(true, 0, LabelID.BetterLuck)]
@@ -277,7 +275,7 @@ public class IngameTests
 		Click(panel, "continueButton");
 		Assert.Equal((Menus.MissionSelect, "Menu", 1), (Data.Menu, Application.loadedLevelName, Application.levelLoadCount));
 		Assert.Equal(Math.Max(1, stars), Data.players[0].missionScores[0]);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Rule tests: the saved data, awake, in the mode, with one track of the mode's kind.</summary>

@@ -44,8 +44,6 @@ public class MenuTests
 
 	static void Click(Component owner, string name = null) { Click(name == null ? owner.gameObject : Child(owner, name)); }
 
-	static void NoExceptions() { Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception")); }
-
 	static string Label(LabelID id) { return LocalisationUtility.GetLabel(id); }
 
 	[Fact]
@@ -78,7 +76,7 @@ public class MenuTests
 		Click(controller.backNav);
 		Click(Shown(Menus.MainMenu), "Settings");
 		Shown(Menus.Settings);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Theory]
@@ -94,7 +92,7 @@ public class MenuTests
 		Click(modes, button);
 		Shown(next);
 		Assert.Equal(mode, Data.Mode);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -128,7 +126,7 @@ public class MenuTests
 		Click(select.continueMessage);
 		Shown(next);
 		Assert.Contains("Character selected: Keroppi", Data.GetComponent<FlurryAgent>().Events);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -155,7 +153,7 @@ public class MenuTests
 		Click(Live<PlayerSelect>().continueMessage);
 		Assert.Equal(ModelDisplay.MenuState.Complete, displays[0].state);
 		Shown(Menus.PlayerSelect);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -174,7 +172,7 @@ public class MenuTests
 		Click(((TourSelect)Shown(Menus.TourSelect)).confirm);
 		Shown(Menus.VehicleSelect);
 		Assert.Equal(new[] { "Track 05", "Track 06", "Track 07", "Track 08" }, Data.selectedTracks.Select(t => t.name));
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -187,7 +185,7 @@ public class MenuTests
 		var track = Assert.Single(Data.selectedTracks);
 		Assert.Equal("Track 03", track.name);
 		Assert.Equal(VehicleMode.Air, Data.VehicleMode);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -221,7 +219,7 @@ public class MenuTests
 		Assert.False(controller);
 		Assert.False(loading.activeSelf);
 		Assert.Equal(Character.BadtzMaru, Data.players[0].Character);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -261,7 +259,7 @@ public class MenuTests
 		Click(Live<CharacterVehicleSelection>(), "Continue");
 		Assert.Equal(IngameMenus.Instructions, Data.IngameMenu);
 		Assert.Equal("Adventure 03", Application.loadedLevelName);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -298,7 +296,7 @@ public class MenuTests
 		Assert.NotSame(player, Data.players[0]);
 		Assert.True(Data.players[0].powerupsEnabled);
 		Assert.Equal(1f, settings.musicVolumeSlider.sliderValue);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -314,7 +312,7 @@ public class MenuTests
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "Menu", 100));
 		Assert.True(SignIn.IsSignedIn);
 		Assert.Contains("Log: Sign in complete", Scene.Log);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -339,7 +337,7 @@ public class MenuTests
 		Assert.Contains("Log: IAP: purchase 400coins not paid", Scene.Log);
 		Assert.Equal(0u, Data.purchases.Credit);
 		Shown(Menus.PurchaseCoins);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -358,7 +356,7 @@ public class MenuTests
 		Assert.Equal(700u, Data.purchases.Credit);
 		Assert.True(Data.purchases.Characters.ElementAt((int)Character.Purin));
 		Assert.False(All<CharacterOption>().Single(o => o.character == Character.Purin).locked);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -380,7 +378,7 @@ public class MenuTests
 		Assert.Equal(new Vector3(-500, 30, 0), controller.backTab.transform.localPosition);
 		Click(controller.backNav);
 		Shown(Menus.MainMenu);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -401,7 +399,7 @@ public class MenuTests
 		Assert.Equal(Label(LabelID.NotEnoughSpace), error.info.text);
 		Click(error.ok);
 		Shown(Menus.ModeSelect);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -422,6 +420,6 @@ public class MenuTests
 
 		var players = All<CharacterCostumeSelection>().OrderBy(d => d.player).Select(d => d.transform.localPosition);
 		Assert.Equal(new[] { new Vector3(-58, 65, 0), new Vector3(58, 65, 0), new Vector3(0, -65, 0) }, players);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 }

@@ -7,15 +7,6 @@ using Object = UnityEngine.Object;
 
 public class RaceTests
 {
-	static void NoExceptions() => Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
-
-	/// <summary>Runs the countdown out; returns player 0's car.</summary>
-	static Vehicle Started(StartingLine line)
-	{
-		Assert.True(Scene.Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
-		return line.controllers[0];
-	}
-
 	static int Id(Vehicle car) => car.GetComponent<Player>().id;
 
 	/// <summary>How far a point is from the path's polyline, on the ground.</summary>
@@ -69,7 +60,7 @@ public class RaceTests
 		Assert.True(music.GetAudioClip(0) == line.trackMusic && music.IsAudioPlaying(0));
 		Assert.All(line.controllers, v => Assert.True(v.GetComponents<AudioSource>().Length == 0
 			&& v.GetComponent<HKAudioController>().GetAudioClip(0) == v.vehicleEngineAudio && v.GetComponent<HKAudioController>().IsAudioPlaying(0)));
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -77,7 +68,7 @@ public class RaceTests
 	{
 		var line = Scene.Race();
 		var reverse = Scene.Add<Reverse>("Reverse Button");
-		var car = Started(line);
+		var car = Scene.Started(line);
 		var cam = line.cams[0].transform;
 		var wheels = car.GetComponentsInChildren<WheelScript>();
 		Scene.Frames(30);
@@ -99,7 +90,7 @@ public class RaceTests
 		Assert.True(car.GetForwardVelocity() < -5f);
 		Assert.True(Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y) < -2f);
 		Assert.True(Vector3.Dot(cam.position - car.transform.position, car.transform.forward) > 0f);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -112,7 +103,7 @@ public class RaceTests
 		Assert.StartsWith("Boat ", body.name);
 		Assert.Equal(new Vector3(0f, -0.65f, -0.5f), boat.trail.transform.localPosition);
 		body.localRotation = Quaternion.Euler(20f, 0f, 0f);
-		var start = Started(line).transform.position;
+		var start = Scene.Started(line).transform.position;
 		Assert.Equal(40 * 0.44703925, boat.maxDriftSpeed, 4);
 		var spin = propeller.localRotation;
 		Input.SetAxis("Horizontal", 1f);
@@ -122,7 +113,7 @@ public class RaceTests
 		Assert.InRange(Mathf.DeltaAngle(0f, body.localEulerAngles.x), -1f, 1f);
 		Assert.InRange(Mathf.DeltaAngle(0f, body.localEulerAngles.z), -60f, -5f);
 		Assert.NotEqual(spin, propeller.localRotation);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -131,7 +122,7 @@ public class RaceTests
 		var line = Scene.Race(VehicleMode.Air);
 		var plane = (AirVehicleController)line.controllers[0];
 		var propeller = plane.GetComponentInChildren<Propeller>().transform;
-		float ground = Started(line).transform.position.y;
+		float ground = Scene.Started(line).transform.position.y;
 		var spin = propeller.localRotation;
 		Input.SetAxis("Vertical", -1f);
 		Assert.True(Scene.Until(() => plane.transform.position.y > ground + 2f, 90));
@@ -143,7 +134,7 @@ public class RaceTests
 		Assert.InRange(plane.GetPitchingAngle(), -5f, 0f);
 		Assert.True(Mathf.DeltaAngle(0f, plane.vehicleMeshTransform.eulerAngles.z) < -5f && plane.transform.eulerAngles.y > 5f);
 		Assert.NotEqual(spin, propeller.localRotation);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -151,13 +142,13 @@ public class RaceTests
 	{
 		var line = Scene.Race();
 		var tracker = line.Find<PositionTracker>();
-		Started(line);
+		Scene.Started(line);
 		var ai = line.controllers.Skip(1).ToList();
 		float off = 0f;
 		Assert.True(Scene.Until(() => { off = Math.Max(off, ai.Max(v => OffPath(v.transform.position))); return ai.All(v => tracker.laps[Id(v)] == 2); }, 900));
 		Assert.InRange(off, 0f, 8f);
 		Assert.All(ai, v => Assert.Equal(1, v.GetNextApex()));
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>The AI is held back while at most two apexes ahead of the last human's, else helped while at most two
@@ -167,7 +158,7 @@ public class RaceTests
 	{
 		var line = Scene.Race(humans: 2, setup: d => { d.players[0].position = 11; d.players[1].position = 12; });
 		Input.SetButton("Brake", true);
-		Started(line);
+		Scene.Started(line);
 		line.controllers[1].SetNextApex(lastHumanApex);
 		line.controllers[0].SetNextApex(firstHumanApex);
 		var ai = line.controllers[9];
@@ -212,7 +203,7 @@ public class RaceTests
 		Assert.InRange(info.bestLap, total / 3 - 2, total / 3);
 		var music = line.GetComponent<HKAudioController>();
 		Assert.True(music.GetAudioClip(0) == line.winMusic && music.IsAudioPlaying(0));
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Places follow progress along the path; turning back raises WrongWay; crossing the finish backwards
@@ -227,7 +218,7 @@ public class RaceTests
 		var laps = new List<int>();
 		tracker.WrongWay += (s, e) => wrongWay.Add(e.Value.id);
 		tracker.FinishedLap += (s, e) => laps.Add(e.Value.id);
-		var car = Started(line);
+		var car = Scene.Started(line);
 		Scene.Frames(30);
 		var order = line.controllers.OrderByDescending(v => v.transform.position.z).ToList();
 		Assert.Equal(Enumerable.Range(1, 10), order.Select(v => data.players[Id(v)].position));
@@ -245,7 +236,7 @@ public class RaceTests
 		Assert.True(Scene.Until(() => car.transform.position.z > 10f, 150));
 		Assert.Equal(1, tracker.laps[0]);
 		Assert.DoesNotContain(0, laps);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	static BoxCollider Zone(string name, string tag, Vector3 at, Vector3 size)
@@ -276,7 +267,7 @@ public class RaceTests
 		Assert.False(box.renderer.enabled || box.enabled);
 		Scene.Frames(61);
 		Assert.True(box.renderer.enabled && box.enabled);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	/// <summary>Gives the car one use of the named powerup through a pickup box, then holds and releases the button.</summary>
@@ -303,7 +294,7 @@ public class RaceTests
 	{
 		var line = Scene.Race();
 		Input.SetButton("Brake", true);
-		var car = Started(line);
+		var car = Scene.Started(line);
 		var other = line.controllers[1];
 		other.GetComponent<AIPathfinding>().enabled = false;
 		Action<float, float> place = (z, speed) =>
@@ -362,7 +353,7 @@ public class RaceTests
 		Assert.True(Scene.Until(() => car.GetForwardVelocity() > 40f, 60));
 		Scene.Frames(60);
 		Assert.False(car.boostParticle.particles[0].emit);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -412,7 +403,7 @@ public class RaceTests
 		Assert.InRange(flyer.transform.position.z, 3f, 6f);
 		Assert.InRange(mover.transform.position.z, 14f, 17f);
 
-		Started(line);
+		Scene.Started(line);
 		Assert.True(Scene.Until(() => car.transform.position.z > 16f, 60));
 		Assert.True(car.boostParticle.particles[0].emit && Scene.Until(() => car.GetForwardVelocity() > 30f, 30));
 		Func<Vector3> step = () => { var at = car.transform.position; Scene.Frames(6); return car.transform.position - at; };
@@ -429,7 +420,7 @@ public class RaceTests
 		Scene.Frames(15);
 		Assert.InRange(Vector3.Angle(step(), car.transform.forward), 0f, 2f);
 		Assert.True(Scene.Until(() => car.IsSpinningOut, 60) && car.transform.position.z > 178f);
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -469,7 +460,7 @@ public class RaceTests
 		var early = bell(boat.transform.position);
 		var late = bell(boat.transform.position + 15f * Vector3.forward);
 
-		Started(line);
+		Scene.Started(line);
 		var filter = water.GetComponent<MeshFilter>();
 		Assert.Same(filter.mesh, water.GetComponent<MeshCollider>().sharedMesh);
 		var offset = water.renderer.sharedMaterial.mainTextureOffset;
@@ -496,31 +487,6 @@ public class RaceTests
 		Assert.False(engine.isPlaying);
 		boat.UnPause();
 		Assert.True(engine.isPlaying);
-		NoExceptions();
-	}
-
-	[Fact]
-	public void TheHudShowsThePlayersPanelAndTheGamepadsTopDownView()
-	{
-		var line = Scene.Race();
-		var hud = Scene.RaceHud();
-		var panel = (PlayerHUD)Object.FindObjectOfType(typeof(PlayerHUD));
-		var pad = (GamepadHUD)Object.FindObjectOfType(typeof(GamepadHUD));
-		Assert.Equal((0, 0, hud.transform), (panel.playerId, pad.playerId, pad.transform.parent));
-		Scene.Frames(2);
-		Assert.Equal("3", panel.countdown.text);
-		Started(line);
-		Scene.Frames(30);
-		Assert.Equal(("1st", "Lap: 1/3"), (panel.position.text, panel.lap.text));
-		Assert.Equal(10, pad.guiCam.transform.childCount);
-		var above = line.Find<PositionTracker>().GetPosAlongPath(0) + 110f * Vector3.up;
-		Assert.InRange((pad.sceneCam.transform.position - above).magnitude, 0f, 1f);
-		Func<bool> shown = () => hud.hudCamera.enabled && pad.guiCam.enabled && pad.sceneCam.enabled && pad.waterCam.enabled;
-		Assert.True(shown());
-		PersistentData.Sing.IngameMenu = IngameMenus.Pause;
-		Assert.False(hud.hudCamera.enabled || pad.guiCam.enabled || pad.sceneCam.enabled || pad.waterCam.enabled);
-		PersistentData.Sing.IngameMenu = IngameMenus.Game;
-		Assert.True(shown());
-		NoExceptions();
+		Scene.NoExceptions();
 	}
 }

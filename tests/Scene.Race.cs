@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 public static partial class Scene
 {
@@ -79,9 +80,10 @@ public static partial class Scene
 	}
 
 	/// <summary>
-	/// The race HUD under a UI root, woken as the scene loads it: the minimap (a map sprite on an atlas, the map
-	/// guide), one PlayerHUD per human (an AdventureHUD in adventure) and the gamepad's top-down view, with
-	/// PersistentData's head sprites. Call after Race(), before the first frame.
+	/// The race HUD under a UI root, woken as the scene loads it: the minimap (a 256 x 128 map sprite on an atlas, the
+	/// map guide over the track, 200 m by 100 m), one PlayerHUD per human (an AdventureHUD in adventure) and the
+	/// gamepad's top-down view with its view button, with PersistentData's head sprites. Call after Race(), before the
+	/// first frame.
 	/// </summary>
 	public static HUD RaceHud()
 	{
@@ -92,6 +94,8 @@ public static partial class Scene
 		PersistentData.Sing.headImages = EnumUtil.Values<Character>().Select(c => sprite("Head " + c)).ToList();
 		var guide = Add<MapGuide>("Map Guide");
 		guide.map = sprite("Map");
+		guide.transform.position = new Vector3(-20f, 0f, -15f);
+		guide.transform.localScale = new Vector3(200f, 1f, 200f);
 		var map = RacePrefab<StaticMapView>("Map View");
 		map.mapPrefab = guide.map;
 		map.mapGuide = guide;
@@ -104,6 +108,9 @@ public static partial class Scene
 		hud.playerHudPrefab.finalLapTune = RaceClip("Final Lap");
 		hud.adventureHudPrefab = RacePanel<AdventureHUD>("Adventure HUD");
 		hud.gamepad1HudPrefab = RacePanel<GamepadHUD>("Gamepad HUD");
+		var view = RaceChild(hud.gamepad1HudPrefab.gameObject, "View Button", typeof(UIButtonMessage)).GetComponent<UIButtonMessage>();
+		view.target = hud.gamepad1HudPrefab.gameObject;
+		view.functionName = "SwitchCameraFocus";
 		hud.mapView = map;
 		hud.mapAnchor = Add<UIAnchor>("Map Anchor", hudObject.transform);
 		hud.hudCamera = Add<Camera>("HUD Camera", hudObject.transform);
@@ -277,6 +284,13 @@ public static partial class Scene
 	static Mesh RaceBox(Vector3 size) => new Mesh { vertices = new[] { -size * 0.5f, size * 0.5f } };
 
 	static AudioClip RaceClip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
+
+	/// <summary>Runs the countdown out; returns player 0's car.</summary>
+	public static Vehicle Started(StartingLine line)
+	{
+		Assert.True(Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
+		return line.controllers[0];
+	}
 
 	/// <summary>Steers a car as a player would: the stick towards the next node of the path; returns the node aimed at.</summary>
 	public static int Steer(Vehicle car, int next)

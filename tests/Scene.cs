@@ -36,6 +36,9 @@ public static partial class Scene
 		return go.AddComponent<T>();
 	}
 
+	/// <summary>Asserts that nothing the engine ran threw.</summary>
+	public static void NoExceptions() => Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+
 	public static void Frames(int count) { EngineLoop.Run(count); }
 
 	public static bool Until(Func<bool> done, int maxFrames = 3000) { return EngineLoop.RunUntil(done, maxFrames); }
