@@ -9,28 +9,16 @@ public class AdventureTests
 {
 	static PersistentData Data => PersistentData.Sing;
 
-	static T Find<T>() where T : Object => (T)Object.FindObjectOfType(typeof(T));
-
 	/// <summary>A mission entered from the menus: its pieces are laid before the first frame, then the instructions are
 	/// read and Continue pressed. The countdown runs on; the adventure's ends are recorded.</summary>
 	static StartingLine Mission(MissionType type, Action pieces, List<AdventureState> ends, int number = 1, Action<PersistentData> setup = null)
 	{
 		Scene.IngameRace(Mode.Adventure, d => { Scene.Mission(type, number)(d); setup?.Invoke(d); });
 		pieces?.Invoke();
-		Find<AdventureTracker>().FinishedAdventure += (s, e) => ends.Add(e.Value);
+		Scene.Find<AdventureTracker>().FinishedAdventure += (s, e) => ends.Add(e.Value);
 		Scene.Frames(20);
-		Find<InstructionsMenu>().button.SendMessage("OnClick");
-		return Find<StartingLine>();
-	}
-
-	/// <summary>Steers the human round the track as a player would until the results show.</summary>
-	static void Drive(StartingLine line)
-	{
-		for (int frame = 0, next = 1; frame < 3000 && Data.IngameMenu == IngameMenus.Game; frame++)
-		{
-			next = Scene.Steer(line.controllers[0], next);
-			EngineLoop.Frame(1f / 30f);
-		}
+		Scene.Find<InstructionsMenu>().button.SendMessage("OnClick");
+		return Scene.Find<StartingLine>();
 	}
 
 	/// <summary>The mission's saved lap info: its best times are the tracker's timer, as is the last race's total.</summary>
@@ -48,7 +36,7 @@ public class AdventureTests
 	{
 		Assert.Equal(IngameMenus.MissionResults, Data.IngameMenu);
 		Scene.Frames(20);
-		var panel = Find<StarResults>();
+		var panel = Scene.Find<StarResults>();
 		Assert.Equal(stars, panel.GetComponentsInChildren<UISprite>().Count(s => s.name == "Star(Clone)"));
 		panel.continueButton.SendMessage("OnClick");
 		Scene.Frames(20);
@@ -65,11 +53,11 @@ public class AdventureTests
 			Scene.Collectable(0, 0.8f, 8f, true);
 			Scene.Collectable(6, 0.5f);
 		}, ends);
-		var tracker = Find<AdventureTracker>();
+		var tracker = Scene.Find<AdventureTracker>();
 		tracker.collectTarget = 3;
 		var bonuses = new List<float>();
 		tracker.OnTimeBonus += (s, e) => bonuses.Add(e.Value);
-		Drive(line);
+		Scene.Drive(line);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Equal((3, 1), (tracker.itemsCollected, tracker.itemsMissed));
 		Assert.Equal(new[] { 90f - 2 * 10f }, bonuses); // the timeout less ten seconds a lap, at the start of lap 2
@@ -86,10 +74,10 @@ public class AdventureTests
 		var gates = new List<Gate>();
 		var line = Mission(MissionType.Gates, () => gates.AddRange(new[] {
 			Scene.Gate(0, 0, 0.7f), Scene.Gate(1, 5, 0.5f), Scene.Gate(2, 7, 0.5f), Scene.Gate(3, 12, 0.3f, 10f) }), ends);
-		var tracker = Find<AdventureTracker>();
+		var tracker = Scene.Find<AdventureTracker>();
 		Scene.Frames(1);
 		Assert.All(gates, g => Assert.True(g.visible));
-		Drive(line);
+		Scene.Drive(line);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Equal((4, 3), (tracker.gates.Count, tracker.gatesEntered));
 		Assert.All(gates, g => Assert.False(g.visible));
@@ -104,8 +92,8 @@ public class AdventureTests
 		var ends = new List<AdventureState>();
 		var items = new List<HiddenItem>();
 		var line = Mission(MissionType.Discover, () => items.AddRange(new[] { Scene.HiddenItem(0, 0.6f), Scene.HiddenItem(6, 0.5f), Scene.HiddenItem(10, 0.5f) }), ends);
-		var tracker = Find<AdventureTracker>();
-		Drive(line);
+		var tracker = Scene.Find<AdventureTracker>();
+		Scene.Drive(line);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Equal((3, 3), (tracker.hiddenItems.Count, tracker.itemsFound));
 		Assert.All(items, i => Assert.False(i.gameObject.activeSelf));
@@ -119,9 +107,9 @@ public class AdventureTests
 	{
 		var ends = new List<AdventureState>();
 		var line = Mission(MissionType.TimeAttack, null, ends, 3);
-		var tracker = Find<AdventureTracker>();
+		var tracker = Scene.Find<AdventureTracker>();
 		var players = Data.players;
-		Drive(line);
+		Scene.Drive(line);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Single(line.controllers);
 		Saved(tracker, "Adventure 03");
@@ -135,7 +123,7 @@ public class AdventureTests
 
 		// The next run: the ghost drives the record while the human waits two seconds, then the AI takes it on.
 		line = Mission(MissionType.TimeAttack, null, ends, 3, d => d.players = players);
-		tracker = Find<AdventureTracker>();
+		tracker = Scene.Find<AdventureTracker>();
 		Assert.Equal(2, line.controllers.Count);
 		var car = line.controllers[1];
 		Assert.Equal(line.controllers[0].vehicleMeshTransform.GetChild(0).name, car.vehicleMeshTransform.GetChild(0).name);
@@ -157,7 +145,7 @@ public class AdventureTests
 		Assert.True(car.enabled && car.GetComponent<AIPathfinding>().enabled && car.GetComponent<CharacterController>().enabled);
 		Assert.Equal(car.maxSpeed, car.GetForwardVelocity(), 3);
 		var handedAt = car.transform.position;
-		Drive(line);
+		Scene.Drive(line);
 		Assert.True((car.transform.position - handedAt).magnitude > 20f);
 		Assert.Equal(new[] { AdventureState.Finished, AdventureState.Finished }, ends);
 		var info = players[0].lapInfo["Adventure 03"];
@@ -171,7 +159,7 @@ public class AdventureTests
 	static AdventureTracker Held(MissionType type, List<AdventureState> ends, int number = 1, Action<PersistentData> setup = null)
 	{
 		Scene.Race(gameMode: Mode.Adventure, setup: d => { Scene.Mission(type, number)(d); setup?.Invoke(d); });
-		var tracker = Find<AdventureTracker>();
+		var tracker = Scene.Find<AdventureTracker>();
 		tracker.FinishedAdventure += (s, e) => ends.Add(e.Value);
 		Input.SetButton("Brake", true);
 		return tracker;
@@ -198,7 +186,7 @@ public class AdventureTests
 		var ends = new List<AdventureState>();
 		var tracker = Held(MissionType.Collect, ends);
 		tracker.timeout = 2f;
-		var pauser = Find<PauseController>();
+		var pauser = Scene.Find<PauseController>();
 		Scene.Frames(90 + 30);
 		pauser.Pause();
 		var at = tracker.timer.Elapsed;
@@ -222,7 +210,7 @@ public class AdventureTests
 		Scene.Until(() => ends.Any(), 300);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		Assert.Equal(2, tracker.gatesEntered);
-		Assert.InRange(Find<StartingLine>().controllers[0].transform.position.z, 18f, 20f);
+		Assert.InRange(Scene.Find<StartingLine>().controllers[0].transform.position.z, 18f, 20f);
 		Scene.NoExceptions();
 	}
 
@@ -241,7 +229,7 @@ public class AdventureTests
 			d.players[0].mission7GhostRotations = new List<float[]> { new float[] { 0f, 0f, 0f, 1f } };
 		});
 		Scene.Frames(90 + 120);
-		Find<PositionTracker>().FinishRaceForPlayer(0, true);
+		Scene.Find<PositionTracker>().FinishRaceForPlayer(0, true);
 		Assert.Equal(new[] { AdventureState.Finished }, ends);
 		var record = Data.players[0].mission7GhostPositions;
 		if (replaced) Assert.InRange(record.Count, 15, 20);

@@ -7,8 +7,6 @@ using Object = UnityEngine.Object;
 
 public class HudTests
 {
-	static List<T> All<T>() => Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
-
 	/// <summary>Adds the text to what was seen if it is shown (not null) and new.</summary>
 	static void Note(List<string> seen, string text)
 	{
@@ -36,9 +34,9 @@ public class HudTests
 	{
 		var line = Scene.Race(humans: 2);
 		Scene.RaceHud();
-		var panels = All<PlayerHUD>().OrderBy(p => p.playerId).ToList();
+		var panels = Scene.All<PlayerHUD>().OrderBy(p => p.playerId).ToList();
 		Assert.Equal(new[] { 0, 1 }, panels.Select(p => p.playerId));
-		Assert.Empty(All<AdventureHUD>());
+		Assert.Empty(Scene.All<AdventureHUD>());
 		var car = line.controllers[0];
 		var tracker = line.Find<PositionTracker>();
 		Scene.PickupBox(new Vector3(0f, 1f, 15f), car, "Speed Boost");
@@ -80,8 +78,8 @@ public class HudTests
 		var adventure = line.Find<AdventureTracker>();
 		adventure.collectTarget = 3;
 		Scene.RaceHud();
-		var hud = All<AdventureHUD>().Single();
-		Assert.Empty(All<PlayerHUD>());
+		var hud = Scene.All<AdventureHUD>().Single();
+		Assert.Empty(Scene.All<PlayerHUD>());
 		Assert.Equal(new[] { "3", "2", "1", "GO!" }, CountDown(line, hud.startCountdown));
 		Assert.Equal("0/3", hud.completion.text);
 		adventure.OnCollectablePickup();
@@ -166,8 +164,8 @@ public class HudTests
 		var line = Scene.Race();
 		var track = Scene.TrackCollision().GetBounds();
 		var hud = Scene.RaceHud();
-		var panel = All<PlayerHUD>().Single();
-		var pad = All<GamepadHUD>().Single();
+		var panel = Scene.All<PlayerHUD>().Single();
+		var pad = Scene.All<GamepadHUD>().Single();
 		Assert.Equal((0, 0, hud.transform), (panel.playerId, pad.playerId, pad.transform.parent));
 		Assert.True(Scene.Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
 		Scene.Frames(30);
@@ -217,10 +215,10 @@ public class HudTests
 		if (humans == 0)
 		{
 			Assert.Contains(Scene.Log, l => l.StartsWith("Exception") && l.Contains("Unsupported number of players: 0"));
-			Assert.Empty(All<PlayerHUD>());
+			Assert.Empty(Scene.All<PlayerHUD>());
 			return;
 		}
-		var panels = All<PlayerHUD>().OrderBy(p => p.playerId).ToList();
+		var panels = Scene.All<PlayerHUD>().OrderBy(p => p.playerId).ToList();
 		Assert.Equal(Middles[humans], panels.Select(p => p.countdown.transform.localPosition));
 		Assert.Equal(Middles[humans], Enumerable.Range(0, humans).Select(i => (Vector3)(line.cams[i].camera.pixelRect.center - new Vector2(640f, 360f))));
 		var side = humans < 3 ? (UIAnchor.Side.Left, UIWidget.Pivot.Left) : (UIAnchor.Side.Center, UIWidget.Pivot.Center);
@@ -234,12 +232,12 @@ public class HudTests
 	public void ThePanelsHoldWhileTheIntroShows()
 	{
 		Scene.IngameRace();
-		var panel = All<PlayerHUD>().Single();
-		var pad = All<GamepadHUD>().Single();
+		var panel = Scene.All<PlayerHUD>().Single();
+		var pad = Scene.All<GamepadHUD>().Single();
 		Scene.Frames(60);
 		Assert.Equal(("3", false, false), (Shown(panel.countdown), pad.guiCam.enabled, pad.sceneCam.enabled));
-		All<IntroMenu>().Single().button.SendMessage("OnClick");
-		Assert.Equal(new[] { "3", "2", "1", "GO!" }, CountDown(All<StartingLine>().Single(), panel.countdown));
+		Scene.All<IntroMenu>().Single().button.SendMessage("OnClick");
+		Assert.Equal(new[] { "3", "2", "1", "GO!" }, CountDown(Scene.All<StartingLine>().Single(), panel.countdown));
 		Assert.True(pad.guiCam.enabled && pad.sceneCam.enabled);
 		Scene.NoExceptions();
 	}
@@ -250,7 +248,7 @@ public class HudTests
 	{
 		var line = Scene.Race();
 		Scene.RaceHud();
-		var panel = All<PlayerHUD>().Single();
+		var panel = Scene.All<PlayerHUD>().Single();
 		CountDown(line, panel.countdown);
 		Scene.Frames(30);
 		var car = line.controllers[0];
@@ -276,7 +274,7 @@ public class HudTests
 		car.powerUps[3].name = powerup.StartsWith("Traffic") ? powerup : "Traffic Cone";
 		Scene.PickupBox(car.transform.position, car, powerup);
 		Scene.Frames(2);
-		Assert.Equal(sprite, Shown(All<PlayerHUD>().Single().powerup));
+		Assert.Equal(sprite, Shown(Scene.All<PlayerHUD>().Single().powerup));
 		Scene.NoExceptions();
 	}
 
@@ -289,7 +287,7 @@ public class HudTests
 		for (int i = 0; i < 2; i++) Scene.Gate(i, 1 + i, 0.5f);
 		for (int i = 0; i < 3; i++) Scene.HiddenItem(4 + i, 0.5f, 10f);
 		Scene.RaceHud();
-		var hud = All<AdventureHUD>().Single();
+		var hud = Scene.All<AdventureHUD>().Single();
 		Scene.Frames(2);
 		Assert.Equal((completion != null, completion != null), (hud.completion.gameObject.activeSelf, hud.countdown.gameObject.activeSelf));
 		if (completion != null) Assert.Equal((completion, "01:30:00", "Best:  --:--:-- "), (hud.completion.text, hud.countdown.text, hud.bestlap.text));
@@ -305,7 +303,7 @@ public class HudTests
 		var line = Scene.Race(gameMode: Mode.Adventure, setup: Scene.Mission(MissionType.TimeAttack));
 		line.Find<AdventureTracker>().timeout = 20f;
 		Scene.RaceHud();
-		var hud = All<AdventureHUD>().Single();
+		var hud = Scene.All<AdventureHUD>().Single();
 		var goals = new List<string>();
 		Input.SetButton("Brake", true);
 		Scene.Until(() => { Note(goals, Shown(hud.bestlap)); return Time.time > 22f; }, 800);
@@ -320,7 +318,7 @@ public class HudTests
 		var line = Scene.Race(gameMode: Mode.Adventure);
 		line.Find<AdventureTracker>().timeout = 5f;
 		Scene.RaceHud();
-		var hud = All<AdventureHUD>().Single();
+		var hud = Scene.All<AdventureHUD>().Single();
 		Input.SetButton("Brake", true);
 		Assert.True(Scene.Until(() => Shown(hud.startCountdown) == "Time's Up!", 400));
 		Scene.Frames(5);

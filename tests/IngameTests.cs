@@ -9,12 +9,10 @@ public class IngameTests
 {
 	static PersistentData Data => PersistentData.Sing;
 
-	static List<T> All<T>() where T : Component => Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
-
 	/// <summary>The one in-game panel on show (the one before has slid away and gone), standing for the current menu.</summary>
 	static T Shown<T>() where T : IngameMenuPanel
 	{
-		var panel = Assert.Single(All<IngameMenuPanel>());
+		var panel = Assert.Single(Scene.All<IngameMenuPanel>());
 		Assert.True((panel.MenuType & Data.IngameMenu) > 0);
 		return Assert.IsType<T>(panel);
 	}
@@ -34,7 +32,7 @@ public class IngameTests
 		Scene.IngameRace(mode, setup);
 		var line = Object.FindObjectOfType(typeof(StartingLine)) as StartingLine;
 		Scene.Frames(20);
-		Click(All<IngameMenuPanel>().Single(), "button");
+		Click(Scene.All<IngameMenuPanel>().Single(), "button");
 		Assert.True(Scene.Until(() => Driving(line), 150));
 		return line;
 	}
@@ -52,23 +50,23 @@ public class IngameTests
 		{
 			panel = Shown<InstructionsMenu>();
 			Assert.Equal(LocalisationUtility.GetLabel(LabelID.CollectInstructions), ((InstructionsMenu)panel).info.text);
-			Assert.All(All<HKBehaviour>(), b => Assert.True(b.IsPaused));
+			Assert.All(Scene.All<HKBehaviour>(), b => Assert.True(b.IsPaused));
 		}
 		else
 		{
 			panel = Shown<IntroMenu>();
-			Assert.Equal("Intro Camera 1(Clone)", Assert.Single(All<IntroCamera>()).name);
-			Assert.Empty(All<VehicleCameraController>());
+			Assert.Equal("Intro Camera 1(Clone)", Assert.Single(Scene.All<IntroCamera>()).name);
+			Assert.Empty(Scene.All<VehicleCameraController>());
 		}
 		Assert.Equal(panel.gameObject, UICamera.selectedObject.transform.parent.gameObject);
 
 		Click(panel, "button");
 		Assert.Equal(IngameMenus.Game, Data.IngameMenu);
-		Assert.Empty(All<IngameMenuPanel>());
-		Assert.Empty(All<IntroCamera>());
+		Assert.Empty(Scene.All<IngameMenuPanel>());
+		Assert.Empty(Scene.All<IntroCamera>());
 		Assert.False(line.IsPaused);
 		Assert.True(Scene.Until(() => Driving(line), 150));
-		Assert.NotEmpty(All<VehicleCameraController>());
+		Assert.NotEmpty(Scene.All<VehicleCameraController>());
 		Scene.NoExceptions();
 	}
 
@@ -85,27 +83,27 @@ public class IngameTests
 		fountain.Play();
 		var tracker = line.Find<PositionTracker>();
 		Scene.Frames(10);
-		var sounds = All<AudioSource>().Where(a => a.isPlaying && a.loop).ToList();
+		var sounds = Scene.All<AudioSource>().Where(a => a.isPlaying && a.loop).ToList();
 		Assert.NotEmpty(sounds);
-		Assert.NotEmpty(All<Animator>());
+		Assert.NotEmpty(Scene.All<Animator>());
 		Pause();
 		var menu = Shown<PauseMenu>();
 		Assert.Equal(menu.resume, UICamera.selectedObject);
 		var car = line.controllers[0].transform.position;
 		var still = (car, tracker.GetCurrentLapTime(0), flag["Wave"].time);
 		Scene.Frames(30);
-		Assert.All(All<HKBehaviour>(), b => Assert.True(b.IsPaused));
+		Assert.All(Scene.All<HKBehaviour>(), b => Assert.True(b.IsPaused));
 		Assert.All(sounds, a => Assert.False(a.isPlaying));
-		Assert.All(All<Animator>(), a => Assert.False(a.enabled));
+		Assert.All(Scene.All<Animator>(), a => Assert.False(a.enabled));
 		Assert.True(fountain.isPaused);
 		Assert.Equal(still, (line.controllers[0].transform.position, tracker.GetCurrentLapTime(0), flag["Wave"].time));
 
 		Click(menu, "resume");
 		Assert.Equal(IngameMenus.Game, Data.IngameMenu);
-		Assert.Empty(All<IngameMenuPanel>());
-		Assert.DoesNotContain(All<HKBehaviour>(), b => b.IsPaused);
+		Assert.Empty(Scene.All<IngameMenuPanel>());
+		Assert.DoesNotContain(Scene.All<HKBehaviour>(), b => b.IsPaused);
 		Assert.All(sounds, a => Assert.True(a.isPlaying));
-		Assert.All(All<Animator>(), a => Assert.True(a.enabled));
+		Assert.All(Scene.All<Animator>(), a => Assert.True(a.enabled));
 		Assert.True(fountain.isPlaying);
 		Assert.True(flag["Wave"].time > still.Item3 && tracker.GetCurrentLapTime(0) > still.Item2);
 		Assert.NotEqual(car, line.controllers[0].transform.position);
@@ -153,7 +151,7 @@ public class IngameTests
 
 		Data.IngameMenu = IngameMenus.Game;
 		Scene.Frames(20);
-		Assert.Empty(All<IngameMenuPanel>());
+		Assert.Empty(Scene.All<IngameMenuPanel>());
 		Assert.False(menus.uiCamera.enabled || menus.uiCamera.GetComponent<UICamera>().enabled);
 		Scene.NoExceptions();
 	}
@@ -174,7 +172,7 @@ public class IngameTests
 		Click(Shown<IngameConfirmMenu>(), "confirm");
 		Assert.Equal((back, "Menu", 1), (Data.Menu, Application.loadedLevelName, Application.levelLoadCount));
 		Assert.All(Data.players, p => Assert.Equal((0, 0, 0), (p.position, p.tourPlaceholder, p.tourPlaceholderLastRace)));
-		Assert.Empty(All<StartingLine>());
+		Assert.Empty(Scene.All<StartingLine>());
 		Scene.NoExceptions();
 	}
 
@@ -209,16 +207,6 @@ public class IngameTests
 
 	/// <summary>Drives the human round the laps as a player would (the stick towards the next node of the path) until
 	/// the results show.</summary>
-	static void DriveToTheResults(StartingLine line)
-	{
-		var car = line.controllers[0];
-		for (int frame = 0, next = 1; frame < 3000 && Data.IngameMenu == IngameMenus.Game; frame++)
-		{
-			next = Scene.Steer(car, next);
-			EngineLoop.Frame(1f / 30f);
-		}
-	}
-
 	[Fact]
 	public void ATourGoesThroughEachRacesResultsToTheNextTrackAndEndsAtTheMenuWithItsStarsKept()
 	{
@@ -230,7 +218,7 @@ public class IngameTests
 			var line = Racing(Mode.Tournament, d => { d.selectedTracks = tracks; if (players != null) d.players = players; else d.players[0].tourScores[1] = 1; });
 			players = Data.players;
 			Assert.Equal("Track 0" + race, Data.CurrentTrack.name);
-			DriveToTheResults(line);
+			Scene.Drive(line);
 			Assert.Equal((IngameMenus.RaceResults, 1), (Data.IngameMenu, players[0].position));
 			Click(Shown<ResultsPanel>(), "continueButton");
 

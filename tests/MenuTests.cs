@@ -17,15 +17,11 @@ public class MenuTests
 		return controller;
 	}
 
-	static T Live<T>() where T : Component { return (T)Object.FindObjectOfType(typeof(T)); }
-
-	static List<T> All<T>() where T : Component { return Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList(); }
-
 	/// <summary>The one panel on show (the one before has slid away), which must stand for `menu`.</summary>
 	static MenuPanel Shown(Menus menu)
 	{
 		Assert.Equal(menu, Data.Menu);
-		var panel = Assert.Single(All<MenuPanel>());
+		var panel = Assert.Single(Scene.All<MenuPanel>());
 		Assert.True((panel.MenuType & menu) > 0);
 		return panel;
 	}
@@ -113,8 +109,8 @@ public class MenuTests
 	{
 		Start(Menus.PlayerSelect, mode: mode);
 		var select = (PlayerSelect)Shown(Menus.PlayerSelect);
-		var display = Live<CharacterCostumeSelection>();
-		Click(All<CharacterOption>().Single(o => o.character == Character.Keroppi));
+		var display = Scene.Find<CharacterCostumeSelection>();
+		Click(Scene.All<CharacterOption>().Single(o => o.character == Character.Keroppi));
 		Assert.Equal(Character.Keroppi, Data.players[0].playerCharacter);
 		Assert.Equal(ModelDisplay.MenuState.MaterialSelect, display.state);
 		Click(display.rightArrow);
@@ -133,8 +129,8 @@ public class MenuTests
 	public void EachPlayerKeepsTheirOwnSelection()
 	{
 		Start(Menus.PlayerSelect, humans: 2);
-		var options = All<CharacterOption>().ToDictionary(o => o.character, o => o.GetComponent<MultiInputButton>());
-		var displays = All<CharacterCostumeSelection>().OrderBy(d => d.player).ToList();
+		var options = Scene.All<CharacterOption>().ToDictionary(o => o.character, o => o.GetComponent<MultiInputButton>());
+		var displays = Scene.All<CharacterCostumeSelection>().OrderBy(d => d.player).ToList();
 		Assert.Same(options[Data.players[0].playerCharacter], MultiInputController.selected[0]);
 		Assert.Same(options[Data.players[1].playerCharacter], MultiInputController.selected[1]);
 
@@ -150,7 +146,7 @@ public class MenuTests
 		Assert.Equal(ModelDisplay.MenuState.ModelSelect, displays[1].state);
 		Assert.Same(options[Character.Cinnamoroll], MultiInputController.selected[0]);
 
-		Click(Live<PlayerSelect>().continueMessage);
+		Click(Scene.Find<PlayerSelect>().continueMessage);
 		Assert.Equal(ModelDisplay.MenuState.Complete, displays[0].state);
 		Shown(Menus.PlayerSelect);
 		Scene.NoExceptions();
@@ -161,13 +157,13 @@ public class MenuTests
 	{
 		Start(Menus.TourSelect, credit: 1000, mode: Mode.Tournament);
 		Assert.Equal(new[] { "Track 01", "Track 02", "Track 03", "Track 04" }, Data.selectedTracks.Select(t => t.name));
-		Click(All<TourOption>().Single(t => t.tour == Tour.Two));
+		Click(Scene.All<TourOption>().Single(t => t.tour == Tour.Two));
 		Assert.Equal(new[] { 5, 6, 7, 8 }, Data.selectedTracks.Select(t => t.trackNumber));
 		Assert.Equal(LocalisationUtility.GetTrackName(5), ((TourSelect)Shown(Menus.TourSelect)).track1.text);
 
-		Click(All<TourOption>().Single(t => t.tour == Tour.Three));
+		Click(Scene.All<TourOption>().Single(t => t.tour == Tour.Three));
 		Assert.Equal(string.Format(Label(LabelID.TourPurchase), 3, 650), ((PurchaseMenu)Shown(Menus.PurchaseConfirmation)).infoLabel.text);
-		Click(Live<PurchaseMenu>(), "Deny");
+		Click(Scene.Find<PurchaseMenu>(), "Deny");
 		Assert.Equal(Tour.Two, Data.Tour);
 		Click(((TourSelect)Shown(Menus.TourSelect)).confirm);
 		Shown(Menus.VehicleSelect);
@@ -180,7 +176,7 @@ public class MenuTests
 	{
 		Start(Menus.TrackSelect);
 		Assert.Empty(Data.selectedTracks);
-		Click(All<TrackButton>().Single(t => t.trackNum == 2));
+		Click(Scene.All<TrackButton>().Single(t => t.trackNum == 2));
 		Shown(Menus.VehicleSelect);
 		var track = Assert.Single(Data.selectedTracks);
 		Assert.Equal("Track 03", track.name);
@@ -192,16 +188,16 @@ public class MenuTests
 	public void AQuickRaceRunsFromTheMainMenuToTheStartOfTheRace()
 	{
 		var controller = Start();
-		Click(Live<MainMenu>().singlePlayer);
-		Click(Live<ModeSelect>(), "Quick Play");
-		Click(All<CharacterOption>().Single(o => o.character == Character.BadtzMaru));
-		Click(Live<PlayerSelect>().continueMessage);
-		Click(All<TrackButton>().Single(t => t.trackNum == 1));
+		Click(Scene.Find<MainMenu>().singlePlayer);
+		Click(Scene.Find<ModeSelect>(), "Quick Play");
+		Click(Scene.All<CharacterOption>().Single(o => o.character == Character.BadtzMaru));
+		Click(Scene.Find<PlayerSelect>().continueMessage);
+		Click(Scene.All<TrackButton>().Single(t => t.trackNum == 1));
 
 		Shown(Menus.VehicleSelect);
 		Assert.Equal(VehicleMode.Water, Data.VehicleMode);
-		var display = Live<CharacterVehicleSelection>();
-		var designs = All<VehicleOption>();
+		var display = Scene.Find<CharacterVehicleSelection>();
+		var designs = Scene.All<VehicleOption>();
 		Assert.Equal(designs.Select(o => o.vehicle > VehicleDesign.Sporty), designs.Select(o => o.locked));
 		Click(designs.Single(o => o.vehicle == VehicleDesign.Sporty));
 		Click(display.rightArrow);
@@ -209,7 +205,7 @@ public class MenuTests
 		Assert.Equal(1, Data.players[0].VehicleMaterialIndices[VehicleDesign.Sporty]);
 		Assert.StartsWith("Paint " + (33 + 3 + 1), display.modelContainer.GetComponentInChildren<Renderer>().material.name);
 
-		var loading = Live<LoadScreen>().cam.gameObject;
+		var loading = Scene.Find<LoadScreen>().cam.gameObject;
 		Child(display, "Continue").SendMessage("OnClick");
 		Assert.Equal(Menus.Game, Data.Menu);
 		Assert.Equal(IngameMenus.Intro, Data.IngameMenu);
@@ -227,7 +223,7 @@ public class MenuTests
 	{
 		var controller = Start(Menus.MissionSelect, mode: Mode.Adventure);
 		var select = (MissionSelect)Shown(Menus.MissionSelect);
-		var missions = All<MissionOption>().OrderBy(m => m.mission).ToList();
+		var missions = Scene.All<MissionOption>().OrderBy(m => m.mission).ToList();
 		Assert.Equal(20, missions.Count);
 		Assert.Equal(LocalisationUtility.GetAdventureTypeName(MissionType.Collect), select.title.text);
 		Assert.False(select.upButton.activeSelf);
@@ -248,15 +244,15 @@ public class MenuTests
 
 		Click(missions[7]);
 		Shown(Menus.NotEnoughCoins);
-		Click(Live<PurchaseMenu>(), "Deny");
-		missions = All<MissionOption>().OrderBy(m => m.mission).ToList();
+		Click(Scene.Find<PurchaseMenu>(), "Deny");
+		missions = Scene.All<MissionOption>().OrderBy(m => m.mission).ToList();
 		Click(missions[2]);
 		Assert.Equal("Adventure 03", Data.CurrentTrack.name);
 		Assert.Equal(Character.BadtzMaru, Data.players[0].adventureCharacter);
 		Click(Shown(Menus.MissionSelect), "Confirm");
 		Shown(Menus.VehicleSelect);
 		Assert.Equal(VehicleMode.Air, Data.VehicleMode);
-		Click(Live<CharacterVehicleSelection>(), "Continue");
+		Click(Scene.Find<CharacterVehicleSelection>(), "Continue");
 		Assert.Equal(IngameMenus.Instructions, Data.IngameMenu);
 		Assert.Equal("Adventure 03", Application.loadedLevelName);
 		Scene.NoExceptions();
@@ -291,7 +287,7 @@ public class MenuTests
 		Click(confirm.cancel);
 		Assert.Same(player, Data.players[0]);
 		Click(Shown(Menus.Settings), "Clear Save");
-		Click(Live<ConfirmMenu>().confirm);
+		Click(Scene.Find<ConfirmMenu>().confirm);
 		settings = (SettingsPanel)Shown(Menus.Settings);
 		Assert.NotSame(player, Data.players[0]);
 		Assert.True(Data.players[0].powerupsEnabled);
@@ -319,18 +315,18 @@ public class MenuTests
 	public void WithoutCoinsTheShopSellsCoinsAndTheBillingAnswersUnpaid()
 	{
 		var controller = Start(Menus.PlayerSelect);
-		Click(All<CharacterOption>().Single(o => o.character == Character.Purin));
+		Click(Scene.All<CharacterOption>().Single(o => o.character == Character.Purin));
 		Assert.Equal(Label(LabelID.NotEnoughCoinsInfo), ((PurchaseMenu)Shown(Menus.NotEnoughCoins)).infoLabel.text);
-		Click(Live<PurchaseMenu>(), "Confirm");
+		Click(Scene.Find<PurchaseMenu>(), "Confirm");
 		Shown(Menus.PurchaseItem);
 		Assert.True(controller.shopButton.activeSelf);
-		var items = All<PurchaseableItem>().OrderBy(i => i.id).ToList();
+		var items = Scene.All<PurchaseableItem>().OrderBy(i => i.id).ToList();
 		Assert.Equal(PurchaseItemMenu.coinQuantities, items.Select(i => i.coinValue));
 		Assert.Equal("$4.99", items[1].label.text);
 
 		Click(items[1]);
 		Assert.Equal(string.Format(Label(LabelID.CoinsPurchase), 400, 4.99f), ((PurchaseMenu)Shown(Menus.PurchaseCoins)).infoLabel.text);
-		Click(Live<PurchaseMenu>(), "Confirm");
+		Click(Scene.Find<PurchaseMenu>(), "Confirm");
 		var confirm = (ConfirmMenu)Shown(Menus.ConfirmUnsavedPurchase);
 		Assert.Equal(Label(LabelID.SignIn), confirm.cancelLabel.text);
 		Click(confirm.confirm);
@@ -345,17 +341,17 @@ public class MenuTests
 	{
 		Start(Menus.PlayerSelect, credit: 1000);
 		Assert.Equal(1000u, Data.purchases.Credit);
-		Click(All<CharacterOption>().Single(o => o.character == Character.Purin));
+		Click(Scene.All<CharacterOption>().Single(o => o.character == Character.Purin));
 		var purchase = (PurchaseMenu)Shown(Menus.PurchaseConfirmation);
 		Assert.Equal(string.Format(Label(LabelID.CharacterPurchase), LocalisationUtility.GetCharacterName(Character.Purin), 300), purchase.infoLabel.text);
 		Click(purchase, "Confirm");
 		Shown(Menus.ConfirmUnsavedPurchase);
 		Assert.Equal(1000u, Data.purchases.Credit);
-		Click(Live<ConfirmMenu>().confirm);
+		Click(Scene.Find<ConfirmMenu>().confirm);
 		Shown(Menus.PlayerSelect);
 		Assert.Equal(700u, Data.purchases.Credit);
 		Assert.True(Data.purchases.Characters.ElementAt((int)Character.Purin));
-		Assert.False(All<CharacterOption>().Single(o => o.character == Character.Purin).locked);
+		Assert.False(Scene.All<CharacterOption>().Single(o => o.character == Character.Purin).locked);
 		Scene.NoExceptions();
 	}
 
@@ -364,8 +360,8 @@ public class MenuTests
 	{
 		var controller = Start();
 		controller.backTab.transform.localPosition = new Vector3(0, 30, 0);
-		Click(Live<MainMenu>().singlePlayer);
-		Click(Live<ModeSelect>(), "Tournament");
+		Click(Scene.Find<MainMenu>().singlePlayer);
+		Click(Scene.Find<ModeSelect>(), "Tournament");
 		Assert.Equal(new[] { Menus.PlayerSelect, Menus.ModeSelect, Menus.MainMenu }, MenuController.MenuHistory);
 		Assert.Equal(new Vector3(0, 30, 0), controller.backTab.transform.localPosition);
 
@@ -388,7 +384,7 @@ public class MenuTests
 		Data.Menu = Menus.ControlSetup;
 		Scene.Frames(20);
 		var controls = (ControlsPanel)Shown(Menus.ControlSetup);
-		Assert.Equal(new[] { "Controller 8", "PressPlus" }, All<ControlIdentifier>().Select(c => c.sprite.spriteName));
+		Assert.Equal(new[] { "Controller 8", "PressPlus" }, Scene.All<ControlIdentifier>().Select(c => c.sprite.spriteName));
 		Click(controls.continueButton);
 		Shown(Menus.ModeSelect);
 
@@ -406,7 +402,7 @@ public class MenuTests
 	public void TheCharacterGridIsTwoRowsOfFiveAndNavigationSkipsLockedOptions()
 	{
 		Start(Menus.PlayerSelect, humans: 3);
-		var options = All<CharacterOption>();
+		var options = Scene.All<CharacterOption>();
 		var grid = options.OrderByDescending(o => o.transform.localPosition.y).ThenBy(o => o.transform.localPosition.x).ToList();
 		Assert.Equal(Enumerable.Range(0, 10).Select(MenuUtility.GetOrderedCharacter), grid.Select(o => o.character));
 		Assert.Equal(new[] { 0f, 80.5f, 161f, 241.5f, 322f }, grid.Take(5).Select(o => (float)System.Math.Round(o.transform.localPosition.x, 2)));
@@ -418,7 +414,7 @@ public class MenuTests
 		Assert.Same(keys[3], keys[0].selectOnLeft);
 		Assert.Same(keys[0], keys[0].selectOnUp);
 
-		var players = All<CharacterCostumeSelection>().OrderBy(d => d.player).Select(d => d.transform.localPosition);
+		var players = Scene.All<CharacterCostumeSelection>().OrderBy(d => d.player).Select(d => d.transform.localPosition);
 		Assert.Equal(new[] { new Vector3(-58, 65, 0), new Vector3(58, 65, 0), new Vector3(0, -65, 0) }, players);
 		Scene.NoExceptions();
 	}

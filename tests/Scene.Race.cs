@@ -133,7 +133,7 @@ public static partial class Scene
 	/// the line (in adventure, with the collect mission's last pickup), and runs frames until the results show.</summary>
 	public static void FinishRace()
 	{
-		var tracker = (PositionTracker)UnityEngine.Object.FindObjectOfType(typeof(PositionTracker));
+		var tracker = Find<PositionTracker>();
 		var adventure = tracker.GetComponent<AdventureTracker>();
 		Frames(150);
 		if (adventure.enabled)
@@ -290,6 +290,16 @@ public static partial class Scene
 	{
 		Assert.True(Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
 		return line.controllers[0];
+	}
+
+	/// <summary>Steers the human round the track as a player would until an in-game menu shows.</summary>
+	public static void Drive(StartingLine line)
+	{
+		for (int frame = 0, next = 1; frame < 3000 && PersistentData.Sing.IngameMenu == IngameMenus.Game; frame++)
+		{
+			next = Steer(line.controllers[0], next);
+			EngineLoop.Frame(1f / 30f);
+		}
 	}
 
 	/// <summary>Steers a car as a player would: the stick towards the next node of the path; returns the node aimed at.</summary>

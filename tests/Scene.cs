@@ -2,6 +2,7 @@
 // game's real classes with blank placeholders, and runs frames. Split by scene into Scene.*.cs files.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,11 @@ public static partial class Scene
 
 	/// <summary>Asserts that nothing the engine ran threw.</summary>
 	public static void NoExceptions() => Assert.DoesNotContain(Log, l => l.StartsWith("Exception"));
+
+	/// <summary>The first live component of type T in the scene, and all of them.</summary>
+	public static T Find<T>() where T : UnityEngine.Object => (T)UnityEngine.Object.FindObjectOfType(typeof(T));
+
+	public static List<T> All<T>() => UnityEngine.Object.FindObjectsOfType(typeof(T)).Cast<T>().ToList();
 
 	public static void Frames(int count) { EngineLoop.Run(count); }
 
