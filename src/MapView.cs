@@ -7,7 +7,7 @@ public sealed class MapView : HKBehaviour {
     public float offset = 0.5f;
     public float radius = 0.5f;
     public GameObject avatarPrefab;
-    private Dictionary<string, GameObject> avatars;
+    private Dictionary<Player, GameObject> avatars;
     private Map map;
     public GameObject mapPrefab;
     private List<Player> players; //Sorted by id
@@ -44,8 +44,8 @@ public sealed class MapView : HKBehaviour {
         //Sort the players in the list so there is no overlap of avatars
         players.Sort((p1, p2) => (p1.id == p2.id) ? 0 : (p1.id < p2.id) ? -1 : 1);
 
-        avatars = new Dictionary<string, GameObject>();
-        players.ForEach(p => avatars.Add(p.name, InstantiateAvatar(p.name)));
+        avatars = new Dictionary<Player, GameObject>();
+        players.ForEach(p => avatars.Add(p, InstantiateAvatar(p.name)));
     }
     private Map InstantiateMap() {
         var i = ((GameObject)Instantiate(mapPrefab)).GetComponent<Map>();
@@ -74,7 +74,7 @@ public sealed class MapView : HKBehaviour {
                     * new Vector3(1, 1, 0);
                 map.transform.position = relativeToMap
                     + new Vector3(relativeToTrack.x, relativeToTrack.z).ScaleBy(trackToMapScale);
-                avatars[player.name].transform.position = relativeToMap - Vector3.forward * 0.01f;
+                avatars[player].transform.position = relativeToMap - Vector3.forward * 0.01f;
 
                 map.transform.localRotation = Quaternion.Euler(map.rotationOffset);
                 map.transform.RotateAround(relativeToMap, Vector3.forward, player.transform.localRotation.eulerAngles.y + 180);

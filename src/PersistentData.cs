@@ -285,7 +285,8 @@ public class PersistentData : MonoBehaviour
 		//rewrite file if file was corrupted, or missing.
 		if(rewriteFile == true)
 		{
-			Save();
+			SaveSystem.SavePlayerData(players[0]);
+			SaveSystem.SaveToDisc();
 		}
 	}
 

@@ -307,7 +307,7 @@ public abstract class Vehicle : HKBehaviour {
 	}
 
 	public int GetLapCount(){
-		return(0);
+		return(this.Find<PositionTracker>().laps[playerID]);
 	}
 	
 	public void IncreaseApexIndex(){

@@ -100,7 +100,7 @@ public class ControlsTests
 	}
 
 	/// <summary>Each frame InGameGUI lists the car's speed and lap and its button down the top left, FrameCounter the rate
-	/// of the last frame; the button goes back to the menus.</summary>
+	/// of the last frame; the lap follows the line, and the button goes back to the menu the race was started from.</summary>
 	[Fact]
 	public void TheRaceOverlaysDrawEachFrameAndTheirButtonLeavesForTheMenus()
 	{
@@ -113,13 +113,19 @@ public class ControlsTests
 		float speed = car.GetForwardVelocity();
 		Assert.True(speed > 5f);
 		Assert.Equal(new[] {
-			(new Rect(0f, 0f, 1280f, 22f), "Speed: " + (int)speed + " MPH"), (new Rect(0f, 22f, 1280f, 22f), "Lap: 0"),
+			(new Rect(0f, 0f, 1280f, 22f), "Speed: " + (int)speed + " MPH"), (new Rect(0f, 22f, 1280f, 22f), "Lap: 1"),
 			(new Rect(0f, 44f, 1280f, 22f), "Return to Main Menu"), (new Rect(500f, 0f, 300f, 300f), "FPS: 32") },
 			GUI.Drawn.OrderBy(d => d.rect.x).ThenBy(d => d.rect.y));
+		for (int frame = 0, next = 1; frame < 1500 && !GUI.Drawn.Any(d => d.text == "Lap: 2"); frame++)
+		{
+			next = Scene.Steer(car, next);
+			EngineLoop.Frame(1f / 30f);
+		}
+		Assert.Contains(GUI.Drawn, d => d.text == "Lap: 2");
 		Click(new Vector2(100f, 30f));
 		Assert.Equal("", Application.loadedLevelName);
 		Click(new Vector2(100f, 55f));
-		Assert.Equal(("Menu", MenuController.LastMenu), (Application.loadedLevelName, PersistentData.Sing.Menu));
+		Assert.Equal(("Menu", Menus.VehicleSelect), (Application.loadedLevelName, PersistentData.Sing.Menu));
 		Assert.Empty(GUI.Drawn);
 		Scene.NoExceptions();
 	}

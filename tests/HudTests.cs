@@ -132,12 +132,12 @@ public class HudTests
 		Scene.NoExceptions();
 	}
 
-	/// <summary>The following minimap keeps the player's head in its middle over the player's place on the track (the
+	/// <summary>The following minimap has a head for each racer and keeps the player's in its middle over their place on the track (the
 	/// 60 m by 120 m track drawn 6 by 12), turns with the player's heading, and draws with the map shader and radius.</summary>
 	[Fact]
 	public void TheFollowingMapKeepsThePlayersHeadOverTheirPlace()
 	{
-		var line = Scene.Race(gameMode: Mode.Adventure);
+		var line = Scene.Race();
 		var track = Scene.TrackCollision();
 		var view = Scene.FollowingMap(track);
 		var car = line.controllers[0].transform;
@@ -145,7 +145,9 @@ public class HudTests
 		Input.SetAxis("Horizontal", 1f);
 		Scene.Frames(20);
 		var map = view.GetComponentInChildren<Map>().transform;
-		var head = Child(view, car.name + " - Avatar");
+		var heads = view.GetComponentsInChildren<Transform>().Where(t => t.name == car.name + " - Avatar").ToList();
+		Assert.True(heads.Count == line.controllers.Count && heads.Count > 1);
+		var head = heads[0];
 		Assert.Equal(new Vector3(0.5f, 0.5f, -0.01f), head.position);
 		var at = (car.position - track.transform.position) * 0.1f;
 		Assert.InRange(((Vector2)(Quaternion.Inverse(map.rotation) * (head.position - map.position)) - new Vector2(at.x, at.z)).magnitude, 0f, 0.01f);

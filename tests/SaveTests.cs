@@ -15,21 +15,25 @@ public class SaveTests
 		Assert.Equal(new[] { PlayerType.Human }.Concat(Enumerable.Repeat(PlayerType.AI, 9)), data.players.Select(p => p.type));
 		data.players[0].musicVolume = 0.25f;
 		data.players[0].playerCharacter = Character.Kuromi;
+		data.players[0].lapInfo["Track 02"] = new LapInfo { bestLap = 61.5f };
 		data.Save();
 
 		Scene.Restart();
 		Assert.True(PlayerPrefs.HasKey("Player 0") && PlayerPrefs.HasKey("Purchases") && !PlayerPrefs.HasKey("Player 1"));
-		data = Scene.Data();
-		Assert.Equal(0.25f, data.players[0].musicVolume);
-		Assert.Equal(Character.Kuromi, data.players[0].playerCharacter);
+		var player = Scene.Data().players[0];
+		Assert.Equal((0.25f, Character.Kuromi, 61.5f), (player.musicVolume, player.playerCharacter, player.lapInfo["Track 02"].bestLap));
 
 		PlayerPrefs.SetString("Player 0", "<PlayerData><id>");
+		PlayerPrefs.SetString("Purchases", Scene.SavedHistory(900, ("tours", 2), ("boats", 3)));
 		PlayerPrefs.Save();
 		Scene.Restart();
-		Assert.Equal(1f, Scene.Data().players[0].musicVolume);
+		data = Scene.Data();
+		Assert.Equal(1f, data.players[0].musicVolume);
+		Assert.Equal((900u, true, true), (data.purchases.Credit, data.purchases.Tours.ElementAt(2), data.purchases.Boats.ElementAt(3)));
 		Scene.Restart();
 		Assert.Equal(Character.HelloKitty, SaveSystem.RetrievePlayerDataLocal(0).playerCharacter);
-		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
+		Assert.Equal(900u, SaveSystem.RetrievePurchaseHistoryLocal().Credit);
+		Scene.NoExceptions();
 	}
 
 	// Cloud and local saved histories (credit, or -1 for none; the cloud's may have tour 2 bought).
@@ -77,15 +81,6 @@ public class SaveTests
 			new[] { back.Tours, back.Planes, back.Cars, back.Boats, back.Characters, back.Adventures });
 		Assert.Equal(20, back.Adventures.Count());
 		Assert.True(back.Cars.ElementAt(5) && back.Adventures.ElementAt(19));
-
-		var player = Scene.Data().players[3];
-		player.musicVolume = 0.5f;
-		player.tourScores[1] = 3;
-		player.lapInfo["Track 02"] = new LapInfo { bestLap = 61.5f };
-		SaveSystem.SavePlayerData(player);
-		var saved = SaveSystem.RetrievePlayerDataLocal(3);
-		Assert.Equal((3, 0.5f, 3, 61.5f), (saved.id, saved.musicVolume, saved.tourScores[1], saved.lapInfo["Track 02"].bestLap));
-		Assert.Equal(player.vehicleMaterials.Count, saved.vehicleMaterials.Count);
 	}
 
 	[Fact]
@@ -152,7 +147,7 @@ public class SaveTests
 		Scene.Restart();
 		var saved = SaveSystem.RetrievePurchaseHistoryLocal();
 		Assert.Equal((9710u, true), (saved.Credit, saved.Cars.ElementAt(5)));
-		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
+		Scene.NoExceptions();
 	}
 
 	[Fact]

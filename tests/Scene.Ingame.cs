@@ -10,11 +10,12 @@ public static partial class Scene
 {
 	/// <summary>The menus a player passes through to start a race of each mode, oldest first.</summary>
 	static readonly Dictionary<Mode, Menus[]> MenusToRace = new Dictionary<Mode, Menus[]> {
-		{ Mode.QuickPlay, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.PlayerSelect, Menus.TrackSelect, Menus.VehicleSelect, Menus.Game } },
-		{ Mode.Tournament, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.PlayerSelect, Menus.TourSelect, Menus.VehicleSelect, Menus.Game } },
-		{ Mode.Adventure, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.MissionSelect, Menus.VehicleSelect, Menus.Game } } };
+		{ Mode.QuickPlay, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.PlayerSelect, Menus.TrackSelect, Menus.VehicleSelect } },
+		{ Mode.Tournament, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.PlayerSelect, Menus.TourSelect, Menus.VehicleSelect } },
+		{ Mode.Adventure, new[] { Menus.MainMenu, Menus.ModeSelect, Menus.MissionSelect, Menus.VehicleSelect } } };
 
-	/// <summary>MenuController's history as the menus leave it when a race of the mode starts; Menu is Game.</summary>
+	/// <summary>MenuController's history as the menus leave it when a race of the mode starts (Game loads the track
+	/// before it is pushed); Menu is Game.</summary>
 	public static void MenusLeadToRace(Mode mode)
 	{
 		MenuController.MenuHistory.Clear();
