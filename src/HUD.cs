@@ -1,6 +1,6 @@
 /*
  * Builds the in-race overlay when the scene loads. It places a minimap copy under mapAnchor,
- * anchored left for one or two human players and centred for three or four. In racing or
+ * anchored left for one or two human players and centred for three or four. In quick play or
  * tournament mode it creates one PlayerHUD per human, and in adventure mode a single AdventureHUD;
  * in every mode one GamepadHUD (the top-down second screen) from gamepad1HudPrefab.
  * The HUD camera and each gamepad HUD's cameras are enabled only while the in-game menu is Game,

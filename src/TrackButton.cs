@@ -1,6 +1,6 @@
 /*
  * Each track button turns its slot and the current tour into a global track number and crossfades
- * the shared track preview to that track's image on hover. In time-trial mode, a click adds the
+ * the shared track preview to that track's image on hover. In quick play mode, a click adds the
  * track to the selection and moves to vehicle select. Hover, unhover and destroy all go through
  * CleanUpPreview, which stops any running fade and copies the clone's sprite and alpha onto the
  * shared preview. That way only one crossfade runs at a time and no clone is left behind.

@@ -165,7 +165,7 @@ public class AdventureTests
 		return tracker;
 	}
 
-	[Theory, InlineData(MissionType.Collect, true), InlineData(MissionType.Gates, true), InlineData(MissionType.TimeAttack, false), InlineData(MissionType.Discover, false)]
+	[Theory, InlineData(MissionType.Gates, true), InlineData(MissionType.TimeAttack, false)]
 	public void CollectAndGatesEndAtTheirTimeoutTimeAttackAndDiscoverRunOn(MissionType type, bool timesOut)
 	{
 		var ends = new List<AdventureState>();

@@ -8,28 +8,28 @@ using Xunit;
 
 public class BootTests
 {
+	/// <summary>The start (host's Program) shows each credit while its one-second sound plays, 30 frames a second,
+	/// then loads the title screen with the analytics session and the ads' notification open, and returns 0.</summary>
 	[Fact]
-	public void BootShowsEachCreditWhileItsSoundPlaysThenLoadsTheTitleScreen()
+	public void TheStartShowsEachCreditWhileItsSoundPlaysThenLoadsTheTitleScreen()
 	{
 		Scene.Fresh();
-		var boot = Scene.BootScene();
-		var audio = boot.init.GetComponent<AudioSource>();
-		var frames = new List<Texture>();
-		Assert.True(Scene.Until(() =>
-		{
-			if (Time.frameCount > 0 && boot.init.display.enabled)
-			{
-				Assert.True(audio.isPlaying && boot.init.blackout.activeSelf);
-				Assert.Equal("", Application.loadedLevelName);
-				frames.Add(boot.init.display.mainTexture);
-			}
-			return Application.loadedLevelName == "titleScreen" && !boot.init.blackout.activeSelf;
-		}, 300));
-		Assert.Equal(boot.credits, frames.Distinct());
-		Assert.All(boot.credits, c => Assert.InRange(frames.Count(f => f == c), 29, 31));
-		Assert.Equal(1, Application.levelLoadCount);
-		Assert.True(PersistentData.Sing && boot.init && !boot.init.display.enabled);
-		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
+		var console = Console.Out;
+		var output = new System.IO.StringWriter();
+		Console.SetOut(output);
+		int result;
+		try { result = Program.Main(); }
+		finally { Console.SetOut(console); }
+		Assert.Equal(0, result);
+		string booted = output.ToString().Split('\n').Last(l => l.StartsWith("Booted"));
+		Assert.InRange(int.Parse(booted.Substring("Booted to titleScreen at frame ".Length)), 2 * 29, 2 * 31 + 4);
+		var init = Scene.Find<Init>();
+		Assert.Equal(("Credit 2", false, false), (init.display.mainTexture.name, init.display.enabled, init.blackout.activeSelf));
+		Assert.Equal(("titleScreen", 1), (Application.loadedLevelName, Application.levelLoadCount));
+		Assert.True(PersistentData.Sing);
+		Assert.Contains(Scene.Log, l => l.StartsWith("Log: Flurry: start session"));
+		Assert.Contains("Log: PlayHaven: open notification (opt-out True)", Scene.Log);
+		Scene.NoExceptions();
 	}
 
 	[Fact]
@@ -90,19 +90,15 @@ public class BootTests
 			SignIn.SignInCompleted -= done;
 			SignIn.SignInFailed -= fail;
 		}
-		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
+		Scene.NoExceptions();
 	}
 
 	[Fact]
 	public void AnalyticsAndAdsReachTheirServices()
 	{
-		Scene.Fresh();
-		var boot = Scene.BootScene();
-		Scene.Frames(1);
-		boot.data.GetComponent<Flurry>().LogEvent("Track 01 Start");
-		Assert.Equal(new[] { "Track 01 Start" }, boot.data.GetComponent<FlurryAgent>().Events);
-		Assert.Contains("Log: Flurry: start session", Scene.Log);
-		Assert.Contains("Log: PlayHaven: open notification (opt-out True)", Scene.Log);
+		Scene.Race();
+		Scene.FinishRace();
+		Assert.Equal(new[] { "Track 01 Start", "Track 01 Finished" }, Scene.Find<FlurryAgent>().Events);
 
 		var go = new GameObject("Placement");
 		go.SetActive(false);
@@ -116,6 +112,6 @@ public class BootTests
 		Scene.Add<MoreGames>("More games").moreGames = requester;
 		GameObject.Find("More games").SendMessage("OnClick");
 		Assert.Equal(3, Scene.Log.Count(l => l == "Log: PlayHaven: content request for placement more_games"));
-		Assert.DoesNotContain(Scene.Log, l => l.StartsWith("Exception"));
+		Scene.NoExceptions();
 	}
 }

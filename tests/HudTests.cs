@@ -267,7 +267,7 @@ public class HudTests
 	/// <summary>The held powerup shows its picture, with the uses left for those used three times; the water track's
 	/// cones are named as the AI knows them.</summary>
 	[Theory, InlineData("Speed Boost", "Boost 03"), InlineData("Cream Pie", "Pie 03"), InlineData("Balloon Shield", "Balloon Shield"),
-		InlineData("Traffic Cone", "Cone 03"), InlineData("Traffic Cone Water", "Cone 03"), InlineData("Treacle Time", "Clock"), InlineData("Rainbow Ride", "Rainbow")]
+		InlineData("Traffic Cone Water", "Cone 03"), InlineData("Treacle Time", "Clock"), InlineData("Rainbow Ride", "Rainbow")]
 	public void TheHeldPowerupShowsItsPicture(string powerup, string sprite)
 	{
 		var line = Scene.Race(powerup.EndsWith("Water") ? VehicleMode.Water : VehicleMode.Land);

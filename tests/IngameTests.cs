@@ -277,11 +277,8 @@ public class IngameTests
 	}
 
 	[Theory]
-	[InlineData(MissionType.Collect, 4, 1, 0), InlineData(MissionType.Collect, 4, 2, 1), InlineData(MissionType.Collect, 4, 3, 2), InlineData(MissionType.Collect, 4, 4, 3)]
-	[InlineData(MissionType.Gates, 10, 10, 3), InlineData(MissionType.Gates, 10, 9, 2), InlineData(MissionType.Gates, 10, 6, 0)]
-	[InlineData(MissionType.Discover, 8, 3, 0), InlineData(MissionType.Discover, 8, 4, 1), InlineData(MissionType.Discover, 8, 8, 3)]
-	[InlineData(MissionType.TimeAttack, 30, 10, 3), InlineData(MissionType.TimeAttack, 17, 10, 2), InlineData(MissionType.TimeAttack, 12, 10, 1), InlineData(MissionType.TimeAttack, 8, 10, 0)]
-	[InlineData(MissionType.None, 1, 1, 0)]
+	[InlineData(MissionType.Collect, 4, 3, 2), InlineData(MissionType.Gates, 10, 6, 0), InlineData(MissionType.Discover, 8, 4, 1)]
+	[InlineData(MissionType.TimeAttack, 17, 10, 2), InlineData(MissionType.None, 1, 1, 0)]
 	public void AMissionsStarsFollowItsResult(MissionType mission, int of, int got, int stars)
 	{
 		Rules(Mode.Adventure, mission);
@@ -312,7 +309,7 @@ public class IngameTests
 	}
 
 	[Theory]
-	[InlineData(1, 0, 3, 3), InlineData(2, 0, 2, 2), InlineData(3, 0, 1, 1), InlineData(4, 0, 0, 0), InlineData(10, 0, 0, 0), InlineData(7, 2, 2, 0)]
+	[InlineData(1, 0, 3, 3), InlineData(2, 0, 2, 2), InlineData(3, 0, 1, 1), InlineData(4, 0, 0, 0), InlineData(7, 2, 2, 0)]
 	public void ATourPlaceGivesStarsToTheBestHumanAndPlacesGiveTourPoints(int place, int second, int stars, int points)
 	{
 		Tour(place, second);

@@ -172,19 +172,6 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void QuickPlayPicksOneTrackAndGoesToVehicleSelect()
-	{
-		Start(Menus.TrackSelect);
-		Assert.Empty(Data.selectedTracks);
-		Click(Scene.All<TrackButton>().Single(t => t.trackNum == 2));
-		Shown(Menus.VehicleSelect);
-		var track = Assert.Single(Data.selectedTracks);
-		Assert.Equal("Track 03", track.name);
-		Assert.Equal(VehicleMode.Air, Data.VehicleMode);
-		Scene.NoExceptions();
-	}
-
-	[Fact]
 	public void AQuickRaceRunsFromTheMainMenuToTheStartOfTheRace()
 	{
 		var controller = Start();
@@ -195,7 +182,7 @@ public class MenuTests
 		Click(Scene.All<TrackButton>().Single(t => t.trackNum == 1));
 
 		Shown(Menus.VehicleSelect);
-		Assert.Equal(VehicleMode.Water, Data.VehicleMode);
+		Assert.Equal(("Track 02", VehicleMode.Water), (Assert.Single(Data.selectedTracks).name, Data.VehicleMode));
 		var display = Scene.Find<CharacterVehicleSelection>();
 		var designs = Scene.All<VehicleOption>();
 		Assert.Equal(designs.Select(o => o.vehicle > VehicleDesign.Sporty), designs.Select(o => o.locked));
