@@ -98,7 +98,7 @@ public class BootTests
 	{
 		Scene.Race();
 		Scene.FinishRace();
-		Assert.Equal(new[] { "Track 01 Start", "Track 01 Finished" }, Scene.Find<FlurryAgent>().Events);
+		Assert.Equal(new[] { "Log: Flurry: event Track 01 Start", "Log: Flurry: event Track 01 Finished" }, Scene.Log.Where(l => l.StartsWith("Log: Flurry: event")));
 
 		var go = new GameObject("Placement");
 		go.SetActive(false);

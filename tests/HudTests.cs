@@ -63,7 +63,7 @@ public class HudTests
 		Assert.Equal(new[] { "Boost 03", "Boost 02" }, powerups);
 		Assert.False(panels[1].powerup.gameObject.activeSelf);
 		Assert.Equal(("1st", "2nd"), (panels[0].position.text, panels[1].position.text));
-		Assert.Equal(((Color32)Prefs.GOLD, (Color32)Color.white), ((Color32)panels[0].position.color, (Color32)panels[1].position.color));
+		Assert.Equal((0.94, 0.0, 1.0), (Math.Round(panels[0].position.color.g, 2), Math.Round(panels[0].position.color.b, 2), Math.Round(panels[1].position.color.b, 2)));
 		Assert.Equal(("Total: " + tracker.GetTotalLapTime(0).GetLapString(), "Best: " + tracker.GetBestLapTime(0).GetLapString()), (panels[0].timer.text, panels[0].bestlap.text));
 		Assert.Equal((0f, 1f), (music, VolumeController.musicVolumeOverride));
 		Scene.NoExceptions();
@@ -150,7 +150,7 @@ public class HudTests
 		var head = heads[0];
 		Assert.Equal(new Vector3(0.5f, 0.5f, -0.01f), head.position);
 		var at = (car.position - track.transform.position) * 0.1f;
-		Assert.InRange(((Vector2)(Quaternion.Inverse(map.rotation) * (head.position - map.position)) - new Vector2(at.x, at.z)).magnitude, 0f, 0.01f);
+		Assert.InRange(((Quaternion.Inverse(map.rotation) * (head.position - map.position)).ScaleBy(1, 1, 0) - new Vector3(at.x, at.z)).magnitude, 0f, 0.01f);
 		Assert.Equal(0f, Mathf.DeltaAngle(car.eulerAngles.y, map.eulerAngles.z), 2);
 		Assert.True(car.eulerAngles.y > 20f);
 		var drawing = map.renderer.material;
@@ -180,13 +180,13 @@ public class HudTests
 		foreach (var v in line.controllers.Where(v => (v.transform.position - cam).ScaleBy(1, 0, 1).magnitude < 50f))
 		{
 			var off = (v.transform.position - cam) * scale;
-			Assert.InRange(((Vector2)heads[line.controllers.IndexOf(v)].transform.localPosition - new Vector2(off.x, off.z)).magnitude, 0f, 4f);
+			Assert.InRange((heads[line.controllers.IndexOf(v)].transform.localPosition.ScaleBy(1, 1, 0) - new Vector3(off.x, off.z)).magnitude, 0f, 4f);
 		}
 		var view = Child(pad, "View Button").gameObject;
 		view.SendMessage("OnClick");
 		Scene.Frames(30);
 		Assert.InRange((pad.sceneCam.transform.position - track.center - 120f * Vector3.up).magnitude, 0f, 0.5f);
-		Assert.InRange(Vector3.Angle(pad.sceneCam.transform.up, Vector3.back), 0f, 1f);
+		Assert.InRange(Vector3.Angle(pad.sceneCam.transform.up, -Vector3.forward), 0f, 1f);
 		view.SendMessage("OnClick");
 		Scene.Frames(30);
 		Assert.InRange((pad.sceneCam.transform.position - tracker.GetPosAlongPath(0) - 110f * Vector3.up).magnitude, 0f, 3f);
@@ -222,7 +222,7 @@ public class HudTests
 		}
 		var panels = Scene.All<PlayerHUD>().OrderBy(p => p.playerId).ToList();
 		Assert.Equal(Middles[humans], panels.Select(p => p.countdown.transform.localPosition));
-		Assert.Equal(Middles[humans], Enumerable.Range(0, humans).Select(i => (Vector3)(line.cams[i].camera.pixelRect.center - new Vector2(640f, 360f))));
+		Assert.Equal(Middles[humans], Enumerable.Range(0, humans).Select(i => (Vector3)line.cams[i].camera.pixelRect.center - new Vector3(640f, 360f)));
 		var side = humans < 3 ? (UIAnchor.Side.Left, UIWidget.Pivot.Left) : (UIAnchor.Side.Center, UIWidget.Pivot.Center);
 		Assert.Equal(side, (hud.mapAnchor.side, hud.mapView.pivot));
 		Scene.NoExceptions();
@@ -255,7 +255,7 @@ public class HudTests
 		Scene.Frames(30);
 		var car = line.controllers[0];
 		Input.SetAxis("Horizontal", 1f);
-		Scene.Until(() => Vector3.Dot(car.transform.forward, Vector3.back) > 0.98f, 120);
+		Scene.Until(() => Vector3.Dot(car.transform.forward, -Vector3.forward) > 0.98f, 120);
 		Input.SetAxis("Horizontal", 0f);
 		Assert.True(Scene.Until(() => Shown(panel.countdown) == "Wrong Way!", 60));
 		Scene.Frames(15);

@@ -95,7 +95,7 @@ public class IngameTests
 		Assert.All(Scene.All<HKBehaviour>(), b => Assert.True(b.IsPaused));
 		Assert.All(sounds, a => Assert.False(a.isPlaying));
 		Assert.All(Scene.All<Animator>(), a => Assert.False(a.enabled));
-		Assert.True(fountain.isPaused);
+		Assert.False(fountain.isPlaying);
 		Assert.Equal(still, (line.controllers[0].transform.position, tracker.GetCurrentLapTime(0), flag["Wave"].time));
 
 		Click(menu, "resume");

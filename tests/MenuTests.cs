@@ -121,7 +121,7 @@ public class MenuTests
 
 		Click(select.continueMessage);
 		Shown(next);
-		Assert.Contains("Character selected: Keroppi", Data.GetComponent<FlurryAgent>().Events);
+		Assert.Contains("Log: Flurry: event Character selected: Keroppi", Scene.Log);
 		Scene.NoExceptions();
 	}
 

@@ -228,7 +228,7 @@ public class RaceTests
 			Scene.Until(() => Vector3.Dot(car.transform.forward, heading) > 0.98f, 120);
 			Input.SetAxis("Horizontal", 0f);
 		};
-		turnTo(Vector3.back);
+		turnTo(-Vector3.forward);
 		Assert.True(Scene.Until(() => wrongWay.Contains(0), 60));
 		Assert.True(Scene.Until(() => car.transform.position.z < -60f, 120));
 		Assert.Equal((1, 10), (tracker.laps[0], data.players[0].position));
@@ -448,9 +448,9 @@ public class RaceTests
 		eye.transform.position = new Vector3(0f, 30f, 0f);
 		eye.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 		var glass = Scene.Add<MeshRenderer>("Glass");
-		glass.sharedMaterials = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
+		glass.materials = new[] { new Material(Shader.Find("Diffuse")), new Material(Shader.Find("Diffuse")) };
 		glass.gameObject.AddComponent<SetRenderQueue>();
-		Assert.Equal(new[] { 3000, 2000 }, glass.sharedMaterials.Select(m => m.renderQueue));
+		Assert.Equal(new[] { 3000, 2000 }, glass.materials.Select(m => m.renderQueue));
 		Func<Vector3, PlaySoundOnTriggerEnter> bell = at =>
 		{
 			var zone = Zone("Bell", "Untagged", at, new Vector3(4f, 3f, 4f));
@@ -471,7 +471,7 @@ public class RaceTests
 		Input.SetMouse(new Vector3(640f, 360f, 0f), true);
 		Scene.Frames(1);
 		Input.SetMouse(new Vector3(640f, 360f, 0f), false);
-		Assert.True(Scene.Until(() => ripples.texBuffer.GetPixel(29, 30) != Color.black, 4));
+		Assert.True(Scene.Until(() => !ripples.texBuffer.GetPixel(29, 30).Equals(Color.black), 4));
 
 		Assert.True(Scene.Until(() => !late.enabled, 60));
 		Assert.True(late.GetComponent<HKAudioController>().IsAudioPlaying(0) && early.enabled && !early.GetComponent<HKAudioController>().IsAudioPlaying(0));

@@ -99,8 +99,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type need in new[] { r.m_Type0, r.m_Type1 })
-					if (need != null && GetComponent(need) == null) AddComponent(need);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			World.Attach(this, c);
 			if (activeInHierarchy) World.Activate(c);
@@ -118,7 +117,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Messages.Send(this, methodName, value, true, options, false);
 		public void BroadcastMessage(string methodName) => Messages.Send(this, methodName, null, false, SendMessageOptions.RequireReceiver, true);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => Messages.Send(this, methodName, null, false, options, true);
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Messages.Send(this, methodName, value, true, options, true);
 
 		/// <summary>The first active object of that name.</summary>
 		public static GameObject Find(string name) => World.objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
@@ -141,11 +139,9 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => hostObject.GetComponentsInChildren<T>(includeInactive);
 
 		public void SendMessage(string methodName) => hostObject.SendMessage(methodName);
-		public void SendMessage(string methodName, SendMessageOptions options) => hostObject.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => hostObject.SendMessage(methodName, value, options);
 		public void BroadcastMessage(string methodName) => hostObject.BroadcastMessage(methodName);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => hostObject.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options = SendMessageOptions.RequireReceiver) => hostObject.BroadcastMessage(methodName, value, options);
 
 		// Unity 4's shortcuts: the first component of that type on this object.
 		public AudioSource audio => GetComponent<AudioSource>();

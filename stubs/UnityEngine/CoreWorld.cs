@@ -47,8 +47,8 @@ namespace UnityEngine
 	}
 
 	public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
+	public enum LogType { Error, Warning, Log, Exception }
 
 	/// <summary>A device (Android) in play mode. Levels have no content: loading one clears the scene.</summary>
 	public static class Application

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default, Loop }
 
 	public class RuntimeAnimatorController : Object { }
 
@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public RuntimeAnimatorController runtimeAnimatorController;
 		public bool applyRootMotion = true;
-		public float speed = 1f;
 		// Parameters by name; a shallow field copy (Instantiate) gets its own table at first use.
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
 		Animator owner;
@@ -38,7 +37,7 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public WrapMode wrapMode;
 		public float length => clip != null ? clip.length : 0f;
-		bool Ends => wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong && wrapMode != WrapMode.ClampForever;
+		bool Ends => wrapMode != WrapMode.Loop;
 		/// <summary>Seconds into the clip: advances by speed while enabled; a state that does not loop ends at its length.</summary>
 		public float time
 		{
@@ -54,7 +53,6 @@ namespace UnityEngine
 	{
 		List<AnimationState> states = new List<AnimationState>();
 		Animation owner;
-		public WrapMode wrapMode;
 		// A shallow field copy (Instantiate) gets its own states at first use.
 		List<AnimationState> S { get { if ((object)owner != this) { states = states.Select(s => s.Copy()).ToList(); owner = this; } return states; } }
 		public AnimationState this[string name] => S.Find(s => s.name == name);
@@ -64,7 +62,7 @@ namespace UnityEngine
 			var s = this[newName];
 			if (s == null) S.Add(s = new AnimationState { name = newName });
 			s.clip = clip;
-			s.wrapMode = wrapMode != WrapMode.Default ? wrapMode : clip.wrapMode;
+			s.wrapMode = clip.wrapMode;
 		}
 		/// <summary>Plays the named state from its start and stops the others.</summary>
 		public bool Play(string name)
@@ -76,19 +74,16 @@ namespace UnityEngine
 			state.enabled = true;
 			return true;
 		}
-		public void Stop() { foreach (var s in S) { s.enabled = false; s.time = 0f; } }
 		public IEnumerator GetEnumerator() => S.ToList().GetEnumerator();
 	}
 
 	public class ParticleSystem : Component
 	{
-		bool playing, paused;
+		bool playing;
 		public bool isPlaying => playing;
-		public bool isPaused => paused;
 		IEnumerable<ParticleSystem> Targets(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
-		public void Play(bool withChildren = true) { foreach (var p in Targets(withChildren)) { p.playing = true; p.paused = false; } }
-		public void Pause(bool withChildren = true) { foreach (var p in Targets(withChildren)) if (p.playing) { p.playing = false; p.paused = true; } }
-		public void Stop(bool withChildren = true) { foreach (var p in Targets(withChildren)) p.playing = p.paused = false; }
+		public void Play(bool withChildren = true) { foreach (var p in Targets(withChildren)) p.playing = true; }
+		public void Pause(bool withChildren = true) { foreach (var p in Targets(withChildren)) p.playing = false; }
 	}
 
 	public class ParticleEmitter : Component

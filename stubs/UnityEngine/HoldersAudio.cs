@@ -4,18 +4,17 @@ using System;
 
 namespace UnityEngine
 {
-	public enum AudioVelocityUpdateMode { Auto, Fixed, Dynamic }
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+	public enum AudioVelocityUpdateMode { Auto }
+	public enum AudioRolloffMode { Logarithmic }
 
 	public class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		/// <summary>Seconds.</summary>
 		public float length => frequency > 0 ? samples / (float)frequency : 0f;
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-			new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 	}
 
 	public class AudioSource : Behaviour
@@ -61,8 +60,5 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioListener : Behaviour
-	{
-		public static float volume = 1f;
-	}
+	public class AudioListener : Behaviour { }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TransparencySortMode { Default, Perspective, Orthographic }
+	public enum TransparencySortMode { Default, Orthographic }
 
 	public partial class Camera : Behaviour
 	{
@@ -15,14 +15,12 @@ namespace UnityEngine
 		public TransparencySortMode transparencySortMode;
 		/// <summary>Viewport rectangle in screen fractions.</summary>
 		public Rect rect = new Rect(0, 0, 1, 1);
-		public Shader replacementShader { get; private set; }
-		public string replacementTag { get; private set; }
 
 		/// <summary>The first enabled camera tagged MainCamera on an active object, or null.</summary>
 		public static Camera main => FindObjectsOfType(typeof(Camera)).Cast<Camera>()
 			.FirstOrDefault(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera");
 		/// <summary>The camera rendering right now; null, since nothing renders.</summary>
-		public static Camera current { get; internal set; }
+		public static Camera current => null;
 
 		public Rect pixelRect
 		{
@@ -30,7 +28,8 @@ namespace UnityEngine
 			set { rect = new Rect(value.x / Screen.width, value.y / Screen.height, value.width / Screen.width, value.height / Screen.height); }
 		}
 		public float aspect { get { Rect r = pixelRect; return r.height > 0f ? r.width / r.height : 1f; } }
-		public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; this.replacementTag = replacementTag; }
+		/// <summary>Nothing renders, so there is nothing to replace.</summary>
+		public void SetReplacementShader(Shader shader, string replacementTag) { }
 
 		// Half the view's height at distance 1 (perspective) or in world units (orthographic).
 		float HalfHeight => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum TextureFormat { ARGB32 }
 	public enum TextureWrapMode { Repeat, Clamp }
 
 	public class Shader : Object
@@ -67,19 +67,15 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		Color32[] pixels;
-		public TextureFormat format { get; private set; }
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
+		public Texture2D(int width, int height)
 		{
-			this.width = width; this.height = height; this.format = format;
+			this.width = width; this.height = height;
 			pixels = new Color32[width * height];
 		}
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		/// <summary>Row by row from the bottom: pixel (x, y) is index x + y * width.</summary>
 		public void SetPixels32(Color32[] colors) { if (colors.Length != pixels.Length) throw new ArgumentException("Array size must be width*height"); pixels = (Color32[])colors.Clone(); }
-		public Color GetPixel(int x, int y) => pixels[Index(x, y)];
-		int Index(int x, int y) => wrapMode == TextureWrapMode.Clamp
-			? Mathf.Clamp(x, 0, width - 1) + Mathf.Clamp(y, 0, height - 1) * width
-			: (x % width + width) % width + (y % height + height) % height * width;
+		public Color GetPixel(int x, int y) => pixels[x + y * width];
 		/// <summary>Uploads to the graphics card in Unity; here the pixels are already where readers find them.</summary>
 		public void Apply() { }
 	}
@@ -105,7 +101,6 @@ namespace UnityEngine
 				tris = (int[])value.Clone();
 			}
 		}
-		public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; bounds = default(Bounds); }
 		public void RecalculateBounds()
 		{
 			if (verts.Length == 0) { bounds = default(Bounds); return; }
@@ -129,7 +124,6 @@ namespace UnityEngine
 				if ((object)owner != this || (object)own != sharedMesh || own == null) { sharedMesh = own = sharedMesh != null ? sharedMesh.Copy() : new Mesh(); owner = this; }
 				return own;
 			}
-			set { sharedMesh = own = value; owner = this; }
 		}
 	}
 
@@ -146,7 +140,6 @@ namespace UnityEngine
 			get { return shared.Length > 0 ? shared[0] : null; }
 			set { var a = shared.Length == 0 ? new Material[1] : (Material[])shared.Clone(); a[0] = value; shared = a; instanced = false; }
 		}
-		public Material[] sharedMaterials { get { return (Material[])shared.Clone(); } set { shared = (Material[])value.Clone(); instanced = false; } }
 		/// <summary>This renderer's own copies of its materials, made at first use; setting assigns them as its own.</summary>
 		public Material[] materials
 		{

@@ -1,6 +1,5 @@
 // Stand-in for Unity's Quaternion: degrees in Euler/AngleAxis, Euler applies Z then X then Y, q * v rotates v.
 using System;
-using System.Globalization;
 using N = System.Numerics;
 
 namespace UnityEngine
@@ -24,9 +23,6 @@ namespace UnityEngine
 			Vector3 u = new Vector3(q.x, q.y, q.z), t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
@@ -61,7 +57,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 		static float Wrap(float a) { a %= 360f; if (a < 0f) a += 360f; return a >= 360f || a == 0f ? 0f : a; }
 
@@ -92,10 +87,6 @@ namespace UnityEngine
 		public static Quaternion Inverse(Quaternion q) => From(N.Quaternion.Inverse(q.Num));
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) => SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) => From(N.Quaternion.Normalize(N.Quaternion.Slerp(Norm(a), Norm(b), t)));
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => From(N.Quaternion.Lerp(Norm(a), Norm(b), Mathf.Clamp01(t)));
 		static N.Quaternion Norm(Quaternion q) => q.Num.LengthSquared() > 0 ? N.Quaternion.Normalize(q.Num) : N.Quaternion.Identity;
-		public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
-		public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
 	}
 }

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { VelocityChange }
 	[System.Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
 	public class Collider : Component
@@ -88,55 +88,33 @@ namespace UnityEngine
 			transform.position += moved;
 			isGrounded = (flags & CollisionFlags.Below) != 0;
 			foreach (var h in hits)
-				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit
-				{
-					controller = this, collider = h.other, point = h.point, normal = h.normal,
-					moveDirection = motion.normalized, moveLength = motion.magnitude
-				}, SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage("OnControllerColliderHit", new ControllerColliderHit { collider = h.other, normal = h.normal },
+					SendMessageOptions.DontRequireReceiver);
 			return flags;
 		}
 	}
 
 	public class ControllerColliderHit
 	{
-		public CharacterController controller { get; internal set; }
 		public Collider collider { get; internal set; }
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
-		public Vector3 moveDirection { get; internal set; }
-		public float moveLength { get; internal set; }
 	}
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity;
-		public float mass = 1f;
 		public bool useGravity = true, isKinematic;
-		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-		{
-			switch (mode)
-			{
-				case ForceMode.Force: velocity += force * (Time.fixedDeltaTime / mass); break;
-				case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-				case ForceMode.Impulse: velocity += force / mass; break;
-				default: velocity += force; break;
-			}
-		}
+		/// <summary>The velocity changes by force at once (the game passes VelocityChange only).</summary>
+		public void AddForce(Vector3 force, ForceMode mode) => velocity += force;
 	}
 
 	public struct ContactPoint
 	{
 		public Vector3 point { get; internal set; }
-		public Vector3 normal { get; internal set; }
 	}
 
 	public class Collision
 	{
-		public Collider collider { get; internal set; }
-		public GameObject gameObject => collider.gameObject;
-		public Vector3 relativeVelocity { get; internal set; }
 		public ContactPoint[] contacts { get; internal set; }
 	}
 
@@ -146,7 +124,6 @@ namespace UnityEngine
 		public Vector3 normal { get; internal set; }
 		public float distance { get; internal set; }
 		public Collider collider { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
 		/// <summary>For a mesh collider, where the hit lies across the box in x and z (0 to 1); zero for others.</summary>
 		public Vector2 textureCoord { get; internal set; }
 	}
@@ -246,14 +223,13 @@ namespace UnityEngine
 				body.transform.position += Sweep(own, motion, hits, out _);
 				foreach (var h in hits)
 				{
-					Vector3 velocity = body.velocity;
 					if (Vector3.Dot(body.velocity, h.normal) < 0f) body.velocity -= h.normal * Vector3.Dot(body.velocity, h.normal);
 					var key = (own, h.other);
 					if (nowTouching.Add(key) && !touching.Contains(key))
 					{
-						var contact = new[] { new ContactPoint { point = h.point, normal = h.normal } };
-						Send(own, "OnCollisionEnter", new Collision { collider = h.other, contacts = contact, relativeVelocity = velocity });
-						Send(h.other, "OnCollisionEnter", new Collision { collider = own, contacts = contact, relativeVelocity = -velocity });
+						var collision = new Collision { contacts = new[] { new ContactPoint { point = h.point } } };
+						Send(own, "OnCollisionEnter", collision);
+						Send(h.other, "OnCollisionEnter", collision);
 					}
 				}
 			}

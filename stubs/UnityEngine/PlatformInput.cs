@@ -1,12 +1,12 @@
-// Stand-in for Unity's Input: axes, buttons, keys, mouse and tilt are set by the caller of the stand-in (the start
-// program or a test) with the Set methods; "down" and "up" compare with the state at the end of the last frame.
+// Stand-in for Unity's Input: axes, buttons, keys and mouse are set by the caller of the stand-in (the start program
+// or a test) with the Set methods; "down" and "up" compare with the state at the end of the last frame. No tilt.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Return = 13, Escape = 27, KeypadEnter = 271,
+		Backspace = 8, Return = 13, Escape = 27, KeypadEnter = 271,
 		UpArrow = 273, DownArrow = 274, RightArrow = 275, LeftArrow = 276
 	}
 
@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static void SetAxis(string name, float value) => axes[name] = value;
 		public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
-		public static void SetAcceleration(Vector3 value) => acceleration = value;
 		public static void SetMouse(Vector3 position, bool button0Down) { mousePosition = position; mouse0 = button0Down; }
 
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
@@ -30,7 +29,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouse0 && !lastMouse0;
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector3 acceleration { get; private set; }
+		public static Vector3 acceleration => Vector3.zero;
 
 		internal static void EndFrame()
 		{
@@ -43,7 +42,7 @@ namespace UnityEngine
 			axes.Clear(); buttons.Clear(); keys.Clear();
 			mouse0 = false;
 			EndFrame();
-			mousePosition = acceleration = Vector3.zero;
+			mousePosition = Vector3.zero;
 		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class IAPProduct {
-	public string productId;
 	public string title;
 }
 
@@ -20,7 +19,7 @@ public static class IAP {
 	public static void requestProductData(string[] iosProductIdentifiers, string[] androidSkus, Action<List<IAPProduct>> completionHandler) {
 		var products = new List<IAPProduct>();
 		foreach (string sku in androidSkus ?? iosProductIdentifiers ?? new string[0])
-			products.Add(new IAPProduct { productId = sku, title = sku });
+			products.Add(new IAPProduct { title = sku });
 		if (completionHandler != null) completionHandler(products);
 	}
 

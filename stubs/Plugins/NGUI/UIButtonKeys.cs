@@ -3,17 +3,11 @@
 using UnityEngine;
 
 public class UIButtonKeys : MonoBehaviour {
-	public bool startsSelected = false;
 	public UIButtonKeys selectOnClick;
 	public UIButtonKeys selectOnUp;
 	public UIButtonKeys selectOnDown;
 	public UIButtonKeys selectOnLeft;
 	public UIButtonKeys selectOnRight;
-
-	void Start() {
-		if (startsSelected && (UICamera.selectedObject == null || !UICamera.selectedObject.activeInHierarchy))
-			UICamera.selectedObject = gameObject;
-	}
 
 	void OnClick() {
 		if (enabled && selectOnClick != null) UICamera.selectedObject = selectOnClick.gameObject;

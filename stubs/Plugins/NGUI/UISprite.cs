@@ -11,7 +11,7 @@ public class UISprite : UIWidget {
 		return atlas != null ? atlas.GetSprite(spriteName) : null;
 	}
 
-	public override void MakePixelPerfect() {
+	public void MakePixelPerfect() {
 		UIAtlas.Sprite s = GetAtlasSprite();
 		if (s == null) return;
 		transform.localScale = new Vector3(s.outer.width, s.outer.height, 1f);

@@ -18,7 +18,4 @@ public abstract class UIWidget : MonoBehaviour {
 		get { Material m = material; return m != null ? m.mainTexture : null; }
 		set { Material m = material; if (m != null) m.mainTexture = value; }
 	}
-
-	// Sizes the widget to its source pixels; a widget with no pixel source keeps its scale.
-	public virtual void MakePixelPerfect() { }
 }
