@@ -99,7 +99,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
+				if (GetComponent(r.required) == null) AddComponent(r.required);
 			var c = (Component)Activator.CreateInstance(type, true);
 			World.Attach(this, c);
 			if (activeInHierarchy) World.Activate(c);
@@ -180,7 +180,7 @@ namespace UnityEngine
 		{
 			var m = Messages.Find(GetType(), methodName).FirstOrDefault(x => x.GetParameters().Length == (value == null ? 0 : 1) && typeof(IEnumerator).IsAssignableFrom(x.ReturnType))
 				?? Messages.Find(GetType(), methodName).FirstOrDefault(x => x.GetParameters().Length == 1 && typeof(IEnumerator).IsAssignableFrom(x.ReturnType));
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			if (m == null) { Debug.LogError("StartCoroutine: " + GetType().Name + " has no coroutine method " + methodName); return null; }
 			var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
 			return World.StartCoroutine(this, routine, methodName);
 		}

@@ -279,7 +279,7 @@ namespace UnityEngine
 					objects.Remove(g);
 				}
 			}
-			else if (obj is Transform) Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
+			else if (obj is Transform) Debug.LogError("Destroy: a Transform cannot be destroyed apart from its GameObject (" + obj.name + ")");
 			else if (obj is Component c)
 			{
 				if (c is Behaviour b) Disable(b);
@@ -313,7 +313,7 @@ namespace UnityEngine
 		// Instantiate: the copy of a hierarchy, references into it pointed at the copies.
 		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
-			if ((object)original == null) throw new ArgumentException("The Object you want to instantiate is null.");
+			if ((object)original == null) throw new ArgumentException("Instantiate: original is null");
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null)
 			{
@@ -397,7 +397,7 @@ namespace UnityEngine
 			if (routine == null) return null;
 			if (owner.destroyed || !owner.gameObject.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				Debug.LogError("StartCoroutine: " + owner.name + " is inactive or destroyed, so the coroutine does not run");
 				return null;
 			}
 			var co = new Coroutine { owner = owner, routine = routine, method = method };
@@ -497,7 +497,7 @@ namespace UnityEngine
 					received = true;
 					Invoke(m, c, m.GetParameters().Length == 0 ? null : new[] { value });
 				}
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + name + " has no receiver!");
+			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage: nothing on " + go.name + " receives " + name);
 		}
 
 		static bool Accepts(Type type, object value) => value == null ? !type.IsValueType : type.IsInstanceOfType(value);

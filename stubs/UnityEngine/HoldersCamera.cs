@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth, orthographicSize = 5f;
 		public bool orthographic;
-		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
+		public Color backgroundColor = Color.black;
 		public TransparencySortMode transparencySortMode;
 		/// <summary>Viewport rectangle in screen fractions.</summary>
 		public Rect rect = new Rect(0, 0, 1, 1);

@@ -97,7 +97,7 @@ namespace UnityEngine
 			get { return (int[])tris.Clone(); }
 			set
 			{
-				if (value.Length % 3 != 0 || value.Any(i => i < 0 || i >= verts.Length)) { Debug.LogError("Failed setting triangles. Some indices are referencing out of bounds vertices."); return; }
+				if (value.Length % 3 != 0 || value.Any(i => i < 0 || i >= verts.Length)) { Debug.LogError("Mesh.triangles not set: the count is not a multiple of 3 or an index is past the vertices"); return; }
 				tris = (int[])value.Clone();
 			}
 		}

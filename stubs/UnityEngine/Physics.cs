@@ -82,7 +82,7 @@ namespace UnityEngine
 		/// <summary>Moves by motion, stopping against solid colliders; then OnControllerColliderHit for each hit.</summary>
 		public CollisionFlags Move(Vector3 motion)
 		{
-			if (!Live) { Debug.LogWarning("CharacterController.Move called on inactive controller"); return CollisionFlags.None; }
+			if (!Live) { Debug.LogWarning("CharacterController.Move: " + name + " is disabled or inactive and does not move"); return CollisionFlags.None; }
 			var hits = new List<Physics.Contact>();
 			Vector3 moved = Physics.Sweep(this, motion, hits, out CollisionFlags flags);
 			transform.position += moved;

@@ -4,32 +4,32 @@ using UnityEngine;
 
 public class UIButtonColor : MonoBehaviour {
 	public GameObject tweenTarget;
-	public Color hover = new Color(0.88f, 0.78f, 0.59f, 1f);
+	public Color hover = new Color(1f, 1f, 0.5f, 1f);
 	public bool lockColour;
 
-	Color mColor;
-	bool mInit;
-	bool mHovered;
+	Color normal;
+	bool ready;
+	bool hovered;
 
 	public Color defaultColor {
-		get { Init(); return mColor; }
-		set { Init(); mColor = value; }
+		get { Init(); return normal; }
+		set { Init(); normal = value; }
 	}
 
 	void Init() {
-		if (mInit) return;
-		mInit = true;
+		if (ready) return;
+		ready = true;
 		if (tweenTarget == null) tweenTarget = gameObject;
 		UIWidget w = tweenTarget.GetComponent<UIWidget>();
-		mColor = w != null ? w.color : Color.white;
+		normal = w != null ? w.color : Color.white;
 	}
 
 	void OnEnable() {
-		if (mInit && !lockColour) Apply(mHovered ? hover : mColor);
+		if (ready && !lockColour) Apply(hovered ? hover : normal);
 	}
 
 	void OnDisable() {
-		if (mInit && !lockColour) Apply(mColor);
+		if (ready && !lockColour) Apply(normal);
 	}
 
 	void OnSelect(bool isSelected) {
@@ -39,8 +39,8 @@ public class UIButtonColor : MonoBehaviour {
 	public void OnHover(bool isOver) {
 		if (!enabled || lockColour) return;
 		Init();
-		mHovered = isOver;
-		Apply(isOver ? hover : mColor);
+		hovered = isOver;
+		Apply(isOver ? hover : normal);
 	}
 
 	void Apply(Color c) {
