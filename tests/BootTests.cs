@@ -96,6 +96,10 @@ public class BootTests
 	[Fact]
 	public void AnalyticsAndAdsReachTheirServices()
 	{
+		Scene.Fresh();
+		Scene.Data().GetComponent<Flurry>().androidFlurryKey = "KEY1";
+		Scene.Frames(1);
+		Assert.Contains("Log: Flurry: start session with key KEY1", Scene.Log);
 		Scene.Race();
 		Scene.FinishRace();
 		Assert.Equal(new[] { "Log: Flurry: event Track 01 Start", "Log: Flurry: event Track 01 Finished" }, Scene.Log.Where(l => l.StartsWith("Log: Flurry: event")));

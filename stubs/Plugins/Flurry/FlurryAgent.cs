@@ -1,9 +1,9 @@
-// Stand-in for the Flurry analytics agent: sessions and events are written to the log.
+// Stand-in for the Flurry analytics agent: sessions (with the key they start with) and events are written to the log.
 using UnityEngine;
 
 public class FlurryAgent : MonoBehaviour {
 	public void StartSession(string apiKey) {
-		Debug.Log("Flurry: start session");
+		Debug.Log("Flurry: start session with key " + apiKey);
 	}
 
 	public void EndSession() {
