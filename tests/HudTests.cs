@@ -63,7 +63,8 @@ public class HudTests
 		Assert.Equal(new[] { "Boost 03", "Boost 02" }, powerups);
 		Assert.False(panels[1].powerup.gameObject.activeSelf);
 		Assert.Equal(("1st", "2nd"), (panels[0].position.text, panels[1].position.text));
-		Assert.Equal((0.94, 0.0, 1.0), (Math.Round(panels[0].position.color.g, 2), Math.Round(panels[0].position.color.b, 2), Math.Round(panels[1].position.color.b, 2)));
+		Color first = panels[0].position.color, second = panels[1].position.color;
+		Assert.Equal((Math.Round(Prefs.GOLD.g, 2), Math.Round(Prefs.GOLD.b, 2), 1.0), (Math.Round(first.g, 2), Math.Round(first.b, 2), Math.Round(second.b, 2)));
 		Assert.Equal(("Total: " + tracker.GetTotalLapTime(0).GetLapString(), "Best: " + tracker.GetBestLapTime(0).GetLapString()), (panels[0].timer.text, panels[0].bestlap.text));
 		Assert.Equal((0f, 1f), (music, VolumeController.musicVolumeOverride));
 		Scene.NoExceptions();

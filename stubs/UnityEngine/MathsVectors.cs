@@ -1,5 +1,5 @@
-// Stand-in for Unity's Vector2, Vector3 and Vector4: left-handed, Y up, forward = +Z; Vector3's == takes vectors less
-// than 1e-5 apart as equal.
+// Stand-in for Unity's Vector2, Vector3 and Vector4: left-handed, Y up, forward = +Z; Vector3's == takes vectors whose
+// squared distance is under 1e-9 as equal.
 using System;
 using System.Globalization;
 
@@ -17,7 +17,7 @@ namespace UnityEngine
 
 	public partial struct Vector3
 	{
-		public const float kEpsilon = 1e-5f;
+		const float NearZero = 1e-6f;
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
@@ -37,7 +37,7 @@ namespace UnityEngine
 		public float magnitude => (float)Math.Sqrt(sqrMagnitude);
 		public Vector3 normalized => Normalize(this);
 		public void Normalize() { this = Normalize(this); }
-		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > kEpsilon ? v / m : zero; }
+		public static Vector3 Normalize(Vector3 v) { float m = v.magnitude; return m > NearZero ? v / m : zero; }
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
 		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -56,7 +56,7 @@ namespace UnityEngine
 		{
 			t = Mathf.Clamp01(t);
 			float la = a.magnitude, lb = b.magnitude;
-			if (la < kEpsilon || lb < kEpsilon) return Lerp(a, b, t);
+			if (la < NearZero || lb < NearZero) return Lerp(a, b, t);
 			Vector3 na = a / la, nb = b / lb;
 			float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f), theta = (float)Math.Acos(dot);
 			Vector3 dir;
@@ -78,7 +78,7 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
 		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
+		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-9f;
 		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 		public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
