@@ -116,11 +116,7 @@ public class ControlsTests
 			(new Rect(0f, 0f, 1280f, 22f), "Speed: " + (int)speed + " MPH"), (new Rect(0f, 22f, 1280f, 22f), "Lap: 1"),
 			(new Rect(0f, 44f, 1280f, 22f), "Return to Main Menu"), (new Rect(500f, 0f, 300f, 300f), "FPS: 32") },
 			GUI.Drawn.OrderBy(d => d.rect.x).ThenBy(d => d.rect.y));
-		for (int frame = 0, next = 1; frame < 1500 && !GUI.Drawn.Any(d => d.text == "Lap: 2"); frame++)
-		{
-			next = Scene.Steer(car, next);
-			EngineLoop.Frame(1f / 30f);
-		}
+		Scene.Drive(line, () => GUI.Drawn.Any(d => d.text == "Lap: 2"));
 		Assert.Contains(GUI.Drawn, d => d.text == "Lap: 2");
 		Click(new Vector2(100f, 30f));
 		Assert.Equal("", Application.loadedLevelName);

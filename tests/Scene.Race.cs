@@ -292,10 +292,10 @@ public static partial class Scene
 		return line.controllers[0];
 	}
 
-	/// <summary>Steers the human round the track as a player would until an in-game menu shows.</summary>
-	public static void Drive(StartingLine line)
+	/// <summary>Steers the human round the track as a player would until an in-game menu shows, or until done.</summary>
+	public static void Drive(StartingLine line, Func<bool> done = null)
 	{
-		for (int frame = 0, next = 1; frame < 3000 && PersistentData.Sing.IngameMenu == IngameMenus.Game; frame++)
+		for (int frame = 0, next = 1; frame < 3000 && PersistentData.Sing.IngameMenu == IngameMenus.Game && !(done?.Invoke() ?? false); frame++)
 		{
 			next = Steer(line.controllers[0], next);
 			EngineLoop.Frame(1f / 30f);
