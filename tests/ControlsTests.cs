@@ -56,13 +56,15 @@ public class ControlsTests
 
 	/// <summary>Drags add up; the axes and the knob stop at full travel (one threshold's drag) while the drag beyond it is
 	/// kept; a press changes nothing, a release centres. The knob shows for stick steering only, checked again when the
-	/// game pauses and plays (the in-game settings switch the style while paused); tilt steering reads no touch axis.</summary>
+	/// game pauses and plays (the in-game settings switch the style while paused); tilt steering reads the tilt, not the
+	/// stick, and turns the car to the side it is tilted.</summary>
 	[Fact]
 	public void TheStickStopsAtFullTravelAndItsKnobShowsForStickSteeringOnly()
 	{
 		var line = Scene.Race(setup: d => d.players[0].gamepadStyle = GamepadStyle.Tilt);
 		var stick = Scene.TouchControls();
-		Scene.Frames(1);
+		var car = Scene.Started(line);
+		Scene.Frames(20);
 		Assert.False(stick.sprite.activeSelf);
 		stick.SendMessage("OnDrag", new Vector2(-8f, 6f));
 		stick.SendMessage("OnDrag", new Vector2(-8f, 6f));
@@ -70,7 +72,11 @@ public class ControlsTests
 		stick.SendMessage("OnDrag", new Vector2(5f, 0f));
 		Scene.Frames(1);
 		Assert.Equal(((-1f, 1f), new Vector3(75f, 105f, 0f)), (TouchAxes, stick.sprite.transform.localPosition));
-		Assert.Equal((0f, 0f), (InputManager.GetHorizontalAxis(0), InputManager.GetVerticalAxis(0)));
+		Input.SetAcceleration(new Vector3(0.1f, 0f, 0.025f));
+		Assert.Equal((0.4f, -0.5f), (InputManager.GetHorizontalAxis(0), InputManager.GetVerticalAxis(0)));
+		float yaw = car.transform.eulerAngles.y;
+		Scene.Frames(10);
+		Assert.InRange(Mathf.DeltaAngle(yaw, car.transform.eulerAngles.y), 5f, 60f);
 		stick.SendMessage("OnPress", false);
 		Assert.Equal((0f, 0f), TouchAxes);
 

@@ -1,5 +1,6 @@
-// Stand-in for Unity's Input: axes, buttons, keys and mouse are set by the caller of the stand-in (the start program
-// or a test) with the Set methods; "down" and "up" compare with the state at the end of the last frame. No tilt.
+// Stand-in for Unity's Input: axes, buttons, keys, mouse and the device's tilt (acceleration) are set by the caller of
+// the stand-in (the start program or a test) with the Set methods; "down" and "up" compare with the state at the end of
+// the last frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,6 +22,7 @@ namespace UnityEngine
 		public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
 		public static void SetMouse(Vector3 position, bool button0Down) { mousePosition = position; mouse0 = button0Down; }
+		public static void SetAcceleration(Vector3 tilt) => acceleration = tilt;
 
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 		public static bool GetButton(string buttonName) => buttons.Contains(buttonName);
@@ -29,7 +31,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key) && !lastKeys.Contains(key);
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouse0 && !lastMouse0;
 		public static Vector3 mousePosition { get; private set; }
-		public static Vector3 acceleration => Vector3.zero;
+		public static Vector3 acceleration { get; private set; }
 
 		internal static void EndFrame()
 		{
@@ -42,7 +44,7 @@ namespace UnityEngine
 			axes.Clear(); buttons.Clear(); keys.Clear();
 			mouse0 = false;
 			EndFrame();
-			mousePosition = Vector3.zero;
+			mousePosition = acceleration = Vector3.zero;
 		}
 	}
 }
