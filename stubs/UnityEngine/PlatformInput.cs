@@ -1,6 +1,5 @@
-// Stand-in for Unity's Input: axes, buttons, keys, mouse and the device's tilt (acceleration) are set by the caller of
-// the stand-in (the start program or a test) with the Set methods; "down" and "up" compare with the state at the end of
-// the last frame.
+// Stand-in for Unity's Input: axes, buttons, keys, mouse and tilt are set by the caller of the stand-in (the start
+// program or a test) with the Set methods; "down" and "up" compare with the state at the end of the last frame.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -21,8 +20,8 @@ namespace UnityEngine
 		public static void SetAxis(string name, float value) => axes[name] = value;
 		public static void SetButton(string name, bool down) { if (down) buttons.Add(name); else buttons.Remove(name); }
 		public static void SetKey(KeyCode key, bool down) { if (down) keys.Add(key); else keys.Remove(key); }
+		public static void SetAcceleration(Vector3 value) => acceleration = value;
 		public static void SetMouse(Vector3 position, bool button0Down) { mousePosition = position; mouse0 = button0Down; }
-		public static void SetAcceleration(Vector3 tilt) => acceleration = tilt;
 
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
 		public static bool GetButton(string buttonName) => buttons.Contains(buttonName);
