@@ -177,16 +177,9 @@ public class RaceTests
 		var finished = new List<int>();
 		Scene.Frames(1);
 		tracker.FinishedLap += (s, e) => { if (e.Value.id == 0) laps.Add(tracker.laps[0]); };
-		tracker.FinishedRace += (s, e) => finished.Add(e.Value.id);
-		var human = line.controllers[0];
-		int next = 1;
 		float finishedAt = 0f;
-		for (int frame = 0; frame < 2000 && data.IngameMenu == IngameMenus.Game; frame++)
-		{
-			next = Scene.Steer(human, next);
-			EngineLoop.Frame(1f / 30f);
-			if (finishedAt == 0f && finished.Any()) finishedAt = Time.time;
-		}
+		tracker.FinishedRace += (s, e) => { if (!finished.Any()) finishedAt = Time.time; finished.Add(e.Value.id); };
+		Scene.Drive(line);
 		Assert.Equal(IngameMenus.RaceResults, data.IngameMenu);
 		Assert.InRange(Time.time - finishedAt, 3f, 3.1f);
 		Assert.Equal(new[] { 2, 3, 4 }, laps);
