@@ -50,7 +50,7 @@ public class HKAudioController : HKBehaviour
 	
 	protected override void OnPlay(PauseController controller)
 	{
-		for (int i = 0; i < audioSource.Count; i++)
+		for (int i = 0; i < audioSource.Count && i < isAudioSourcePlaying.Length; i++)
 		{
 			if (isAudioSourcePlaying[i]) ((AudioSource)audioSource[i]).Play();
 		}
@@ -58,7 +58,7 @@ public class HKAudioController : HKBehaviour
 	
 	public void UnPause()
 	{
-		for (int i = 0; i < audioSource.Count; i++)
+		for (int i = 0; i < audioSource.Count && i < isAudioSourcePlaying.Length; i++)
 		{
 			if (isAudioSourcePlaying[i]) ((AudioSource)audioSource[i]).Play();
 		}
@@ -111,6 +111,7 @@ public class HKAudioController : HKBehaviour
 	public void DestroyAudioSource(int index)
 	{
 		Destroy(((AudioSource)audioSource[index]).gameObject);
+		audioSource.RemoveAt(index);
 		if (audioSource.Count == 0) Destroy(gameObject);
 	}
 

@@ -82,6 +82,7 @@ public class IngameTests
 		var fountain = Scene.Add<ParticleSystem>("Fountain");
 		fountain.Play();
 		var tracker = line.Find<PositionTracker>();
+		var bell = Scene.Add<HKAudioController>("Bell");
 		Scene.Frames(10);
 		var sounds = Scene.All<AudioSource>().Where(a => a.isPlaying && a.loop).ToList();
 		Assert.NotEmpty(sounds);
@@ -97,6 +98,7 @@ public class IngameTests
 		Assert.All(Scene.All<Animator>(), a => Assert.False(a.enabled));
 		Assert.False(fountain.isPlaying);
 		Assert.Equal(still, (line.controllers[0].transform.position, tracker.GetCurrentLapTime(0), flag["Wave"].time));
+		bell.AddAudioSource(Scene.Add<AudioSource>("Ring"), VolumeType.FX);
 
 		Click(menu, "resume");
 		Assert.Equal(IngameMenus.Game, Data.IngameMenu);
@@ -107,6 +109,9 @@ public class IngameTests
 		Assert.True(fountain.isPlaying);
 		Assert.True(flag["Wave"].time > still.Item3 && tracker.GetCurrentLapTime(0) > still.Item2);
 		Assert.NotEqual(car, line.controllers[0].transform.position);
+		bell.DestroyAudioSource(0);
+		Scene.Frames(1);
+		Assert.False(bell);
 		Scene.NoExceptions();
 	}
 
