@@ -16,8 +16,8 @@ public class HKAudioSource : HKBehaviour
 
 		myAudioSource.volume = originalAudioSource.volume;
 		myAudioSource.pitch = originalAudioSource.pitch;
-		myAudioSource.time = originalAudioSource.time;
 		myAudioSource.clip = originalAudioSource.clip;
+		myAudioSource.time = originalAudioSource.time;
 		myAudioSource.loop = originalAudioSource.loop;
 		myAudioSource.ignoreListenerVolume = originalAudioSource.ignoreListenerVolume;
 		myAudioSource.playOnAwake = originalAudioSource.playOnAwake;

@@ -63,16 +63,16 @@ public sealed class PauseController : MonoBehaviour
 
     public void PlayStandardBehaviours()
     {
-        foreach (var anim in animations)
+        foreach (var anim in animations.Where(a => a))
             foreach (AnimationState state in anim)
             {
                 state.speed = animationSpeeds[state];
             }
 
-        emitters.ForEach(e => e.enabled = true);
+        emitters.Where(e => e).ForEach(e => e.enabled = true);
         particles.Where(p => p).ForEach(p => p.Play(true));
         audioSources.Where(a => a).ForEach(a => a.Play());
-        animators.ForEach(a => a.enabled = true);
+        animators.Where(a => a).ForEach(a => a.enabled = true);
         this.FindMany<HKBehaviour>().ForEach(b => b.Play(this));
     }
 
