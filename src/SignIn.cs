@@ -87,6 +87,7 @@ public static class SignIn
 
         if (result)
         {
+            NerdGPG.Instance().LoadComplete -= OnLoadComplete;
             NerdGPG.Instance().LoadComplete += OnLoadComplete;
 
             for (int i = 0; i < 11; i++)

@@ -84,6 +84,13 @@ public class BootTests
 			Assert.Equal(0, failed);
 			SignIn.Begin();
 			Assert.Equal((2, 1, false), (completed, failed, SignIn.IsSigningIn));
+			NerdGPG.Instance().signOut();
+			SignIn.Begin();
+			EngineLoop.Run(1, 41f);
+			NerdGPG.Instance().signOut();
+			SignIn.Begin();
+			Scene.Frames(3);
+			Assert.Equal((3, 2), (completed, failed));
 		}
 		finally
 		{
