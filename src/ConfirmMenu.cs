@@ -12,6 +12,7 @@ public sealed class ConfirmMenu : MenuPanel
     public static Action purchaseConfirmationAction;
 
     static bool attemptingSignIn;
+    static ConfirmMenu waiting;
 
     public override Menus MenuType
     {
@@ -47,7 +48,7 @@ public sealed class ConfirmMenu : MenuPanel
             CheckIfStillSigningIn();
         }
 
-        if (attemptingSignIn && !SignIn.IsSignedIn)
+        if (attemptingSignIn && !SignIn.IsSignedIn && !SignIn.IsSigningIn)
         {
             OnSignInFailed(null, null);
             attemptingSignIn = false;
@@ -142,6 +143,12 @@ public sealed class ConfirmMenu : MenuPanel
     {
         continueLabel.text = LocalisationUtility.GetLabel(LabelID.SignInFinalising);
         info.text = string.Empty;
+        if (!ReferenceEquals(waiting, null))
+        {
+            SignIn.SignInFailed -= waiting.OnSignInFailed;
+            SignIn.SignInCompleted -= waiting.OnSignInCompleted;
+        }
+        waiting = this;
         SignIn.SignInFailed += OnSignInFailed;
         SignIn.SignInCompleted += OnSignInCompleted;
         confirm.SetActive(false);

@@ -285,16 +285,20 @@ public class MenuTests
 	[Fact]
 	public void SignInAsksThenSignsInAndReloadsTheMenu()
 	{
-		Start(Menus.Settings);
+		var controller = Start(Menus.Settings);
 		Click(Shown(Menus.Settings), "Sign In");
 		var confirm = (ConfirmMenu)Shown(Menus.SignIn);
 		Assert.Equal(Label(LabelID.SignInInfo), confirm.info.text);
 		confirm.confirm.SendMessage("OnClick");
 		Assert.True(SignIn.IsSigningIn);
 		Assert.Equal(Label(LabelID.SignInFinalising), confirm.continueLabel.text);
+		controller.shopButton.SendMessage("OnClick");
+		controller.backNav.SendMessage("OnClick");
+		confirm = Scene.All<ConfirmMenu>().Last();
+		Assert.Equal((Label(LabelID.SignInFinalising), false), (confirm.continueLabel.text, confirm.confirm.activeSelf));
 		Assert.True(Scene.Until(() => Application.loadedLevelName == "Menu", 100));
 		Assert.True(SignIn.IsSignedIn);
-		Assert.Contains("Log: Sign in complete", Scene.Log);
+		Assert.Single(Scene.Log, "Log: Sign in complete");
 		Scene.NoExceptions();
 	}
 
