@@ -54,21 +54,21 @@ public class AIAirPathfinding : AIPathfinding
 		{
 			case OBSTACLE_LEFT:
 				vehicle.Accelerate();
-				turnAngle += distanceToLeftObstacle / aiViewDistance;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_RIGHT:
 				vehicle.Accelerate();
-				turnAngle -= distanceToRightObstacle / aiViewDistance;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				if (turnAngle >= 0f)
 				{
-					turnAngle += distanceToFrontObstacle / aiViewDistance;
+					turnAngle += (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				else
 				{
-					turnAngle -= distanceToFrontObstacle / aiViewDistance;
+					turnAngle -= (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				break;
 			case OBSTACLE_LEFT + OBSTACLE_FORWARD:
@@ -108,23 +108,23 @@ public class AIAirPathfinding : AIPathfinding
 			case OBSTACLE_ABOVE + OBSTACLE_LEFT:
 				vehicle.Accelerate();
 				pitchAngle = 1f;
-				turnAngle += distanceToLeftObstacle / aiViewDistance;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_ABOVE + OBSTACLE_RIGHT:
 				vehicle.Accelerate();
 				pitchAngle = 1f;
-				turnAngle -= distanceToRightObstacle / aiViewDistance;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_ABOVE + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = 1f;
 				if (turnAngle >= 0f)
 				{
-					turnAngle += distanceToFrontObstacle / aiViewDistance;
+					turnAngle += (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				else
 				{
-					turnAngle -= distanceToFrontObstacle / aiViewDistance;
+					turnAngle -= (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				break;
 			case OBSTACLE_ABOVE + OBSTACLE_LEFT + OBSTACLE_RIGHT:
@@ -134,12 +134,12 @@ public class AIAirPathfinding : AIPathfinding
 			case OBSTACLE_ABOVE + OBSTACLE_LEFT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = 1f;
-				turnAngle += distanceToLeftObstacle / aiViewDistance;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_ABOVE + OBSTACLE_RIGHT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = 1f;
-				turnAngle -= distanceToRightObstacle / aiViewDistance;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_BELOW:
 				vehicle.Accelerate();
@@ -148,23 +148,23 @@ public class AIAirPathfinding : AIPathfinding
 			case OBSTACLE_BELOW + OBSTACLE_LEFT:
 				vehicle.Accelerate();
 				pitchAngle = -1f;
-				turnAngle += distanceToLeftObstacle / aiViewDistance;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_BELOW + OBSTACLE_RIGHT:
 				vehicle.Accelerate();
 				pitchAngle = -1f;
-				turnAngle -= distanceToRightObstacle / aiViewDistance;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_BELOW + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = -1f;
 				if (turnAngle >= 0f)
 				{
-					turnAngle += distanceToFrontObstacle / aiViewDistance;
+					turnAngle += (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				else
 				{
-					turnAngle -= distanceToFrontObstacle / aiViewDistance;
+					turnAngle -= (1f - distanceToFrontObstacle / aiViewDistance);
 				}
 				break;
 			case OBSTACLE_BELOW + OBSTACLE_LEFT + OBSTACLE_RIGHT:
@@ -174,12 +174,12 @@ public class AIAirPathfinding : AIPathfinding
 			case OBSTACLE_BELOW + OBSTACLE_LEFT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = -1f;
-				turnAngle += distanceToLeftObstacle / aiViewDistance;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance);
 				break;
 			case OBSTACLE_BELOW + OBSTACLE_RIGHT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				pitchAngle = -1f;
-				turnAngle -= distanceToRightObstacle / aiViewDistance;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance);
 				break;
 			default:
 				vehicle.Accelerate();

@@ -38,30 +38,30 @@ public class AILandPathfinding : AIPathfinding
 		{
 			case OBSTACLE_LEFT:
 				vehicle.Accelerate();
-				turnAngle += distanceToLeftObstacle / (aiViewDistance) * 2f;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance) * 2f;
 				break;
 			case OBSTACLE_RIGHT:
 				vehicle.Accelerate();
-				turnAngle -= distanceToRightObstacle / (aiViewDistance) * 2f;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance) * 2f;
 				break;
 			case OBSTACLE_FORWARD:
 				vehicle.Accelerate();
 				if (turnAngle >= 0f)
 				{
-					turnAngle += distanceToFrontObstacle / (aiViewDistance) * 2f;
+					turnAngle += (1f - distanceToFrontObstacle / aiViewDistance) * 2f;
 				}
 				else
 				{
-					turnAngle -= distanceToFrontObstacle / (aiViewDistance) * 2f;
+					turnAngle -= (1f - distanceToFrontObstacle / aiViewDistance) * 2f;
 				}
 				break;
 			case OBSTACLE_LEFT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
-				turnAngle += distanceToLeftObstacle / (aiViewDistance) * 2f;
+				turnAngle += (1f - distanceToLeftObstacle / aiViewDistance) * 2f;
 				break;
 			case OBSTACLE_RIGHT + OBSTACLE_FORWARD:
 				vehicle.Accelerate();
-				turnAngle -= distanceToRightObstacle / (aiViewDistance) * 2f;
+				turnAngle -= (1f - distanceToRightObstacle / aiViewDistance) * 2f;
 				break;
 			case OBSTACLE_LEFT + OBSTACLE_RIGHT:
 				vehicle.Accelerate();

@@ -20,9 +20,9 @@ public class AnimateWaterTexture : HKBehaviour {
 
     public Vector2 GetMeshCoord(Vector3 coord)
     {
-        // Multiplying by the matrix promotes the Vector3 to a Vector4 with w 0; the x and z of the
-        // result are returned as a 2D coordinate.
-        Vector3 localCoord = transform.worldToLocalMatrix * coord;
+        // The point is taken into the object's local space; the x and z of the result are returned
+        // as a 2D coordinate.
+        Vector3 localCoord = transform.worldToLocalMatrix.MultiplyPoint3x4(coord);
 
         return new Vector2(localCoord.x, localCoord.z);
     }

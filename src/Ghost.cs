@@ -253,8 +253,8 @@ public class Ghost : HKBehaviour
 		this.targetRot = Quaternion.Slerp(this.lastRot, new Quaternion(this.recordingRotations[this.recordingIndex][0], this.recordingRotations[this.recordingIndex][1], this.recordingRotations[this.recordingIndex][2], this.recordingRotations[this.recordingIndex][3]), 5.0f * this.interval);
 		// The body then eases toward that point at 5*deltaTime, smoothing frame jitter at the cost
 		// of some lag.
-		this.body.position = Vector3.Lerp(this.body.position, this.targetPos, 5.0f * Time.deltaTime);
-		this.body.rotation = Quaternion.Slerp(this.body.rotation, this.targetRot, 5.0f * Time.deltaTime);
+		this.body.localPosition = Vector3.Lerp(this.body.localPosition, this.targetPos, 5.0f * Time.deltaTime);
+		this.body.localRotation = Quaternion.Slerp(this.body.localRotation, this.targetRot, 5.0f * Time.deltaTime);
 	}
 
 	public void Stop()

@@ -49,7 +49,7 @@ public class RippleMap : HKBehaviour {
 			}
 		}
 		
-		buffer2 = buffer1;
+		buffer2 = new int[width, height];
 		
 		damping = Mathf.Clamp(damping, 0, 1);
 

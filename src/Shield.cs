@@ -35,7 +35,7 @@ public class Shield : Powerup
     /// </summary>
     protected override void OnUpdate()
     {
-        cachedTransform.LookAt(vehicle.transform.forward, vehicle.transform.up);
+        cachedTransform.LookAt(cachedTransform.position + vehicle.transform.forward, vehicle.transform.up);
         cachedTransform.Rotate(cachedTransform.up, rotationSpeed * Time.deltaTime);
     }
 

@@ -104,7 +104,7 @@ public abstract class Vehicle : HKBehaviour {
 
 	// Use this for initialization
 	public void Start() {
-		maxNormalSpeed = maxSpeed;
+		maxNormalSpeed = convertFromMilesToMeters (maxSpeed);
 
 		currentGrip = grip;
 		cachedTransform = transform;
@@ -555,7 +555,7 @@ public abstract class Vehicle : HKBehaviour {
 				}
 				else//original turning is to the left
 				{
-					if (horizontalAxis < 0.0f)
+					if (horizontalAxis != 0.0f)
 					{
 						turningAngle += driftMaxTurnAngle * horizontalAxis * Time.deltaTime;
 					}

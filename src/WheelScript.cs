@@ -62,6 +62,7 @@ public class WheelScript : HKBehaviour
         skidmarkHolder.gameObject.FadeTo(0f, 4f, 4f);
         // The detached trail is destroyed 8 seconds after drifting ends.
         yield return new WaitForSeconds(8f);
+        Destroy(skidmarkHolder.GetComponent<TrailRenderer>().material);
         Destroy(skidmarkHolder);
     }
 
@@ -105,9 +106,9 @@ public class WheelScript : HKBehaviour
                     wasDrifting = false;
                 }
             }
-            // The rolling angle grows by distance*2/extents*π each frame. Example: 0.1 travelled
-            // with extents 0.5 adds about 1.26 degrees.
-            distanceTravelled += landVehicle.DistanceTraveledLastFrame()*2/wheelExtents* Mathf.PI;
+            // The rolling angle grows by distance/extents radians, in degrees, each frame. Example:
+            // 0.1 travelled with extents 0.5 adds about 11.46 degrees.
+            distanceTravelled += landVehicle.DistanceTraveledLastFrame()/wheelExtents*Mathf.Rad2Deg;
             angleAffector = 1;
             if (landVehicle.GetForwardVelocity() < 0)
             {
