@@ -73,6 +73,11 @@ public class RaceTests
 		var wheels = car.GetComponentsInChildren<WheelScript>();
 		Scene.Frames(30);
 		Assert.True(car.GetForwardVelocity() > 10f && car.transform.position.z > 0f && car.GetCharacterController().isGrounded);
+		var engine = Scene.All<HKAudioSource>().First(s => s.originalAudioSourceTransform == car.transform && s.audio.clip == car.vehicleEngineAudio).audio;
+		Assert.InRange(engine.pitch - car.GetForwardVelocity() / (60 * 0.44703925f) * 2, 0.95f, 1.05f);
+		var roll = wheels[1].transform.localRotation;
+		Scene.Frames(1);
+		Assert.InRange(Vector3.Angle(roll * Quaternion.AngleAxis(car.DistanceTraveledLastFrame() / 0.25f * Mathf.Rad2Deg, Vector3.right) * Vector3.forward, wheels[1].transform.localRotation * Vector3.forward), 0f, 1f);
 		Assert.True(Vector3.Dot(cam.position - car.transform.position, car.transform.forward) < 0f);
 		Input.SetAxis("Horizontal", 1f);
 		Scene.Frames(10);
@@ -113,6 +118,12 @@ public class RaceTests
 		Assert.InRange(Mathf.DeltaAngle(0f, body.localEulerAngles.x), -1f, 1f);
 		Assert.InRange(Mathf.DeltaAngle(0f, body.localEulerAngles.z), -60f, -5f);
 		Assert.NotEqual(spin, propeller.localRotation);
+		Input.SetAxis("Horizontal", -1f);
+		Scene.Frames(10);
+		boat.Drift(true);
+		Input.SetAxis("Horizontal", 1f);
+		Scene.Frames(30);
+		Assert.Equal(-boat.driftMinTurnAngle, boat.GetTurningAngle());
 		Scene.NoExceptions();
 	}
 
@@ -148,6 +159,20 @@ public class RaceTests
 		Assert.True(Scene.Until(() => { off = Math.Max(off, ai.Max(v => OffPath(v.transform.position))); return ai.All(v => tracker.laps[Id(v)] == 2); }, 900));
 		Assert.InRange(off, 0f, 8f);
 		Assert.All(ai, v => Assert.Equal(1, v.GetNextApex()));
+		Scene.NoExceptions();
+	}
+
+	[Theory, InlineData(VehicleMode.Land), InlineData(VehicleMode.Air)]
+	public void AnAIRacerSteersHardAwayFromAWallCloseOnItsLeft(VehicleMode mode)
+	{
+		var line = Scene.Race(mode);
+		var car = line.controllers[1];
+		var ai = car.GetComponent<AIPathfinding>();
+		ai.leftRayDirection = Vector3.left;
+		ai.obstacles = 1 << LayerMask.NameToLayer("Wall");
+		Zone("Wall", "Untagged", car.transform.position - 1.5f * car.transform.right, new Vector3(0.2f, 9f, 9f)).gameObject.layer = LayerMask.NameToLayer("Wall");
+		Scene.Started(line);
+		Assert.True(Scene.Until(() => car.GetTurningAngle() > 80f, 30));
 		Scene.NoExceptions();
 	}
 
