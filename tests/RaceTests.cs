@@ -340,6 +340,7 @@ public class RaceTests
 		place(-12f, 0f);
 		Use(car, "Balloon Shield");
 		Assert.True(car.heldPowerup.GetComponent<Shield>() != null);
+		Assert.InRange(Vector3.Angle(car.heldPowerup.transform.forward, car.transform.forward), 0f, 2f);
 		other.forwardVelocity = 8f;
 		Assert.True(Scene.Until(() => other.IsSpinningOut, 60));
 		Scene.Frames(1);
@@ -490,6 +491,7 @@ public class RaceTests
 		Scene.Frames(1);
 		Input.SetMouse(new Vector3(640f, 360f, 0f), false);
 		Assert.True(Scene.Until(() => !ripples.texBuffer.GetPixel(29, 30).Equals(Color.black), 4));
+		Assert.Equal(ripples.texBuffer.GetPixel(29, 30), ripples.texBuffer.GetPixel(31, 30));
 
 		Assert.True(Scene.Until(() => !late.enabled, 60));
 		Assert.True(late.GetComponent<HKAudioController>().IsAudioPlaying(0) && early.enabled && !early.GetComponent<HKAudioController>().IsAudioPlaying(0));
@@ -505,6 +507,8 @@ public class RaceTests
 		Assert.False(engine.isPlaying);
 		boat.UnPause();
 		Assert.True(engine.isPlaying);
+		water.transform.position = new Vector3(5f, 0f, 5f);
+		Assert.Equal(new Vector2(1f, 2f), scroll.GetMeshCoord(new Vector3(6f, 0f, 7f)));
 		Scene.NoExceptions();
 	}
 }
