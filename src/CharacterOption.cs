@@ -40,11 +40,10 @@ public sealed class CharacterOption : Option
 
         int player = MultiInputController.lastPlayerInput;
         IEnumerable<CharacterCostumeSelection> selections = this.FindMany<CharacterCostumeSelection>();
-        PersistentData persist = PersistentData.Sing;
         CharacterCostumeSelection selection = selections.First(c => c.player == player);
 
         if (selection.state == ModelDisplay.MenuState.ModelSelect)
-        persist.players[player].playerCharacter = character;
+        selection.Character = character;
         selection.Show(character);
     }
 

@@ -58,10 +58,9 @@ public static class MenuUtility
             player.state = ModelDisplay.MenuState.ModelSelect;
         }
 
-        if (existingPlayers.Any()) return;
-
         for (var i = 0; i < humanPlayerCount; i++)
         {
+            if (existingPlayers.Any(p => p.player == i)) continue;
             var avatar = playerPrefab.InstantiateToParentLocal(parent.transform);
             avatar.player = i;
             ArrangePlayer(humanPlayerCount, i, avatar.gameObject, true);
@@ -203,7 +202,7 @@ public static class MenuUtility
         {
             for (int c = 0; c < OPTION_ROW_LENGTH; c++)
             {
-                if ((r + 1) * OPTION_ROW_LENGTH + (c + 1) >= limit) break;
+                if (r * OPTION_ROW_LENGTH + c >= limit) break;
                 var opt = bKeysCollection[r][c];
 
                 for (int i = 0; i < OPTION_ROW_COUNT; i++) {

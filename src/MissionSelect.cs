@@ -101,8 +101,8 @@ public sealed class MissionSelect : MenuPanel
         CreateMissions(1);
         CreateMissions(2);
         CreateMissions(3);
-        missions[0].SendMessage("OnClick");
-        UpdateScrollState(ScrollState.Page1);
+        missions[lastSelectedMission].SendMessage("OnClick");
+        UpdateScrollState((ScrollState)(lastSelectedMission / 5));
     }
 
     void CreateMissions(int offsetPage)

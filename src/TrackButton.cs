@@ -66,7 +66,7 @@ public sealed class TrackButton : MonoBehaviour
         StopAllCoroutines();
         if (previewClone)
         {
-            tourSelect.controller.trackPreview.alpha = previewClone.alpha;
+            TweenAlpha.Begin(tourSelect.controller.trackPreview.gameObject, 0f, previewClone.alpha);
             tourSelect.controller.trackPreview.spriteName = previewClone.spriteName;
             Destroy(previewClone.gameObject);
         }

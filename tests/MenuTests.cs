@@ -179,6 +179,12 @@ public class MenuTests
 		Click(Scene.Find<ModeSelect>(), "Quick Play");
 		Click(Scene.All<CharacterOption>().Single(o => o.character == Character.BadtzMaru));
 		Click(Scene.Find<PlayerSelect>().continueMessage);
+		var track = Scene.All<TrackButton>().Single(t => t.trackNum == 0);
+		track.SendMessage("OnHover", true);
+		Scene.Frames(15);
+		track.SendMessage("OnHover", false);
+		Scene.Frames(30);
+		Assert.Equal(("TP1", 0.5f), (controller.trackPreview.spriteName, (float)System.Math.Round(controller.trackPreview.alpha, 1)));
 		Click(Scene.All<TrackButton>().Single(t => t.trackNum == 1));
 
 		Shown(Menus.VehicleSelect);
@@ -236,6 +242,11 @@ public class MenuTests
 		Click(missions[2]);
 		Assert.Equal("Adventure 03", Data.CurrentTrack.name);
 		Assert.Equal(Character.BadtzMaru, Data.players[0].adventureCharacter);
+		Data.players[0].missionScores[1] = 1;
+		Click(Shown(Menus.MissionSelect), "Confirm");
+		Click(controller.backNav);
+		Assert.Equal("Adventure 03", Data.CurrentTrack.name);
+		Assert.Same(Scene.All<MissionOption>().Single(m => m.mission == 2).buttonKeys.gameObject, UICamera.selectedObject);
 		Click(Shown(Menus.MissionSelect), "Confirm");
 		Shown(Menus.VehicleSelect);
 		Assert.Equal(VehicleMode.Air, Data.VehicleMode);
@@ -369,6 +380,22 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void PlayersWhoJoinAsThePlayerSelectSlidesAwayGetTheirAvatars()
+	{
+		var controller = Start();
+		Click(Scene.Find<MainMenu>().singlePlayer);
+		Click(Scene.Find<ModeSelect>(), "Quick Play");
+		foreach (var button in new System.Func<GameObject>[] { () => controller.backNav, () => controller.backNav, () => Scene.Find<MainMenu>().multiPlayer, () => Child(Scene.Find<ModeSelect>(), "Quick Play") })
+		{
+			button().SendMessage("OnClick");
+			Scene.Frames(1);
+		}
+		Scene.Frames(20);
+		Assert.Equal(new[] { 0, 1 }, Scene.All<CharacterCostumeSelection>().Select(d => d.player).OrderBy(p => p));
+		Scene.NoExceptions();
+	}
+
+	[Fact]
 	public void TheControlsScreenAndSaveErrorShowAndReturn()
 	{
 		Start(Menus.ModeSelect, humans: 2);
@@ -404,6 +431,8 @@ public class MenuTests
 		Assert.Same(keys[0], keys[3].selectOnRight);
 		Assert.Same(keys[3], keys[0].selectOnLeft);
 		Assert.Same(keys[0], keys[0].selectOnUp);
+		Assert.Same(keys[0], keys[4].selectOnRight);
+		Assert.Same(keys[0], keys[5].selectOnUp);
 
 		var players = Scene.All<CharacterCostumeSelection>().OrderBy(d => d.player).Select(d => d.transform.localPosition);
 		Assert.Equal(new[] { new Vector3(-58, 65, 0), new Vector3(58, 65, 0), new Vector3(0, -65, 0) }, players);
