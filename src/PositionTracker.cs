@@ -278,9 +278,9 @@ public sealed class PositionTracker : HKBehaviour
 
     protected override void OnUpdate()
     {
-        var retire = true;
         for (int i = 0; i < PlayerCount; i++)
         {
+            var retire = true;
             pc = null;
 
             for (int c = 0; c < players.Count; c++)

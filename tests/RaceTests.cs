@@ -176,6 +176,16 @@ public class RaceTests
 		Scene.NoExceptions();
 	}
 
+	/// <summary>A racer the tracker leaves out (its Player off, as a ghost's) stops the places but throws nothing.</summary>
+	[Fact]
+	public void ARaceOfFewerThanTenTrackedRacersRuns()
+	{
+		var line = Scene.Race();
+		line.controllers[9].GetComponent<Player>().enabled = false;
+		Scene.Started(line);
+		Scene.NoExceptions();
+	}
+
 	/// <summary>The AI is held back while at most two apexes ahead of the last human's, else helped while at most two
 	/// ahead of the first's. The humans wait at the back of the grid: player 1 last, player 0 ninth.</summary>
 	[Theory, InlineData(0, 0, -3f), InlineData(5, 5, 3f), InlineData(5, -5, 0f)]
