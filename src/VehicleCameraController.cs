@@ -35,7 +35,8 @@ public class VehicleCameraController : HKBehaviour{
 	void Start () {
 		cachedTransform = transform;//get memory location in cache
 		controller = GetComponent<CharacterController>();
-		AlignToTarget (true);//teleport the camera to the car
+		if (target)
+			AlignToTarget (true);//teleport the camera to the car
 		layerMask = 1 << LayerMask.NameToLayer("Wall");
 	}
 
@@ -47,7 +48,7 @@ public class VehicleCameraController : HKBehaviour{
 	}
 
 	private void AlignToTarget (bool immediate){//float the camera with the player based on the movement
-		if(vehicle.GetForwardVelocity () >= 0.0f && !reverseCamera){//forward
+		if((vehicle == null || vehicle.GetForwardVelocity () >= 0.0f) && !reverseCamera){//forward
 			reverse = 0;
 		}else{//backwards
 			reverse = 180.0f;

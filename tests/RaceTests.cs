@@ -63,6 +63,21 @@ public class RaceTests
 		Scene.NoExceptions();
 	}
 
+	/// <summary>A camera whose target comes after it starts, with its vehicle or with none, follows it from behind.</summary>
+	[Theory, InlineData(true), InlineData(false)]
+	public void TheCameraFollowsATargetGivenAfterItStarts(bool vehicle)
+	{
+		var cam = Scene.Race().cams[0];
+		var target = cam.target;
+		cam.target = null;
+		if (!vehicle) cam.vehicle = null;
+		Scene.Frames(1);
+		cam.target = target;
+		Scene.Frames(60);
+		Assert.Equal(-10f, Vector3.Dot(cam.transform.position - target.position, target.forward), 1);
+		Scene.NoExceptions();
+	}
+
 	[Fact]
 	public void ALandCarDrivesSteersBrakesAndReversesFromTheStickAndButtons()
 	{
