@@ -101,9 +101,11 @@ public sealed class PlayerHUD : HKBehaviour {
     }
 
     private void OnDestroy() {
-        tracker.FinishedLap -= OnFinishLap;
-        tracker.FinishedRace -= OnFinishedRace;
-        tracker.WrongWay -= OnWrongWay;
+        if(tracker) {
+            tracker.FinishedLap -= OnFinishLap;
+            tracker.FinishedRace -= OnFinishedRace;
+            tracker.WrongWay -= OnWrongWay;
+        }
         VolumeController.musicVolumeOverride = 1f;
     }
 

@@ -70,6 +70,19 @@ public class HudTests
 		Scene.NoExceptions();
 	}
 
+	/// <summary>With no position tracker the panel goes at its start with its own error, and resets the music's fade.</summary>
+	[Fact]
+	public void WithoutATrackerThePanelGoesWithItsError()
+	{
+		Object.DestroyImmediate(Scene.Race().Find<PositionTracker>());
+		Scene.RaceHud();
+		VolumeController.musicVolumeOverride = 0f;
+		Scene.Frames(1);
+		Assert.Empty(Scene.All<PlayerHUD>());
+		Assert.Equal(1f, VolumeController.musicVolumeOverride);
+		Assert.Contains("Exception: MissingReferenceException: Must have a position tracker in the scene.", Scene.Log);
+	}
+
 	/// <summary>A collect mission: the one adventure panel counts down, then shows the items collected, the time, the
 	/// time left with each lap's bonus, and the mission's end.</summary>
 	[Fact]
