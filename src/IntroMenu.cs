@@ -40,8 +40,6 @@ public sealed class IntroMenu : IngameMenuPanel
 	public override void Show(int delta)
 	{
 		base.Show(delta);
-		this.vehicleCams.ForEach(c => c.gameObject.SetActive(false));
-		this.gamepadHuds.ForEach(g => g.GetComponentsInChildren<Camera>().ForEach(c => c.enabled = false));
 
 		var vehicles = (Vehicle[]) FindObjectsOfType(typeof (Vehicle));
 
@@ -54,6 +52,9 @@ public sealed class IntroMenu : IngameMenuPanel
 			PersistentData.Sing.IngameMenu = IngameMenus.Game;
 			return;
 		}
+
+		this.vehicleCams.ForEach(c => c.gameObject.SetActive(false));
+		this.gamepadHuds.ForEach(g => g.GetComponentsInChildren<Camera>().ForEach(c => c.enabled = false));
 
 		//pause all cars
 		foreach (var vehicle in vehicles)

@@ -70,6 +70,16 @@ public class IngameTests
 		Scene.NoExceptions();
 	}
 
+	[Fact]
+	public void ATrackWithNoIntroCameraStartsWithItsCamerasOn()
+	{
+		Scene.IngameRace().menus.OfType<IntroMenu>().Single().introCameras.Clear();
+		Scene.Frames(20);
+		Assert.Equal(IngameMenus.Game, Data.IngameMenu);
+		Assert.Single(Scene.All<VehicleCameraController>());
+		Scene.NoExceptions();
+	}
+
 	static void Pause() => Click((PauseButton)Object.FindObjectOfType(typeof(PauseButton)));
 
 	[Fact]
