@@ -246,6 +246,7 @@ public sealed class StartingLine : HKBehaviour {
             audioController.Loop(0, true);
             audioController.SetAudioClip(0, trackMusic, VolumeType.Music, 1.0f);
             audioController.Play(0);
+            musicPlaying = true;
         }
     }
 
@@ -259,7 +260,7 @@ public sealed class StartingLine : HKBehaviour {
         audioController.SetVolume(0, VolumeType.FX, PersistentData.Sing.Mode == Mode.Adventure ? 1.0f : 0.25f);
         while (countdownTime < 3.0f) {
             if (!IsPaused) {
-                if (Mathf.CeilToInt(lastCountdownTime) < Mathf.CeilToInt(countdownTime)) {
+                if (player.id == 0 && Mathf.CeilToInt(lastCountdownTime) < Mathf.CeilToInt(countdownTime)) {
                     lastCountdownTime = countdownTime;
                     audioController.PlayOneShot(0, countDownBeep1);
                 }
@@ -269,17 +270,19 @@ public sealed class StartingLine : HKBehaviour {
             yield return null;
         }
 
-        audioController.PlayOneShot(0, countDownBeep2);
-        this.Invoke(() => {
-            audioController.SetVolume(0, VolumeType.Music, 1.0f);
-            StartMusic();
-        }, 1.0f);
+        if (player.id == 0) {
+            audioController.PlayOneShot(0, countDownBeep2);
+            this.Invoke(() => {
+                audioController.SetVolume(0, VolumeType.Music, 1.0f);
+                StartMusic();
+            }, 1.0f);
 
-        if (posTracker.enabled) {
-            posTracker.StartRace();
-        }
-        if (advTracker.enabled) {
-            advTracker.StartAdventure();
+            if (posTracker.enabled) {
+                posTracker.StartRace();
+            }
+            if (advTracker.enabled) {
+                advTracker.StartAdventure();
+            }
         }
 
         var playerController = controller.GetComponent<PlayerController>();
