@@ -44,8 +44,6 @@ private UIRoot uiRoot;
     }
     display.enabled = false;
     var async = Application.LoadLevelAsync("titleScreen");
-    yield return async;
-
 async.allowSceneActivation = false;
 
     while(this.audio.isPlaying) {
@@ -54,6 +52,7 @@ async.allowSceneActivation = false;
     yield return null;
 
 async.allowSceneActivation = true;
+    yield return async;
 
     blackout.SetActive(false);
     yield return null;

@@ -5,6 +5,7 @@ using PlayHaven;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class BootTests
 {
@@ -29,6 +30,26 @@ public class BootTests
 		Assert.True(PersistentData.Sing);
 		Assert.Contains(Scene.Log, l => l.StartsWith("Log: Flurry: start session"));
 		Assert.Contains("Log: PlayHaven: open notification (opt-out True)", Scene.Log);
+		Scene.NoExceptions();
+	}
+
+	/// <summary>With no credits and a one-second sound playing on awake, the title screen waits for the sound to end.</summary>
+	[Fact]
+	public void TheTitleScreenWaitsForASoundStillPlaying()
+	{
+		Scene.Fresh();
+		var root = Scene.Add<UIRoot>("UI Root").gameObject;
+		root.SetActive(false);
+		Object.DontDestroyOnLoad(root);
+		var init = root.AddComponent<Init>();
+		init.openingCredits = new List<Texture>();
+		init.display = Scene.Add<UITexture>("Display", init.transform);
+		init.blackout = Scene.Add<UITexture>("Blackout", init.transform).gameObject;
+		init.gameObject.AddComponent<AudioSource>().clip = AudioClip.Create("Sound", 44100, 1, 44100, false);
+		root.SetActive(true);
+		Assert.False(Scene.Until(() => Application.loadedLevelName == "titleScreen", 28));
+		Assert.True(Scene.Until(() => !init.blackout.activeSelf, 8));
+		Assert.Equal(("titleScreen", false), (Application.loadedLevelName, init.audio.isPlaying));
 		Scene.NoExceptions();
 	}
 
