@@ -58,8 +58,8 @@ public sealed class AdventureTracker : HKBehaviour
         if (missionType == MissionType.Collect)
         {
             var numlaps = posTracker.laps[e.Value.id];
-            var extra = timeout - (numlaps * 10);
-            bonus += TimeSpan.FromSeconds(Mathf.Max(0f, extra));
+            var extra = Mathf.Max(0f, timeout - (numlaps * 10));
+            bonus += TimeSpan.FromSeconds(extra);
 
             collectables.ForEach((c, i) => c.Show(0f));
             OnTimeBonus.Raise(this, extra);
@@ -89,12 +89,12 @@ public sealed class AdventureTracker : HKBehaviour
 
         PersistentData data = PersistentData.Sing;
         var missionType = data.CurrentTrack.missionType;
-        if (missionType.IsOneOf(MissionType.None, MissionType.Gates, MissionType.Collect))
+        if (missionType.IsOneOf(MissionType.None, MissionType.Gates, MissionType.Collect, MissionType.Discover))
         {
             if ((timer.Elapsed.TotalSeconds - bonus.TotalSeconds) >= timeout)
             {
                 timer.Stop();
-                FinishAdventure();
+                FinishAdventure(true);
                 FinishedAdventure.Raise(this, AdventureState.TimedOut);
                 posTracker.FinishRaceForPlayer(0, true);
             }
@@ -128,15 +128,15 @@ public sealed class AdventureTracker : HKBehaviour
         }
     }
 
-    private void FinishAdventure()
+    private void FinishAdventure(bool timedOut = false)
     {
         PersistentData data = PersistentData.Sing;
         var log = data.players[0].lapInfo[data.CurrentTrack.name];
         log.bestLapLastRace = (float)timer.Elapsed.TotalSeconds;
         log.totalTimeLastRace = (float)timer.Elapsed.TotalSeconds;
-        if ((log.bestLapLastRace < log.bestLap) || (log.bestLap == 0f))
+        if (!timedOut && ((log.bestLapLastRace < log.bestLap) || (log.bestLap == 0f)))
             log.bestLap = log.bestLapLastRace;
-        if ((log.totalTimeLastRace < log.bestTotalTime) || (log.bestTotalTime == 0f))
+        if (!timedOut && ((log.totalTimeLastRace < log.bestTotalTime) || (log.bestTotalTime == 0f)))
             log.bestTotalTime = log.totalTimeLastRace;
         data.players[0].lapInfo[data.CurrentTrack.name] = log;
     }

@@ -165,8 +165,8 @@ public class AdventureTests
 		return tracker;
 	}
 
-	[Theory, InlineData(MissionType.Gates, true), InlineData(MissionType.TimeAttack, false)]
-	public void CollectAndGatesEndAtTheirTimeoutTimeAttackAndDiscoverRunOn(MissionType type, bool timesOut)
+	[Theory, InlineData(MissionType.Gates, true), InlineData(MissionType.Discover, true), InlineData(MissionType.TimeAttack, false)]
+	public void CollectGatesAndDiscoverEndAtTheirTimeoutTimeAttackRunsOn(MissionType type, bool timesOut)
 	{
 		var ends = new List<AdventureState>();
 		var tracker = Held(type, ends);
@@ -174,7 +174,7 @@ public class AdventureTests
 		Scene.Frames(90 + 90);
 		Assert.Equal(timesOut ? new[] { AdventureState.TimedOut } : new AdventureState[0], ends);
 		Assert.Equal((!timesOut, timesOut), (tracker.timer.IsRunning, Data.players[0].hasFinishedRace));
-		if (timesOut) Assert.Equal(2.0, Data.players[0].lapInfo["Adventure 01"].bestTotalTime, 1);
+		Assert.Equal(0f, Data.players[0].lapInfo["Adventure 01"].bestTotalTime);
 		Scene.Frames(90);
 		Assert.Equal(timesOut ? IngameMenus.MissionResults : IngameMenus.Game, Data.IngameMenu);
 		Scene.NoExceptions();

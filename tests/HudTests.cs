@@ -327,18 +327,19 @@ public class HudTests
 		Scene.NoExceptions();
 	}
 
-	/// <summary>When the time runs out the time left stays at zero and the panel says the time is up.</summary>
+	/// <summary>When the time runs out the time left stays at zero and the panel says the time is up; a lap too late
+	/// for a bonus shows none.</summary>
 	[Fact]
 	public void WhenTheTimeRunsOutTheAdventurePanelSaysSo()
 	{
 		var line = Scene.Race(gameMode: Mode.Adventure);
-		line.Find<AdventureTracker>().timeout = 5f;
+		line.Find<AdventureTracker>().timeout = 15f;
 		Scene.RaceHud();
 		var hud = Scene.All<AdventureHUD>().Single();
-		Input.SetButton("Brake", true);
-		Assert.True(Scene.Until(() => Shown(hud.startCountdown) == "Time's Up!", 400));
+		int next = 1;
+		Assert.True(Scene.Until(() => { next = Scene.Steer(line.controllers[0], next); return Shown(hud.startCountdown) == "Time's Up!"; }, 800));
 		Scene.Frames(5);
-		Assert.Equal(("00:00:00", "Time's Up!"), (hud.countdown.text, Shown(hud.startCountdown)));
+		Assert.Equal(("00:00:00", "Time's Up!", "0"), (hud.countdown.text, Shown(hud.startCountdown), hud.bonus.text));
 		Scene.NoExceptions();
 	}
 }
