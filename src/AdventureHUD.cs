@@ -37,9 +37,6 @@ public sealed class AdventureHUD : HKBehaviour
 		adventureTracker = this.Find<AdventureTracker>();
 		positionTracker = this.Find<PositionTracker>();
 
-		adventureTracker.FinishedAdventure += OnFinishedAdventure;
-		adventureTracker.OnTimeBonus += OnTimeBonus;
-
 		finishPanelAnchor.gameObject.SetActive(false);
 		bonus.gameObject.SetActive(false);
 
@@ -63,6 +60,9 @@ public sealed class AdventureHUD : HKBehaviour
 			DestroyImmediate(this);
 			return;
 		}
+
+		adventureTracker.FinishedAdventure += OnFinishedAdventure;
+		adventureTracker.OnTimeBonus += OnTimeBonus;
 
 		LayoutHUDToPlayerScreen();
 

@@ -25,6 +25,7 @@ public sealed class Collectable : HKBehaviour
 		if (!adventureTracker)
 		{
 			DestroyImmediate(this);
+			return;
 		}
 		isActive = false;
 

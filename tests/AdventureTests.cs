@@ -181,6 +181,19 @@ public class AdventureTests
 	}
 
 	[Fact]
+	public void WithoutAnAdventureTrackerItsPanelAndCollectablesTakeThemselvesAway()
+	{
+		Scene.Race(gameMode: Mode.Adventure);
+		Object.DestroyImmediate(Scene.Find<AdventureTracker>());
+		Scene.Collectable(0, 0.5f);
+		Scene.RaceHud();
+		Scene.Frames(2);
+		Assert.Empty(Scene.All<AdventureHUD>());
+		Assert.Empty(Scene.All<Collectable>());
+		Scene.NoExceptions();
+	}
+
+	[Fact]
 	public void ThePauseMenuStopsTheMissionClockSoItCannotTimeOut()
 	{
 		var ends = new List<AdventureState>();

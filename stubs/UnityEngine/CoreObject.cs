@@ -128,7 +128,7 @@ namespace UnityEngine
 		internal bool awoken, started;
 
 		public GameObject gameObject => hostObject;
-		public Transform transform => hostObject.transform;
+		public Transform transform => destroyed ? throw new MissingReferenceException("The " + GetType().Name + " has been destroyed.") : hostObject.transform;
 		public string tag { get { return hostObject.tag; } set { hostObject.tag = value; } }
 		public bool CompareTag(string tag) => hostObject.CompareTag(tag);
 
