@@ -38,7 +38,11 @@ public class PathNode : MonoBehaviour
 		{
 			if (pn != null)
 			{
-				pn.nextNode = nextNode;
+				int i = System.Array.IndexOf(pn.nextNode, this);
+				if (i < 0 || pn.nextNode[1 - i] == null)
+					pn.nextNode = (PathNode[])nextNode.Clone();
+				else
+					pn.nextNode[i] = nextNode[0];
 			}
 		}
 
@@ -46,7 +50,11 @@ public class PathNode : MonoBehaviour
 		{
 			if (pn != null)
 			{
-				pn.prevNode = prevNode;
+				int i = System.Array.IndexOf(pn.prevNode, this);
+				if (i < 0 || pn.prevNode[1 - i] == null)
+					pn.prevNode = (PathNode[])prevNode.Clone();
+				else
+					pn.prevNode[i] = prevNode[0];
 			}
 		}
 	}

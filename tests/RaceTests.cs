@@ -201,6 +201,22 @@ public class RaceTests
 		Scene.NoExceptions();
 	}
 
+	/// <summary>A node taken out of the path joins its neighbours, keeping their other branches and arrays.</summary>
+	[Fact]
+	public void DeletingAPathNodeJoinsItsNeighbours()
+	{
+		Scene.Race();
+		var n = Enumerable.Range(1, 6).Select(i => GameObject.Find("Node " + i).GetComponent<PathNode>()).ToArray();
+		n[1].AddNextNode(n[4], 1);
+		n[4].AddPrevNode(n[1], 1);
+		Object.DestroyImmediate(n[2].gameObject);
+		Assert.Equal((n[3], n[4], n[1]), (n[1].nextNode[0], n[1].nextNode[1], n[3].prevNode[0]));
+		Object.DestroyImmediate(n[4].gameObject);
+		Assert.Equal(new[] { n[3], n[5] }, n[1].nextNode);
+		Assert.Equal(new[] { n[5], null }, n[3].nextNode);
+		Assert.Equal(new[] { n[3], n[1] }, n[5].prevNode);
+	}
+
 	/// <summary>The AI is held back while at most two apexes ahead of the last human's, else helped while at most two
 	/// ahead of the first's. The humans wait at the back of the grid: player 1 last, player 0 ninth.</summary>
 	[Theory, InlineData(0, 0, -3f), InlineData(5, 5, 3f), InlineData(5, -5, 0f)]
