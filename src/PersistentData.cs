@@ -653,7 +653,7 @@ public class PersistentData : MonoBehaviour
             this.Saved.Raise(this, null);
 		}
 		
-		return true;
+		return result;
 	}
 	
 	/// <summary>
