@@ -330,7 +330,7 @@ public abstract class Vehicle : HKBehaviour {
 		
 		
 		//generate random number that determines what powerup the player gets
-		int num;
+		int roll;
 		//get the total drop rate
 		int totalPossibilities = 0;
 		int numPlayers = PersistentData.Sing.players.Count;
@@ -343,7 +343,7 @@ public abstract class Vehicle : HKBehaviour {
 			}
 			
 			//generate a number between 0 and totalPossibilities - 1, which will determine the powerup
-			num = UnityEngine.Random.Range(0, totalPossibilities);
+			roll = UnityEngine.Random.Range(0, totalPossibilities);
 			
 			//set temp vars to the first powerup
 			int index = 0;
@@ -352,7 +352,7 @@ public abstract class Vehicle : HKBehaviour {
 			powerupIndex = 0;
 			index++;
 			//move on to the next powerup while the random number lies beyond the current one's drop range
-			for(; index < powerUps.Length && num >= chanceSum + tempPowerup.GetChanceOfPickup(position); index++){
+			for(; index < powerUps.Length && roll >= chanceSum + tempPowerup.GetChanceOfPickup(position); index++){
 				chanceSum += tempPowerup.GetChanceOfPickup(position);
 				tempPowerup = powerUps[index].GetComponent<Powerup>();
 				powerupIndex = index;
