@@ -236,7 +236,7 @@ public abstract class Vehicle : HKBehaviour {
 			isSpinningOut = true;
 			spinoutMultiplier = 0.5f;
 			audioController.PlayOneShot(1, spinOutAudio);
-			if(PersistentData.Sing.players[playerID].type == 0 && !PersistentData.Sing.players[playerID].hasFinishedRace){
+			if(PersistentData.Sing.players[playerID].type == PlayerType.Human && !PersistentData.Sing.players[playerID].hasFinishedRace){
 				InputManager.Rumble((uint)playerID);
 			}
 			while(time < spinOutTime){
@@ -504,7 +504,7 @@ public abstract class Vehicle : HKBehaviour {
 			if(!usingRainbowRide){
 				boostParticle.Play();
 			}
-			if(PersistentData.Sing.players[playerID].type == 0 && !PersistentData.Sing.players[playerID].hasFinishedRace){
+			if(PersistentData.Sing.players[playerID].type == PlayerType.Human && !PersistentData.Sing.players[playerID].hasFinishedRace){
 				InputManager.Rumble((uint)playerID);
 			}
 			speedUpMultiplier = boostMultiplier;
