@@ -424,9 +424,9 @@ public abstract class Vehicle : HKBehaviour {
 			yield return new WaitForEndOfFrame();
 			rainbowParticle.Play();
 			StartCoroutine("BoostCoroutine", duration);
-			audioController.Loop(1, true);
-			audioController.SetAudioClip(1, rainbowRideAudio, VolumeType.FX, 1.0f);
-			audioController.Play(1);
+			audioController.Loop((int)VehicleAudioClips.RainbowRide, true);
+			audioController.SetAudioClip((int)VehicleAudioClips.RainbowRide, rainbowRideAudio, VolumeType.FX, 1.0f);
+			audioController.Play((int)VehicleAudioClips.RainbowRide);
 			while(timer < duration){
 				if(!isPaused){
 					if(WiiUMath.infrontOf(cachedTransform.position - currentNode.transform.position, currentNode.GetForwardPathDirection(0))){
@@ -440,7 +440,7 @@ public abstract class Vehicle : HKBehaviour {
 				yield return new WaitForEndOfFrame();
 			}
 			rainbowParticle.Stop();
-			audioController.Stop(1);
+			audioController.Stop((int)VehicleAudioClips.RainbowRide);
 			usingRainbowRide = false;;
 		}
 	}
