@@ -195,7 +195,7 @@ public class AirVehicleController : Vehicle
                     {
                         // Advances at most one node per frame, once the vehicle's offset from the
                         // node points along that node's forward path direction.
-                        currentNode = (PathNode)currentNode.nextNode[0];
+                        currentNode = currentNode.nextNode[0];
                     }
                     // Turns toward the current node by a 3*deltaTime fraction each frame.
                     cachedTransform.rotation = Quaternion.Slerp(cachedTransform.rotation,
