@@ -22,12 +22,6 @@ public static class WiiUMath
     /// </summary>
     public static bool infrontOf(Vector3 fromTargetVector, Vector3 targetForwardVector)
     {
-        float signedAngle = Vector3.Dot(targetForwardVector, fromTargetVector);
-        if (signedAngle >= 0.0f)
-        {
-            return true;
-        }
-
-        return false;
+        return Vector3.Dot(targetForwardVector, fromTargetVector) >= 0.0f;
     }
 }
