@@ -533,25 +533,25 @@ public sealed class PositionTracker : HKBehaviour
 
         var saveLapInfo = playerData[i].type == PlayerType.Human && PersistentData.Sing.Mode != Mode.Adventure;
 
-        var fllap = this.playerData[i].lapInfo[pd.CurrentTrack.name];
+        var lapInfo = this.playerData[i].lapInfo[pd.CurrentTrack.name];
         finishTimes[i] = GetTotalLapTime(i);
-        fllap.bestLapLastRace = (float) GetBestLapTime(i).TotalSeconds;
-        fllap.totalTimeLastRace = (float) GetTotalLapTime(i).TotalSeconds;
+        lapInfo.bestLapLastRace = (float) GetBestLapTime(i).TotalSeconds;
+        lapInfo.totalTimeLastRace = (float) GetTotalLapTime(i).TotalSeconds;
 
         if (saveLapInfo)
         {
-            if (fllap.bestLapLastRace < fllap.bestLap || fllap.bestLap == 0.0f)
+            if (lapInfo.bestLapLastRace < lapInfo.bestLap || lapInfo.bestLap == 0.0f)
             {
-                fllap.bestLap = fllap.bestLapLastRace;
+                lapInfo.bestLap = lapInfo.bestLapLastRace;
             }
 
-            if (fllap.totalTimeLastRace < fllap.bestTotalTime || fllap.bestTotalTime == 0.0f)
+            if (lapInfo.totalTimeLastRace < lapInfo.bestTotalTime || lapInfo.bestTotalTime == 0.0f)
             {
-                fllap.bestTotalTime = fllap.totalTimeLastRace;
+                lapInfo.bestTotalTime = lapInfo.totalTimeLastRace;
             }
         }
 
-        this.playerData[i].lapInfo[pd.CurrentTrack.name] = fllap;
+        this.playerData[i].lapInfo[pd.CurrentTrack.name] = lapInfo;
 
         playerData[i].hasFinishedRace = true;
         FinishedRace.Raise(this, playerData[i]);
