@@ -148,9 +148,9 @@ public sealed class StartingLine : HKBehaviour {
             GameObject vehicle = CreatePlayerVehicle(pd, player, controller);
             CreatePlayerAvatar(pd, player, vehicle);
 
-            AIPathfinding path = controller.GetComponent<AIPathfinding>();
-            if (path) {
-                path.enabled = false;
+            AIPathfinding aiController = controller.GetComponent<AIPathfinding>();
+            if (aiController) {
+                aiController.enabled = false;
             } else {
                 controller.GetComponent<AIPathfinding>().enabled = false;
             }
@@ -334,8 +334,8 @@ public sealed class StartingLine : HKBehaviour {
 
             vehicle.transform.localPosition = Vector3.up * (vehicleBounds.extents.y - carBounds.extents.y + carBounds.center.y - vehicleBounds.center.y + groundOffset);
 
-            Vector3 trailWorldPosition = Vector3.up * (-carBounds.extents.y + groundOffset) + Vector3.forward * -carBounds.extents.z;
-            (controller as WaterVehicleController).trail.transform.localPosition = trailWorldPosition;
+            Vector3 trailLocalPosition = Vector3.up * (-carBounds.extents.y + groundOffset) + Vector3.forward * -carBounds.extents.z;
+            (controller as WaterVehicleController).trail.transform.localPosition = trailLocalPosition;
         } else {
             vehicle.transform.localPosition += Vector3.up * (groundOffset - controller.GetComponent<CharacterController>().radius * 0.75f);
         }
