@@ -14,7 +14,7 @@ public class WheelScript : HKBehaviour
     public LandVehicleController landVehicle;
     private Transform cachedTransform;
     public float maxAngle;
-    private float distanceTravelled;
+    private float rollingAngle;
     private float wheelExtents;
     private Texture skidmarks;
     private Shader transparentCutoutOverlay;
@@ -108,7 +108,7 @@ public class WheelScript : HKBehaviour
             }
             // The rolling angle grows by distance/extents radians, in degrees, each frame. Example:
             // 0.1 travelled with extents 0.5 adds about 11.46 degrees.
-            distanceTravelled += landVehicle.DistanceTraveledLastFrame()/wheelExtents*Mathf.Rad2Deg;
+            rollingAngle += landVehicle.DistanceTraveledLastFrame()/wheelExtents*Mathf.Rad2Deg;
             angleAffector = 1;
             if (landVehicle.GetForwardVelocity() < 0)
             {
@@ -121,7 +121,7 @@ public class WheelScript : HKBehaviour
             // Steering about the up axis, clamped to ±maxAngle, is applied on top of the roll
             // about the right axis.
             cachedTransform.localRotation = Quaternion.AngleAxis(angleAffector * Mathf.Clamp(landVehicle.GetTurningAngle(), -maxAngle, maxAngle), Vector3.up) *
-                                            Quaternion.AngleAxis(distanceTravelled, Vector3.right);
+                                            Quaternion.AngleAxis(rollingAngle, Vector3.right);
         }
     }
 }
