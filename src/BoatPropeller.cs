@@ -7,13 +7,13 @@ public class BoatPropeller : HKBehaviour {
 
 	// Use this for initialization
 	public void Start () {
-		Transform cameFromHere = transform.parent;
-		while(waterVehicle == null && cameFromHere != null){
-			WaterVehicleController wvc = cameFromHere.GetComponent<WaterVehicleController>();
+		Transform parent = transform.parent;
+		while(waterVehicle == null && parent != null){
+			WaterVehicleController wvc = parent.GetComponent<WaterVehicleController>();
 			if(wvc){
 				waterVehicle = wvc;
 			}else{
-				cameFromHere = cameFromHere.parent;
+				parent = parent.parent;
 			}
 		}
 		renderer.material.shader = Shader.Find ("Custom/Specular Probed");
