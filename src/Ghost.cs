@@ -165,8 +165,8 @@ public class Ghost : HKBehaviour
 
 	private void RecordGhost()
 	{
-		float[] array = new float[3];
-		float[] array2 = new float[4];
+		float[] position = new float[3];
+		float[] rotation = new float[4];
 		
 		// Caps the record at 6001 samples, which is about 1200 seconds at one sample per 0.2
 		// seconds.
@@ -174,15 +174,15 @@ public class Ghost : HKBehaviour
 		{
 			return;
 		}
-		array[0] = this.body.transform.localPosition.x;
-		array[1] = this.body.transform.localPosition.y;
-		array[2] = this.body.transform.localPosition.z;
-		array2[0] = this.body.transform.localRotation.x;
-		array2[1] = this.body.transform.localRotation.y;
-		array2[2] = this.body.transform.localRotation.z;
-		array2[3] = this.body.transform.localRotation.w;
-		this.recordingPositions.Add(array);
-		this.recordingRotations.Add(array2);
+		position[0] = this.body.transform.localPosition.x;
+		position[1] = this.body.transform.localPosition.y;
+		position[2] = this.body.transform.localPosition.z;
+		rotation[0] = this.body.transform.localRotation.x;
+		rotation[1] = this.body.transform.localRotation.y;
+		rotation[2] = this.body.transform.localRotation.z;
+		rotation[3] = this.body.transform.localRotation.w;
+		this.recordingPositions.Add(position);
+		this.recordingRotations.Add(rotation);
 		this.recordingIndex++;
 	}
 
