@@ -170,7 +170,7 @@ public class Ghost : HKBehaviour
 		
 		// Caps the record at 6001 samples, which is about 1200 seconds at one sample per 0.2
 		// seconds.
-		if (this.recordingIndex > 6000)
+		if (this.recordingIndex > Prefs.MAX_GHOST_RECORDING_LENGTH)
 		{
 			return;
 		}
@@ -209,7 +209,7 @@ public class Ghost : HKBehaviour
 		this.interval += Time.deltaTime;
 		// Time past 0.2 is dropped, so each step lands on the first frame after 0.2 seconds, in
 		// recording and playback alike.
-		if (this.interval >= 0.2f)
+		if (this.interval >= Prefs.GHOST_RECORDING_INTERVAL)
 		{
 			this.interval = 0.0f;
 			switch (this.mode)
@@ -249,8 +249,8 @@ public class Ghost : HKBehaviour
 		}
 		// 5*interval runs from 0 to 1 over one 0.2-second step. At interval 0.1 it is 0.5, halfway
 		// between the last and next sample; Lerp clamps it at 1.
-		this.targetPos = Vector3.Lerp(this.lastPos, new Vector3(this.recordingPositions[this.recordingIndex][0], this.recordingPositions[this.recordingIndex][1], this.recordingPositions[this.recordingIndex][2]), 5.0f * this.interval);
-		this.targetRot = Quaternion.Slerp(this.lastRot, new Quaternion(this.recordingRotations[this.recordingIndex][0], this.recordingRotations[this.recordingIndex][1], this.recordingRotations[this.recordingIndex][2], this.recordingRotations[this.recordingIndex][3]), 5.0f * this.interval);
+		this.targetPos = Vector3.Lerp(this.lastPos, new Vector3(this.recordingPositions[this.recordingIndex][0], this.recordingPositions[this.recordingIndex][1], this.recordingPositions[this.recordingIndex][2]), intervalMultiplier * this.interval);
+		this.targetRot = Quaternion.Slerp(this.lastRot, new Quaternion(this.recordingRotations[this.recordingIndex][0], this.recordingRotations[this.recordingIndex][1], this.recordingRotations[this.recordingIndex][2], this.recordingRotations[this.recordingIndex][3]), intervalMultiplier * this.interval);
 		// The body then eases toward that point at 5*deltaTime, smoothing frame jitter at the cost
 		// of some lag.
 		this.body.localPosition = Vector3.Lerp(this.body.localPosition, this.targetPos, 5.0f * Time.deltaTime);
