@@ -110,9 +110,9 @@ public sealed class Collectable : HKBehaviour
 		renderer.enabled = isActive;
 	}
 
-	IEnumerator CollectItem(GameObject o)
+	IEnumerator CollectItem(GameObject player)
 	{
-		transform.parent = o.transform;
+		transform.parent = player.transform;
 		float seed = UnityEngine.Random.value - 0.5f;
 		collider.enabled = false;
 

@@ -40,9 +40,9 @@ public sealed class HiddenItem : HKBehaviour
 		}
 	}
 	
-	IEnumerator CollectItem(GameObject o)
+	IEnumerator CollectItem(GameObject player)
 	{
-		transform.parent = o.transform;							// make the star a child of the player
+		transform.parent = player.transform;							// make the star a child of the player
 		
 		gameObject.MoveTo(Vector3.up * 2.0f, 0.5f, 0.0f, EaseType.easeOutCubic);
 		gameObject.ScaleTo(Vector3.one * 0.75f, 0.5f, 0.0f, EaseType.easeOutCubic);
