@@ -48,14 +48,14 @@ public sealed class MapView : HKBehaviour {
         players.ForEach(p => avatars.Add(p, InstantiateAvatar(p.name)));
     }
     private Map InstantiateMap() {
-        var i = ((GameObject)Instantiate(mapPrefab)).GetComponent<Map>();
-        i.transform.AddToParentLocal(this.transform);
-        return i;
+        var instance = ((GameObject)Instantiate(mapPrefab)).GetComponent<Map>();
+        instance.transform.AddToParentLocal(this.transform);
+        return instance;
     }
     private GameObject InstantiateAvatar(string avatarName) {
-        var a = avatarPrefab.InstantiateToParentLocal(transform);
-        a.name = avatarName + " - Avatar";
-        return a;
+        var avatar = avatarPrefab.InstantiateToParentLocal(transform);
+        avatar.name = avatarName + " - Avatar";
+        return avatar;
     }
 
     /// <summary>
