@@ -80,7 +80,7 @@ public sealed class HUD : MonoBehaviour
 
 	void		InstantiateAdventureHud()
 	{
-		var adventureHud = adventureHudPrefab.InstantiateToParentLocal(transform);
+		adventureHudPrefab.InstantiateToParentLocal(transform);
 	}
 
 	void		InstantiateRacingHud()
@@ -103,9 +103,7 @@ public sealed class HUD : MonoBehaviour
 		hudCamera.enabled = ingameMenuEvent.Menu == IngameMenus.Game;
 		gamepadHuds.ForEach(h =>
 		{
-			Camera	waterCam = h.waterCam;
-			bool value = ingameMenuEvent.Menu == IngameMenus.Game;
-			h.guiCam.enabled = h.sceneCam.enabled = waterCam.enabled = value;
+			h.guiCam.enabled = h.sceneCam.enabled = h.waterCam.enabled = ingameMenuEvent.Menu == IngameMenus.Game;
 		});
 	}
 
