@@ -115,7 +115,7 @@ public class RippleMap : HKBehaviour {
 				// Each channel scales height by splashForce / 2 with factors 0.5, 0.3 and 1;
 				// height 100 with splashForce 2 gives red 50, green 30 and blue 100. Results
 				// outside 0 to 255 are not clamped before the byte cast.
-				newBuffer[x+y*width] = new Color32((byte)(buffer[x,y]/2f * splashForce * 0.5f), (byte)(buffer[x,y]/2f * splashForce * 0.3f), (byte)(buffer[x,y]/2f * splashForce), (byte)255);
+				newBuffer[x+y*width] = new Color32((byte)(buffer[x,y]/2f * splashForce * 0.5f), (byte)(buffer[x,y]/2f * splashForce * 0.3f), (byte)(buffer[x,y]/2f * splashForce), 255);
 			}
 		}
 
@@ -144,7 +144,7 @@ public class RippleMap : HKBehaviour {
 				
 				// Subtracts one thirty-second of the value with an arithmetic shift; 64 becomes
 				// 62, and positive values under 32 are unchanged.
-				destination[i, j] -= (int)(destination[i, j] >> 5);
+				destination[i, j] -= destination[i, j] >> 5;
 			}
 		}
 		
