@@ -223,7 +223,7 @@ public class GamepadHUD : HKBehaviour
 		// The camera sits 110 units above the tracker's path point for this player, not above the
 		// player's own transform. Rolling by minus the path yaw keeps the path heading pointing up
 		// on screen.
-		camPos = tracker.GetPosAlongPath(player.id) + 110 * Vector3.up;
+		camPos = tracker.GetPosAlongPath(player.id) + Prefs.GAMEPAD_CAM_DIST * Vector3.up;
 		camRot = Quaternion.Euler(90, 0, 0) * Quaternion.Euler(-pathForwardAngle * Vector3.forward);
 
 		pos = sceneCam.transform.position;
