@@ -51,8 +51,8 @@ public sealed class Gate : HKBehaviour
 		visible = true;
 		
 		iTween.Stop(gameObject);
-		gameObject.transform.localScale = Vector3.one * 20.0f;
-		gameObject.ScaleTo(Vector3.one, 1.0f, 0.0f);
+		gameObject.transform.localScale = Vector3.one * Prefs.GATE_SCALE_VALUE;
+		gameObject.ScaleTo(Vector3.one, Prefs.GATE_SCALE_TIME, 0.0f);
 		gameObject.ColorTo(Color.white, 1.0f, 0.0f);
 	}
 	
