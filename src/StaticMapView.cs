@@ -53,12 +53,12 @@ public sealed class StaticMapView : HKBehaviour {
         });
     }
 
-    private UISprite InstantiateAvatar(int i) {
-        var d = PersistentData.Sing;
-        UISprite avatar = d.GetAvatarHead(d.players[i].Character).InstantiateToParentLocal(transform);
+    private UISprite InstantiateAvatar(int playerId) {
+        var data = PersistentData.Sing;
+        UISprite avatar = data.GetAvatarHead(data.players[playerId].Character).InstantiateToParentLocal(transform);
         avatar.transform.localScale *= .8f;
-        avatar.depth = 10 - i;
-        avatar.name = "Player " + i + " - Avatar";
+        avatar.depth = 10 - playerId;
+        avatar.name = "Player " + playerId + " - Avatar";
 
         return avatar;
     }
