@@ -379,7 +379,7 @@ public sealed class PlayerHUD : HKBehaviour {
         }
         else {
             //Formatted lose message
-            countdown.text = string.Format(LocalisationUtility.GetLabel(LabelID.LoseMessagePrefix), ((int)e.Value.position).Ordinal());
+            countdown.text = string.Format(LocalisationUtility.GetLabel(LabelID.LoseMessagePrefix), e.Value.position.Ordinal());
         }
         countdown.gameObject.SetActive(true);
         TweenAlpha.Begin(countdown.gameObject, 0, 1);
