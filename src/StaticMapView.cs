@@ -29,8 +29,8 @@ public sealed class StaticMapView : HKBehaviour {
         map = mapPrefab.InstantiateToParentLocal(transform);
         map.MakePixelPerfect();
         map.transform.localScale *= map.transform.localScale.x > map.transform.localScale.y
-            ? 256f / map.transform.localScale.x
-            : 256f / map.transform.localScale.y;
+            ? Prefs.MAP_SIZE / map.transform.localScale.x
+            : Prefs.MAP_SIZE / map.transform.localScale.y;
 
         players = this.FindMany<Player>().ToList();
 
@@ -69,7 +69,7 @@ public sealed class StaticMapView : HKBehaviour {
 
         Vector3 pivotOffset = pivot.OffsetFromCenter();
         Vector3 mapOffset = (mapOnlyRotationOffset * rotationOffset * map.transform.localScale).Abs() +
-            -20f * Vector3.one;
+            Prefs.MAP_PADDING * Vector3.one;
         mapOffset = mapOffset.ScaleBy(pivotOffset);
 
         map.transform.localRotation = mapOnlyRotationOffset * rotationOffset;
