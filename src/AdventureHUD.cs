@@ -113,7 +113,7 @@ public sealed class AdventureHUD : HKBehaviour
 		var humanPlayers = new System.Collections.Generic.List<PlayerData>();
 
 		// Scans the first ten player slots, so data.players must hold at least ten entries.
-		for (int i = 0; i < 10; i++)
+		for (int i = 0; i < Prefs.NUM_RACERS; i++)
 		{
 			if (data.players[i].type == PlayerType.Human)
 				humanPlayers.Add(data.players[i]);
@@ -220,7 +220,7 @@ public sealed class AdventureHUD : HKBehaviour
 			countdownTime += Time.deltaTime;
 			// Counts down by whole seconds: 0.4 s gives 3, 1.2 s gives 2, and 3.0 s gives 0, which
 			// switches to the Go message and a one-second fade.
-			int	integer = 3 - Mathf.FloorToInt(countdownTime);
+			int	integer = Prefs.COUNTDOWN_IN_SECONDS - Mathf.FloorToInt(countdownTime);
 
 			// lastInteger starts at 0, so the first frame (value 3) always updates. After that,
 			// the text and punch only fire when the second changes.

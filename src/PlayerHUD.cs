@@ -78,7 +78,7 @@ public sealed class PlayerHUD : HKBehaviour {
             }
 
             countdownTime += Time.deltaTime;
-            int integer = 3 - Mathf.FloorToInt(countdownTime);
+            int integer = Prefs.COUNTDOWN_IN_SECONDS - Mathf.FloorToInt(countdownTime);
 
             //Update only if the number has changed
             if(integer != lastInteger) {
@@ -117,7 +117,7 @@ public sealed class PlayerHUD : HKBehaviour {
 
         //Only counting local players, since we're not going to support online split-screen.
         var localPlayerDataItems = new List<PlayerData>();
-        for(int i = 0; i < 10; i++)
+        for(int i = 0; i < Prefs.NUM_RACERS; i++)
             if(data.players[i].type == PlayerType.Human)
                 localPlayerDataItems.Add(data.players[i]);
 
