@@ -142,23 +142,23 @@ public sealed class PlayerHUD : HKBehaviour {
                 lap.font = smallFont;
                 bestlap.font = smallFont;
                 timer.font = smallFont;
-                powerupAnchor.transform.localScale *= 0.75f;
-                positionAnchor.transform.localScale *= 0.75f;
-                lapInfoAnchor.transform.localScale *= 0.75f;
+                powerupAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                positionAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                lapInfoAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
                 if(playerData == localPlayerDataItems[0]) {
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.up.ScaleBy(halfBounds);
                     OffsetToPivots(
                         UIWidget.Pivot.TopLeft,
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.TopRight,
-                        powerOffset: Vector3.up * halfBounds.y * 2 / 0.75f);
+                        powerOffset: Vector3.up * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else {
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.down.ScaleBy(halfBounds);
                     OffsetToPivots(
                         UIWidget.Pivot.TopLeft,
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.BottomRight,
-                        posOffset: Vector3.down * halfBounds.y * 2 / 0.75f);
+                        posOffset: Vector3.down * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 }
                 break;
             }
@@ -168,38 +168,38 @@ public sealed class PlayerHUD : HKBehaviour {
                 lap.font = smallFont;
                 bestlap.font = smallFont;
                 timer.font = smallFont;
-                powerupAnchor.transform.localScale *= 0.75f;
-                positionAnchor.transform.localScale *= 0.75f;
-                lapInfoAnchor.transform.localScale *= 0.75f;
+                powerupAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                positionAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                lapInfoAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
                 if(playerData == localPlayerDataItems[2]) { //Bottom half
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.down.ScaleBy(halfBounds);
                     OffsetToPivots(
                         UIWidget.Pivot.TopLeft,
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.BottomRight,
-                        posOffset: Vector3.down * halfBounds.y * 2 / 0.75f);
+                        posOffset: Vector3.down * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else if(playerData == localPlayerDataItems[0]) {
                     countdown.font = smallHeaderFont;
-                    countdown.transform.localScale *= 0.75f;
+                    countdown.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.up.ScaleBy(halfBounds)
                         + Vector3.left.ScaleBy(halfBounds);
                     OffsetToPivots(
                         UIWidget.Pivot.TopLeft,
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.TopRight,
-                        powerOffset: Vector3.up * halfBounds.y * 2 / 0.75f,
-                        lapInfoOffset: Vector3.left * halfBounds.x * 2 / 0.75f);
+                        powerOffset: Vector3.up * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
+                        lapInfoOffset: Vector3.left * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else {
                     countdown.font = smallHeaderFont;
-                    countdown.transform.localScale *= 0.75f;
+                    countdown.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.up.ScaleBy(halfBounds)
                         + Vector3.right.ScaleBy(halfBounds);
                     OffsetToPivots(
                         UIWidget.Pivot.TopRight,
                         UIWidget.Pivot.BottomRight,
                         UIWidget.Pivot.TopLeft,
-                        powerOffset: Vector3.up * halfBounds.y * 2 / 0.75f,
-                        lapInfoOffset: Vector3.right * halfBounds.x * 2 / 0.75f);
+                        powerOffset: Vector3.up * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
+                        lapInfoOffset: Vector3.right * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 }
                 break;
             }
@@ -210,10 +210,10 @@ public sealed class PlayerHUD : HKBehaviour {
                 bestlap.font = smallFont;
                 timer.font = smallFont;
                 countdown.font = smallHeaderFont;
-                powerupAnchor.transform.localScale *= 0.75f;
-                positionAnchor.transform.localScale *= 0.75f;
-                lapInfoAnchor.transform.localScale *= 0.75f;
-                countdown.transform.localScale *= 0.75f;
+                powerupAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                positionAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                lapInfoAnchor.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
+                countdown.transform.localScale *= Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER;
                 if(playerData == localPlayerDataItems[0]) { //Top left
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.up.ScaleBy(halfBounds)
                         + Vector3.left.ScaleBy(halfBounds);
@@ -222,8 +222,8 @@ public sealed class PlayerHUD : HKBehaviour {
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.TopRight,
                         Vector3.zero,
-                        Vector3.up * halfBounds.y * 2 / 0.75f,
-                        Vector3.left * halfBounds.x * 2 / 0.75f);
+                        Vector3.up * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
+                        Vector3.left * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else if(playerData == localPlayerDataItems[1]) {
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.up.ScaleBy(halfBounds)
                         + Vector3.right.ScaleBy(halfBounds);
@@ -232,8 +232,8 @@ public sealed class PlayerHUD : HKBehaviour {
                         UIWidget.Pivot.BottomRight,
                         UIWidget.Pivot.TopLeft,
                         Vector3.zero,
-                        Vector3.up * halfBounds.y * 2 / 0.75f,
-                        Vector3.right * halfBounds.x * 2 / 0.75f);
+                        Vector3.up * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
+                        Vector3.right * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else if(playerData == localPlayerDataItems[2]) {
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.down.ScaleBy(halfBounds)
                         + Vector3.left.ScaleBy(halfBounds);
@@ -241,9 +241,9 @@ public sealed class PlayerHUD : HKBehaviour {
                         UIWidget.Pivot.TopLeft,
                         UIWidget.Pivot.BottomLeft,
                         UIWidget.Pivot.BottomRight,
-                        Vector3.down * halfBounds.y * 2 / 0.75f,
+                        Vector3.down * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
                         Vector3.zero,
-                        Vector3.left * halfBounds.x * 2 / 0.75f);
+                        Vector3.left * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 } else {
                     countdown.transform.localPosition = finishPanel.transform.localPosition = Vector3.down.ScaleBy(halfBounds)
                         + Vector3.right.ScaleBy(halfBounds);
@@ -251,9 +251,9 @@ public sealed class PlayerHUD : HKBehaviour {
                         UIWidget.Pivot.TopRight,
                         UIWidget.Pivot.BottomRight,
                         UIWidget.Pivot.BottomLeft,
-                        Vector3.down * halfBounds.y * 2 / 0.75f,
+                        Vector3.down * halfBounds.y * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER,
                         Vector3.zero,
-                        Vector3.right * halfBounds.x * 2 / 0.75f);
+                        Vector3.right * halfBounds.x * 2 / Prefs.MULTIPLAYER_HUD_SCALE_DOWN_MULTIPLIER);
                 }
                 break;
             }
