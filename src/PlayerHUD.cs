@@ -451,7 +451,7 @@ public sealed class PlayerHUD : HKBehaviour {
 
         powerup.MakePixelPerfect();
         //Scale to 150 wide.
-        powerup.transform.localScale *= 150 / powerup.transform.localScale.x;
+        powerup.transform.localScale *= Prefs.POWERUP_SIZE / powerup.transform.localScale.x;
         powerup.transform.localScale = powerup.transform.localScale.ScaleBy(powerup.transform.parent.localScale);
     }
 
@@ -478,10 +478,10 @@ public sealed class PlayerHUD : HKBehaviour {
         if(time > 0.85f && pos != lastPositionHeld) {
             time = 0; //Just presented a new position label to the user, stop oscillating
             //Punch the position label if the player moved into a new position
-            Vector3 punch = Vector3.one * 30;
+            Vector3 punch = Vector3.one * Prefs.PLAYER_POS_BOUNCE;
             int sign = (pos == 1) ? 0 : 1;
             position.gameObject.transform.localScale = originalPosScale;
-            position.gameObject.PunchScale(punch * sign, 0.75f * sign);
+            position.gameObject.PunchScale(punch * sign, Prefs.PLAYER_POS_BOUNCE_TIME * sign);
 
             position.text = pos.Ordinal();
             lastPositionHeld = pos;
@@ -492,7 +492,7 @@ public sealed class PlayerHUD : HKBehaviour {
             else
                 StartCoroutine("FadePosToWhite");
         } else if(pos == 1) { //Still holding first, should oscillate
-            position.gameObject.ScaleUpdate(originalPosScale + 30 * Mathf.Abs(Mathf.Sin(time / 0.75f)) * Vector3.one, 1.5f);
+            position.gameObject.ScaleUpdate(originalPosScale + Prefs.PLAYER_POS_BOUNCE * Mathf.Abs(Mathf.Sin(time / 0.75f)) * Vector3.one, 1.5f);
         }
     }
 
