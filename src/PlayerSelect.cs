@@ -16,9 +16,9 @@ public sealed class PlayerSelect : MenuPanel
         get { return Menus.PlayerSelect; }
     }
 
-    public override void Show(int i)
+    public override void Show(int delta)
     {
-        base.Show(i);
+        base.Show(delta);
         UICamera.selectedObject = null;
         MenuUtility.InstantiatePlayers(playerPrefab, playersContainer);
         MenuUtility.InstantiateCharacterOptions(characterPrefab, charactersContainer);

@@ -31,9 +31,9 @@ public sealed class TourSelect : MenuPanel
 
     public override Menus MenuType { get { return Menus.TourSelect | Menus.TrackSelect; } }
 
-    public override void Show(int i1)
+    public override void Show(int delta)
     {
-        base.Show(i1);
+        base.Show(delta);
 
         MenuUtility.InstantiatePlayers(playerPrefab, playersContainer);
 

@@ -20,9 +20,9 @@ public sealed class VehicleSelect : MenuPanel
         get { return Menus.VehicleSelect; }
     }
 
-    public override void Show(int i)
+    public override void Show(int delta)
     {
-        base.Show(i);
+        base.Show(delta);
         // First throws if selectedTracks is empty.
         PersistentData.Sing.VehicleMode = PersistentData.Sing.selectedTracks.First().mode;
         MenuUtility.InstantiateVehicles(this.vehicle, playersContainer);
