@@ -12,7 +12,7 @@ public abstract class Option : MonoBehaviour
 
     protected void Display()
     {
-        var collider = this.GetComponent<UIButtonColor>();
+        var button = this.GetComponent<UIButtonColor>();
         OnUnlock();
 
         if (locked)
@@ -21,12 +21,12 @@ public abstract class Option : MonoBehaviour
             background.alpha = 0.5f;
             foreground.alpha = 1.0f;
             costLabel.alpha = 1.0f;
-            collider.defaultColor = new Color(
-                collider.defaultColor.r,
-                collider.defaultColor.g,
-                collider.defaultColor.b,
+            button.defaultColor = new Color(
+                button.defaultColor.r,
+                button.defaultColor.g,
+                button.defaultColor.b,
                 0.5f);
-            collider.enabled = false;
+            button.enabled = false;
         }
         else
         {
@@ -34,12 +34,12 @@ public abstract class Option : MonoBehaviour
             foreground.alpha = 1.0f;
             background.alpha = 1.0f;
             costLabel.alpha = 0.0f;
-            collider.defaultColor = new Color(
-                collider.defaultColor.r,
-                collider.defaultColor.g,
-                collider.defaultColor.b,
+            button.defaultColor = new Color(
+                button.defaultColor.r,
+                button.defaultColor.g,
+                button.defaultColor.b,
                 1.0f);
-            collider.enabled = true;
+            button.enabled = true;
         }
 
         foreground.MakePixelPerfect();
