@@ -196,14 +196,14 @@ public sealed class MissionSelect : MenuPanel
 
         var data = PersistentData.Sing;
 
-        int num;
+        int starCount;
         if (data.players[0].missionScores.Count > mission)
-            num = data.players[0].missionScores[mission];
-        else num = 0;
+            starCount = data.players[0].missionScores[mission];
+        else starCount = 0;
 
         // set ratings
         stars.ForEach(i => i.spriteName = "starEmpty");
-        stars.Take(num).ForEach(i => i.spriteName = "star");
+        stars.Take(starCount).ForEach(i => i.spriteName = "star");
 
 		title.text = LocalisationUtility.GetAdventureTypeName(missionTypeAssociations[mission]);		
 		info.text = LocalisationUtility.GetAdventureDescription(missionTypeAssociations[mission]);
