@@ -93,21 +93,21 @@ public static class MenuUtility
         }
     }
 
-    private static void ArrangePlayer(int num, int index, GameObject obj, bool isCharacter)
+    private static void ArrangePlayer(int playerCount, int index, GameObject obj, bool isCharacter)
     {
         int pos = index + 1;
 
         obj.transform.localPosition = Vector3.zero;
 
-        if (num > 1)
+        if (playerCount > 1)
         {
-            if (num != 3 || pos != 3)
+            if (playerCount != 3 || pos != 3)
                 obj.transform.localPosition += Vector3.right * PLAYER_HORIZONTAL_SPACING * (pos % 2 == 0 ? 1 : -1);
         }
 
-        if (num > 2)
+        if (playerCount > 2)
             obj.transform.localPosition += Vector3.up * PLAYER_VERTICAL_SPACING * (pos > 2 ? -1 : 1);
-        else if (num == 1 && isCharacter)
+        else if (playerCount == 1 && isCharacter)
             obj.transform.localPosition += Vector3.up * PLAYER_VERTICAL_SPACING * -0.5f;
     }
 
