@@ -144,7 +144,7 @@ public sealed class CharacterVehicleSelection : ModelDisplay
         lastDisplayedVehicle = vehicle;
     }
 
-    private void UpdateVehiclePaint(VehicleDesign vehicle, GameObject charModel)
+    private void UpdateVehiclePaint(VehicleDesign vehicle, GameObject vehicleModel)
     {
         PersistentData persist = PersistentData.Sing;
         Material material = (Material)Instantiate(persist.GetVehicleMaterial(persist.VehicleMode, vehicle,
@@ -152,7 +152,7 @@ public sealed class CharacterVehicleSelection : ModelDisplay
         material.shader = Shader.Find("Custom/Specular Transparent");
         material.SetColor("_Color", new Color(0.6509804f, 0.6509804f, 0.6509804f));
         material.SetColor("_Specular", new Color(0.6509804f, 0.6509804f, 0.6509804f));
-        charModel.GetComponentsInChildren<Renderer>().ForEach(r => r.material = material);
+        vehicleModel.GetComponentsInChildren<Renderer>().ForEach(r => r.material = material);
     }
 
     private void Update()
