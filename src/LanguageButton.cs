@@ -31,7 +31,7 @@ public class LanguageButton : MonoBehaviour
         {
             LocalisationUtility.Language = Language.English;
         }
-        else if (LocalisationUtility.Language == 0)
+        else if (LocalisationUtility.Language == Language.English)
         {
             LocalisationUtility.Language = Language.CastilianSpanish;
         }
