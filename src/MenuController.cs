@@ -115,9 +115,9 @@ public sealed class MenuController : MonoBehaviour
 		TweenAlpha.Begin (this.mainMenuBackground.gameObject, 0.5f, menuShowing);
 		TweenAlpha.Begin (this.wallpaper.gameObject, 0.5f, 1 - menuShowing);
 
-		var trackPreview = (menuType & (Menus.Tracks | Menus.Quickrace | Menus.TrackInfo | Menus.Storybook)) > 0 ? 1 : 0;
-		TweenAlpha.Begin(this.trackPreview.gameObject, 0.5f, trackPreview);
-		if (trackPreview == 1 && persistentData.selectedTracks.Count > 0)
+		var trackPreviewAlpha = (menuType & (Menus.Tracks | Menus.Quickrace | Menus.TrackInfo | Menus.Storybook)) > 0 ? 1 : 0;
+		TweenAlpha.Begin(this.trackPreview.gameObject, 0.5f, trackPreviewAlpha);
+		if (trackPreviewAlpha == 1 && persistentData.selectedTracks.Count > 0)
 		{
 			this.trackPreview.spriteName = "TP" + persistentData.CurrentTrack.trackNumber;
 		}
