@@ -55,21 +55,21 @@ public sealed class VehicleSelect : MenuPanel
             {
                 if (InputManager.MenuBackButton((uint)i) || (i == 0 && (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Backspace))))
                 {
-                    CharacterVehicleSelection costumeSelector = selectionInputControllers.First(c => c.player == i);
+                    CharacterVehicleSelection vehicleSelector = selectionInputControllers.First(c => c.player == i);
                     // Complete goes back to MaterialSelect, re-selecting the current vehicle so
                     // its material choices show again.
-                    if (costumeSelector.state == ModelDisplay.MenuState.Complete)
+                    if (vehicleSelector.state == ModelDisplay.MenuState.Complete)
                     {
-                        costumeSelector.state = ModelDisplay.MenuState.MaterialSelect;
-                        costumeSelector.Select(costumeSelector.Vehicle);
+                        vehicleSelector.state = ModelDisplay.MenuState.MaterialSelect;
+                        vehicleSelector.Select(vehicleSelector.Vehicle);
                         // Puts that player's menu focus back on their selection.
                         this.Find<MultiInputController>().SetSelection(i);
                     }
-                    else if (costumeSelector.state == ModelDisplay.MenuState.MaterialSelect)
+                    else if (vehicleSelector.state == ModelDisplay.MenuState.MaterialSelect)
                     {
-                        costumeSelector.HideArrows();
-                        costumeSelector.state = ModelDisplay.MenuState.ModelSelect;
-                        VehicleOption selectedOption = this.FindMany<VehicleOption>().First(c => c.vehicle == costumeSelector.Vehicle);
+                        vehicleSelector.HideArrows();
+                        vehicleSelector.state = ModelDisplay.MenuState.ModelSelect;
+                        VehicleOption selectedOption = this.FindMany<VehicleOption>().First(c => c.vehicle == vehicleSelector.Vehicle);
 
                         this.Find<MultiInputController>().SetSelection(i);
                     }
