@@ -109,17 +109,17 @@ public sealed class CharacterCostumeSelection : ModelDisplay {
 			return;
 		}
 
-		var simular = displayList.ToList();
-		simular.Sort((p1, p2) => {
+		var selections = displayList.ToList();
+		selections.Sort((p1, p2) => {
 			if (p1.player != p2.player) return p1.player < p2.player ? -1 : 1;
 			return 0;
 		});
 
-		int pos = simular.SkipWhile(p => p.player != player).Count(p => p.Character == Character);
+		int pos = selections.SkipWhile(p => p.player != player).Count(p => p.Character == Character);
 
 		float side = (int)Character > 4 ? -1 : 1;
 
-		var trans = indicatorBar.transform.localPosition;
+		var barPosition = indicatorBar.transform.localPosition;
 		indicatorBar.transform.localPosition = Vector3.zero;
 
 		playerIndicatorInstance = indicator.InstantiateToParentLocal(transform);
@@ -127,7 +127,7 @@ public sealed class CharacterCostumeSelection : ModelDisplay {
 		playerIndicatorInstance.transform.parent = charButton.transform;
 		playerIndicatorInstance.transform.localPosition =
 			(charButton.background.transform.localScale.y * .5f + 16.0f * pos) * Vector3.up * side;
-		indicatorBar.transform.localPosition = trans;
+		indicatorBar.transform.localPosition = barPosition;
 	}
 
 	public void Show(Character character, int costume = -1) {
