@@ -193,18 +193,18 @@ public sealed class IngameMenuController : MonoBehaviour {
   }
 
   void UpdatePanelLayout() {
-    int t = MenuHistory.Count > 1 ? 0 : 1;
-    int b = PersistentData.Sing.IngameMenu == IngameMenus.Game || PersistentData.Sing.IngameMenu == IngameMenus.Intro
+    int hideBack = MenuHistory.Count > 1 ? 0 : 1;
+    int disperse = PersistentData.Sing.IngameMenu == IngameMenus.Game || PersistentData.Sing.IngameMenu == IngameMenus.Intro
               ? 1
               : 0;
-    backNav.gameObject.MoveTo(backNavDefault + 500 * t * Vector3.left + DISPERSE_DISTANCE * b* Vector3.down, 0.5f, 0);
-    bottomBar.gameObject.MoveTo(bottomBarDefault + 500 * t * Vector3.left + DISPERSE_DISTANCE * b * Vector3.down, 0.5f,
+    backNav.gameObject.MoveTo(backNavDefault + 500 * hideBack * Vector3.left + DISPERSE_DISTANCE * disperse * Vector3.down, 0.5f, 0);
+    bottomBar.gameObject.MoveTo(bottomBarDefault + 500 * hideBack * Vector3.left + DISPERSE_DISTANCE * disperse * Vector3.down, 0.5f,
                                 0);
-    bottomTab.gameObject.MoveTo(bottomTabDefault + 500 * t * Vector3.left + DISPERSE_DISTANCE * b * Vector3.down, 0.5f,
+    bottomTab.gameObject.MoveTo(bottomTabDefault + 500 * hideBack * Vector3.left + DISPERSE_DISTANCE * disperse * Vector3.down, 0.5f,
                                 0);
-    title.gameObject.MoveTo(titleDefault + Vector3.up * b * DISPERSE_DISTANCE, 0.5f, 0);
-    topBar.MoveTo(topBarDefault + Vector3.up * b* DISPERSE_DISTANCE, 0.5f, 0);
-    topTab.MoveTo(topTabDefault + Vector3.up * b* DISPERSE_DISTANCE, 0.5f, 0);
+    title.gameObject.MoveTo(titleDefault + Vector3.up * disperse * DISPERSE_DISTANCE, 0.5f, 0);
+    topBar.MoveTo(topBarDefault + Vector3.up * disperse * DISPERSE_DISTANCE, 0.5f, 0);
+    topTab.MoveTo(topTabDefault + Vector3.up * disperse * DISPERSE_DISTANCE, 0.5f, 0);
   }
 
   public void SetTitle(string titleName) {
