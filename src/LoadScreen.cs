@@ -46,8 +46,8 @@ public class LoadScreen : MonoBehaviour
 
 	private static float CycleEllipsis(float time)
 	{
-		float delay = time + Time.deltaTime * 5;
-		if (Mathf.CeilToInt(delay) > Mathf.CeilToInt(time))
+		float newTime = time + Time.deltaTime * 5;
+		if (Mathf.CeilToInt(newTime) > Mathf.CeilToInt(time))
 		{
 			ellipsis = (ellipsis + 1) % 3;
 			string s = "Loading";
@@ -55,7 +55,7 @@ public class LoadScreen : MonoBehaviour
 				s += ".";
 			singleton.loadingLabel.text = s;
 		}
-		time = delay;
+		time = newTime;
 		return time;
 	}
 
