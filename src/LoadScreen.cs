@@ -55,8 +55,7 @@ public class LoadScreen : MonoBehaviour
 				s += ".";
 			singleton.loadingLabel.text = s;
 		}
-		time = newTime;
-		return time;
+		return newTime;
 	}
 
 	private void UpdateProgress(float progress)
