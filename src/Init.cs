@@ -26,7 +26,7 @@ private UIRoot uiRoot;
     uiRoot = this.Find<UIRoot>();
     Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
-    Application.targetFrameRate = 60;
+    Application.targetFrameRate = Prefs.TARGET_FPS;
 
     IAP.init("YOUR_BILLING_PUBLIC_KEY");
     StartCoroutine("IntroAnimation");
