@@ -416,7 +416,7 @@ public class PersistentData : MonoBehaviour
 			aiVehicle = (VehicleDesign)(i % (Enum.GetValues(typeof(VehicleDesign)).Length - 1)),
 			aiCharacter = (Character)(i % (Enum.GetValues(typeof(Character)).Length - 1)),
 			controllerChannel = (uint)i,
-			ControllerType = 8u,
+			ControllerType = InputManager.TOUCH,
 			avatarMaterials = new SerializableDictionary<Character, int>(),
 			vehicleMaterials = new SerializableDictionary<VehicleMode, SerializableDictionary<VehicleDesign, int>>(),
 			lapInfo = new SerializableDictionary<string, LapInfo>(),

@@ -118,7 +118,7 @@ public class PlayerData
     public uint ControllerType
 	{
 		get { 
-			return 8u;
+			return InputManager.TOUCH;
 		} 
 		set { 
 #pragma warning disable 612, 618
