@@ -138,7 +138,7 @@ public class PersistentData : MonoBehaviour
 	
 	void Update()
 	{
-		for(uint i = 0; i < 4; i++)
+		for(uint i = 0; i < Prefs.MAX_HUMAN_RACERS; i++)
 		{
 		InputManager.CheckConnection(i);
 		}
@@ -224,7 +224,7 @@ public class PersistentData : MonoBehaviour
 	{
 		bool rewriteFile = false;
 		
-		players = new List<PlayerData>(10);
+		players = new List<PlayerData>(Prefs.NUM_RACERS);
 		
 		//Retrieve the primary player
 		for(int i = 0; i < 1; i++)
@@ -270,7 +270,7 @@ public class PersistentData : MonoBehaviour
 		}
 		
 		//Fill the rest of the array
-		for(uint i = 1; i < 10; i ++)
+		for(uint i = 1; i < Prefs.NUM_RACERS; i ++)
 		{
 			players.Add(ConstructPlayer((int)i));
 		}
@@ -387,10 +387,10 @@ public class PersistentData : MonoBehaviour
 
 	public void ClearPlayerData()
 	{
-		players = new List<PlayerData>(10);
+		players = new List<PlayerData>(Prefs.NUM_RACERS);
 		
 		//Fill the array
-		for(int i = 0; i < 10; i ++)
+		for(int i = 0; i < Prefs.NUM_RACERS; i ++)
 		{
 			players.Add(ConstructPlayer(i));
 		}
@@ -459,7 +459,7 @@ public class PersistentData : MonoBehaviour
 			user.lapInfo.Add(key, tempLap);
 		}
 		
-		for (int index = 0; index < 4; index++)
+		for (int index = 0; index < Prefs.NUM_TOURS; index++)
 		{
 			user.tourScores.Add(0);
 		}
