@@ -545,7 +545,7 @@ public class PersistentData : MonoBehaviour
 	
 	public Material GetAvatarMaterial(Character character, int index)
 	{
-		int computedIndex = (int)character * 3 + index % 3;
+		int computedIndex = (int)character * Prefs.COSTUMES_PER_CHARACTER + index % Prefs.COSTUMES_PER_CHARACTER;
 		EnsureMaterialExists(computedIndex, avatarMaterials);
 		
 		return avatarMaterials[computedIndex];
@@ -553,7 +553,7 @@ public class PersistentData : MonoBehaviour
 	
 	public void SetAvatarMaterial(Character character, int index, Material mat)
 	{
-		int computedIndex = (int)character * 3 + index % 3;
+		int computedIndex = (int)character * Prefs.COSTUMES_PER_CHARACTER + index % Prefs.COSTUMES_PER_CHARACTER;
 		EnsureMaterialExists(computedIndex, avatarMaterials);
 		
 		avatarMaterials[computedIndex] = mat;
@@ -561,7 +561,7 @@ public class PersistentData : MonoBehaviour
 	
 	public Material GetVehicleMaterial(VehicleMode vehicle, VehicleDesign design, int index)
 	{
-		int computedIndex = (int)vehicle * Enum.GetValues(typeof(VehicleDesign)).Length * 3 + (int)design * 3 + index % 3;
+		int computedIndex = (int)vehicle * Enum.GetValues(typeof(VehicleDesign)).Length * Prefs.VEHICLE_MAT_COUNT + (int)design * Prefs.VEHICLE_MAT_COUNT + index % Prefs.VEHICLE_MAT_COUNT;
 		EnsureMaterialExists(computedIndex, vehicleMaterials);
 		
 		return vehicleMaterials[computedIndex];
@@ -569,7 +569,7 @@ public class PersistentData : MonoBehaviour
 	
 	public void SetVehicleMaterial(VehicleMode vehicle, VehicleDesign design, int index, Material mat)
 	{
-		int computedIndex = (int)vehicle * Enum.GetValues(typeof(VehicleDesign)).Length * 3 + (int)design * 3 + index % 3;
+		int computedIndex = (int)vehicle * Enum.GetValues(typeof(VehicleDesign)).Length * Prefs.VEHICLE_MAT_COUNT + (int)design * Prefs.VEHICLE_MAT_COUNT + index % Prefs.VEHICLE_MAT_COUNT;
 		EnsureMaterialExists(computedIndex, vehicleMaterials);
 		
 		vehicleMaterials[computedIndex] = mat;
