@@ -163,7 +163,7 @@ public class PersistentData : MonoBehaviour
 	{
 		switch (playerNumber)
 		{
-			case (uint)0:
+			case 0:
 				if(player0Disconnected == false)
 				{
 					player0Disconnected = true;
@@ -175,7 +175,7 @@ public class PersistentData : MonoBehaviour
 					player0Disconnected = false;
 				}
 				break;
-			case (uint)1:
+			case 1:
 				if (player1Disconnected == false)
 				{
 					player1Disconnected = true;
@@ -187,7 +187,7 @@ public class PersistentData : MonoBehaviour
 					player1Disconnected = false;
 				}
 				break;
-			case (uint)2:
+			case 2:
 				if (player2Disconnected == false)
 				{
 					player2Disconnected = true;
@@ -199,7 +199,7 @@ public class PersistentData : MonoBehaviour
 					player2Disconnected = false;
 				}
 				break;
-			case (uint)3:
+			case 3:
 				if(player3Disconnected == false)
 				{
 					player3Disconnected = true;
@@ -408,7 +408,7 @@ public class PersistentData : MonoBehaviour
 		
 		PlayerData user = new PlayerData()
 		{
-			id = (int)i,
+			id = i,
 			position = i + 1,
 			type = (i < 1 ? PlayerType.Human : PlayerType.AI),
 			playerVehicles = vehiclesDict,
