@@ -129,7 +129,7 @@ public static class SaveSystem
         PlayerData result;
         using (TextReader reader = new StringReader(data))
         {
-            result = (PlayerData)(object)serializer.Deserialize(reader);
+            result = (PlayerData)serializer.Deserialize(reader);
         }
         return result;
     }
@@ -173,7 +173,7 @@ public static class SaveSystem
         PlayerData result;
         using (TextReader reader = new StringReader(data))
         {
-            result = (PlayerData)(object)serializer.Deserialize(reader);
+            result = (PlayerData)serializer.Deserialize(reader);
         }
         return result;
     }
