@@ -441,22 +441,14 @@ public class PersistentData : MonoBehaviour
 		
 		for (int lap = 1; lap <= 16; lap++)
 		{
-			LapInfo tempLap;
-			
-			tempLap = new LapInfo();
-			
 			string key = "Track " + (lap < 10 ? "0" : string.Empty) + lap;
-			user.lapInfo.Add(key, tempLap);
+			user.lapInfo.Add(key, new LapInfo());
 		}
 		
 		for (int lap = 1; lap <= Prefs.MISSION_COUNT; lap++)
 		{
-			LapInfo tempLap;
-			
-			tempLap = new LapInfo();
-			
 			string key = "Adventure " + (lap < 10 ? "0" : string.Empty) + lap;
-			user.lapInfo.Add(key, tempLap);
+			user.lapInfo.Add(key, new LapInfo());
 		}
 		
 		for (int index = 0; index < Prefs.NUM_TOURS; index++)
