@@ -439,15 +439,15 @@ public class PersistentData : MonoBehaviour
 			musicVolume = 1.0f
 		};
 		
-		for (int lap = 1; lap <= 16; lap++)
+		for (int track = 1; track <= 16; track++)
 		{
-			string key = "Track " + (lap < 10 ? "0" : string.Empty) + lap;
+			string key = "Track " + (track < 10 ? "0" : string.Empty) + track;
 			user.lapInfo.Add(key, new LapInfo());
 		}
 		
-		for (int lap = 1; lap <= Prefs.MISSION_COUNT; lap++)
+		for (int adventure = 1; adventure <= Prefs.MISSION_COUNT; adventure++)
 		{
-			string key = "Adventure " + (lap < 10 ? "0" : string.Empty) + lap;
+			string key = "Adventure " + (adventure < 10 ? "0" : string.Empty) + adventure;
 			user.lapInfo.Add(key, new LapInfo());
 		}
 		
