@@ -59,9 +59,7 @@ public static class InputManager
             return true;
         }
 
-        if (Input.GetButtonDown("Powerup"))
-            return true;
-        return false;
+        return Input.GetButtonDown("Powerup");
     }
 
     public static bool PowerupGetButtonUp(uint playerNumber)
@@ -72,9 +70,7 @@ public static class InputManager
             return true;
         }
 
-        if (Input.GetButtonUp("Powerup"))
-            return true;
-        return false;
+        return Input.GetButtonUp("Powerup");
     }
 
     public static float GetHorizontalAxis(uint playerNumber)
