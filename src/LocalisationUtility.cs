@@ -47,16 +47,16 @@ public static class LocalisationUtility {
 				if (line.Trim().StartsWith("#"))
 					continue;
 
-				var outer = line.SplitExcelRow().ToList();
-				string name = outer.First();
-				outer = outer.Skip(1).ToList();
+				var columns = line.SplitExcelRow().ToList();
+				string name = columns.First();
+				columns = columns.Skip(1).ToList();
 
 				if (string.IsNullOrEmpty(name)) continue;
 
 				LabelID type = (LabelID)Enum.Parse(typeof(LabelID), name);
 
 				for (int i = 0; i < languages.Count(); i++) {
-					labels[languages[i]].Add(type, outer[i]);
+					labels[languages[i]].Add(type, columns[i]);
 				}
 			}
 		}
