@@ -29,16 +29,16 @@ public static class GameUtility {
 		AndroidJavaObject mWindowManager = activity.Call<AndroidJavaObject>("getWindowManager");
 		AndroidJavaObject display = mWindowManager.Call<AndroidJavaObject>("getDefaultDisplay");
 		display.Call("getMetrics", metrics); 
-		var DensityY = metrics.Get<int>("heightPixels");
-		var DensityX = metrics.Get<int>("widthPixels");
+		var PixelsY = metrics.Get<int>("heightPixels");
+		var PixelsX = metrics.Get<int>("widthPixels");
 		
 		var DpiX = metrics.Get<float>("xdpi");
 		var DpiY = metrics.Get<float>("ydpi");
 		
 		// Pixels divided by dots per inch give physical size; 1920 by 1080 pixels at 320 dpi is 6
 		// by 3.375 inches, a diagonal of about 6.9, which counts as a tablet because it exceeds 6.
-		var InchesX = DensityX / DpiX;
-		var InchesY = DensityY / DpiY;
+		var InchesX = PixelsX / DpiX;
+		var InchesY = PixelsY / DpiY;
 		
 		var EstimatedInchesCovered2 = (InchesX * InchesX) + (InchesY * InchesY);
 		// Calculate the diagonal in inches
