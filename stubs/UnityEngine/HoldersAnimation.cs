@@ -17,10 +17,10 @@ namespace UnityEngine
 		// Parameters by name; a shallow field copy (Instantiate) gets its own table at first use.
 		Dictionary<string, object> parameters = new Dictionary<string, object>();
 		Animator owner;
-		Dictionary<string, object> P { get { if ((object)owner != this) { parameters = new Dictionary<string, object>(parameters); owner = this; } return parameters; } }
-		public void SetBool(string name, bool value) => P[name] = value;
-		public void SetFloat(string name, float value) => P[name] = value;
-		public float GetFloat(string name) => P.TryGetValue(name, out var v) && v is float f ? f : 0f;
+		Dictionary<string, object> Parameters { get { if ((object)owner != this) { parameters = new Dictionary<string, object>(parameters); owner = this; } return parameters; } }
+		public void SetBool(string name, bool value) => Parameters[name] = value;
+		public void SetFloat(string name, float value) => Parameters[name] = value;
+		public float GetFloat(string name) => Parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
 	}
 
 	public class AnimationClip : Object
@@ -54,13 +54,13 @@ namespace UnityEngine
 		List<AnimationState> states = new List<AnimationState>();
 		Animation owner;
 		// A shallow field copy (Instantiate) gets its own states at first use.
-		List<AnimationState> S { get { if ((object)owner != this) { states = states.Select(s => s.Copy()).ToList(); owner = this; } return states; } }
-		public AnimationState this[string name] => S.Find(s => s.name == name);
-		public bool isPlaying => S.Any(s => s.enabled);
+		List<AnimationState> States { get { if ((object)owner != this) { states = states.Select(s => s.Copy()).ToList(); owner = this; } return states; } }
+		public AnimationState this[string name] => States.Find(s => s.name == name);
+		public bool isPlaying => States.Any(s => s.enabled);
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			var s = this[newName];
-			if (s == null) S.Add(s = new AnimationState { name = newName });
+			if (s == null) States.Add(s = new AnimationState { name = newName });
 			s.clip = clip;
 			s.wrapMode = clip.wrapMode;
 		}
@@ -69,12 +69,12 @@ namespace UnityEngine
 		{
 			var state = this[name];
 			if (state == null) return false;
-			foreach (var s in S) s.enabled = false;
+			foreach (var s in States) s.enabled = false;
 			state.time = 0f;
 			state.enabled = true;
 			return true;
 		}
-		public IEnumerator GetEnumerator() => S.ToList().GetEnumerator();
+		public IEnumerator GetEnumerator() => States.ToList().GetEnumerator();
 	}
 
 	public class ParticleSystem : Component
