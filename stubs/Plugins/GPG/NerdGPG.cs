@@ -80,9 +80,9 @@ public class NerdGPG {
 		// Loads asked for together are answered together: every slot's data is in before the first LoadComplete.
 		var done = answered.ToArray();
 		answered.Clear();
-		foreach (var slot in done) {
+		foreach (var result in done) {
 			EventHandler<EventArgs<KeyValuePair<int, bool>>> handler = LoadComplete;
-			if (handler != null) handler(this, new EventArgs<KeyValuePair<int, bool>>(slot));
+			if (handler != null) handler(this, new EventArgs<KeyValuePair<int, bool>>(result));
 		}
 	}
 }
