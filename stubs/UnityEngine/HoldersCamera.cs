@@ -49,7 +49,7 @@ namespace UnityEngine
 			return transform.position + transform.rotation * local;
 		}
 		public Vector3 ScreenToViewportPoint(Vector3 s) { Rect r = pixelRect; return new Vector3((s.x - r.x) / r.width, (s.y - r.y) / r.height, s.z); }
-		/// <summary>From the near plane through the screen point.</summary>
+		/// <summary>From the near plane through the viewport point.</summary>
 		public Ray ViewportPointToRay(Vector3 v)
 		{
 			Vector3 near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
