@@ -166,7 +166,7 @@ public class AdventureTests
 	}
 
 	[Theory, InlineData(MissionType.Gates, true), InlineData(MissionType.Discover, true), InlineData(MissionType.TimeAttack, false)]
-	public void CollectGatesAndDiscoverEndAtTheirTimeoutTimeAttackRunsOn(MissionType type, bool timesOut)
+	public void GatesAndDiscoverEndAtTheirTimeoutTimeAttackRunsOn(MissionType type, bool timesOut)
 	{
 		var ends = new List<AdventureState>();
 		var tracker = Held(type, ends);
