@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Object = UnityEngine.Object;
 
 public class IngameTests
 {
@@ -30,7 +29,7 @@ public class IngameTests
 	static StartingLine Racing(Mode mode = Mode.QuickPlay, Action<PersistentData> setup = null)
 	{
 		Scene.IngameRace(mode, setup);
-		var line = Object.FindObjectOfType(typeof(StartingLine)) as StartingLine;
+		var line = Scene.Find<StartingLine>();
 		Scene.Frames(20);
 		Click(Scene.All<IngameMenuPanel>().Single(), "button");
 		Assert.True(Scene.Until(() => Driving(line), 150));
@@ -41,7 +40,7 @@ public class IngameTests
 	public void TheRaceWaitsPausedBehindTheIntroOrInstructionsUntilContinue(Mode mode)
 	{
 		Scene.IngameRace(mode);
-		var line = Object.FindObjectOfType(typeof(StartingLine)) as StartingLine;
+		var line = Scene.Find<StartingLine>();
 		Scene.Frames(150);
 		Assert.True(line.IsPaused);
 		Assert.False(Driving(line));
@@ -80,7 +79,7 @@ public class IngameTests
 		Scene.NoExceptions();
 	}
 
-	static void Pause() => Click((PauseButton)Object.FindObjectOfType(typeof(PauseButton)));
+	static void Pause() => Click(Scene.Find<PauseButton>());
 
 	[Fact]
 	public void PauseStopsEveryBehaviourParticleSoundAndAnimationAndResumePlaysThemAgain()
@@ -151,7 +150,7 @@ public class IngameTests
 	public void BackStepsThroughTheInGameHistoryAndGameHidesTheMenus()
 	{
 		Racing();
-		var menus = (IngameMenuController)Object.FindObjectOfType(typeof(IngameMenuController));
+		var menus = Scene.Find<IngameMenuController>();
 		Pause();
 		Click(Shown<PauseMenu>(), "Settings");
 		Click(menus, "backNav");

@@ -369,7 +369,7 @@ public class RaceTests
 		Scene.Frames(35);
 		place(-12f, 0f);
 		Use(car, "Traffic Cone");
-		var cones = (TrafficCones)Object.FindObjectOfType(typeof(TrafficCones));
+		var cones = Scene.Find<TrafficCones>();
 		Assert.Equal(car.transform.position.z - 2.0, cones.transform.position.z, 2);
 		Assert.Equal(0.0, cones.transform.position.y, 3);
 		other.forwardVelocity = 8f;
@@ -488,7 +488,7 @@ public class RaceTests
 	{
 		var line = Scene.Race(VehicleMode.Water);
 		var boat = line.controllers[0];
-		var water = (Water)Object.FindObjectOfType(typeof(Water));
+		var water = Scene.Find<Water>();
 		water.renderer.sharedMaterial = new Material(Shader.Find("Water"));
 		water.gameObject.AddComponent<WaterCollision>();
 		water.gameObject.AddComponent<WaterAnimation>().speed = 0.5f;
@@ -536,7 +536,7 @@ public class RaceTests
 
 		Assert.True(Scene.Until(() => !late.enabled, 60));
 		Assert.True(late.GetComponent<HKAudioController>().IsAudioPlaying(0) && early.enabled && !early.GetComponent<HKAudioController>().IsAudioPlaying(0));
-		var sources = Object.FindObjectsOfType(typeof(HKAudioSource)).Cast<HKAudioSource>().ToList();
+		var sources = Scene.All<HKAudioSource>();
 		var engine = sources.First(s => s.originalAudioSourceTransform == boat.transform).GetComponent<AudioSource>();
 		var other = sources.First(s => s.originalAudioSourceTransform == line.controllers[5].transform);
 		Assert.InRange((other.transform.localPosition - (boat.transform.position - line.controllers[5].transform.position)).magnitude, 0f, 2f);
