@@ -99,8 +99,8 @@ public class IngameTests
 		Pause();
 		var menu = Shown<PauseMenu>();
 		Assert.Equal(menu.resume, UICamera.selectedObject);
-		var car = line.controllers[0].transform.position;
-		var still = (car, tracker.GetCurrentLapTime(0), flag["Wave"].time);
+		var carAt = line.controllers[0].transform.position;
+		var still = (carAt, tracker.GetCurrentLapTime(0), flag["Wave"].time);
 		Scene.Frames(30);
 		Assert.All(Scene.All<HKBehaviour>(), b => Assert.True(b.IsPaused));
 		Assert.All(sounds, a => Assert.False(a.isPlaying));
@@ -117,7 +117,7 @@ public class IngameTests
 		Assert.All(Scene.All<Animator>(), a => Assert.True(a.enabled));
 		Assert.True(fountain.isPlaying);
 		Assert.True(flag["Wave"].time > still.Item3 && tracker.GetCurrentLapTime(0) > still.Item2);
-		Assert.NotEqual(car, line.controllers[0].transform.position);
+		Assert.NotEqual(carAt, line.controllers[0].transform.position);
 		bell.DestroyAudioSource(0);
 		Scene.Frames(1);
 		Assert.False(bell);
