@@ -280,7 +280,7 @@ public class IngameTests
 		Scene.NoExceptions();
 	}
 
-	/// <summary>Rule tests: the saved data, awake, in the mode, with one track of the mode's kind.</summary>
+	/// <summary>Rule tests: the saved data, awake, in the mode, with one track of the mission type.</summary>
 	static PersistentData Rules(Mode mode, MissionType mission = MissionType.None)
 	{
 		Scene.Fresh();
