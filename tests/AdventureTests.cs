@@ -115,7 +115,7 @@ public class AdventureTests
 		Saved(tracker, "Adventure 03");
 		float best = players[0].lapInfo["Adventure 03"].bestTotalTime;
 		var record = players[0].mission3GhostPositions;
-		Assert.Equal(best / 0.2f, record.Count, 0.05f * record.Count);
+		Assert.Equal(best / Prefs.GHOST_RECORDING_INTERVAL, record.Count, 0.05f * record.Count);
 		Assert.Equal(record.Count, players[0].mission3GhostRotations.Count);
 		Assert.InRange(record[0][2], -3.5f, -2.5f);
 		Assert.InRange(record.Last()[2], -6f, 2f);

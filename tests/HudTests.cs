@@ -186,7 +186,7 @@ public class HudTests
 		Assert.True(Scene.Until(() => line.controllers[0].GetComponent<PlayerController>().enabled, 150));
 		Scene.Frames(30);
 		var tracker = line.Find<PositionTracker>();
-		Assert.InRange((pad.sceneCam.transform.position - tracker.GetPosAlongPath(0) - 110f * Vector3.up).magnitude, 0f, 1f);
+		Assert.InRange((pad.sceneCam.transform.position - tracker.GetPosAlongPath(0) - Prefs.GAMEPAD_CAM_DIST * Vector3.up).magnitude, 0f, 1f);
 		var heads = pad.guiCam.GetComponentsInChildren<UISprite>();
 		Assert.Equal(10, heads.Length);
 		var cam = pad.sceneCam.transform.position;
@@ -203,7 +203,7 @@ public class HudTests
 		Assert.InRange(Vector3.Angle(pad.sceneCam.transform.up, -Vector3.forward), 0f, 1f);
 		view.SendMessage("OnClick");
 		Scene.Frames(30);
-		Assert.InRange((pad.sceneCam.transform.position - tracker.GetPosAlongPath(0) - 110f * Vector3.up).magnitude, 0f, 3f);
+		Assert.InRange((pad.sceneCam.transform.position - tracker.GetPosAlongPath(0) - Prefs.GAMEPAD_CAM_DIST * Vector3.up).magnitude, 0f, 3f);
 		Func<bool> shown = () => hud.hudCamera.enabled && pad.guiCam.enabled && pad.sceneCam.enabled && pad.waterCam.enabled;
 		Assert.True(shown());
 		Data.IngameMenu = IngameMenus.Pause;

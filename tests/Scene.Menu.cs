@@ -27,8 +27,8 @@ public static partial class Scene
 		data.avatarUIModels = Models("Avatar UI", characters);
 		data.avatarModels = Models("Avatar", characters);
 		data.vehicleModels = Models("Vehicle", vehicles);
-		data.avatarMaterials = Enumerable.Range(0, characters * 3).Select(i => new Material(Shader.Find("Diffuse")) { name = "Costume " + i }).ToList();
-		data.vehicleMaterials = Enumerable.Range(0, vehicles * 3).Select(i => new Material(Shader.Find("Diffuse")) { name = "Paint " + i }).ToList();
+		data.avatarMaterials = Enumerable.Range(0, characters * Prefs.COSTUMES_PER_CHARACTER).Select(i => new Material(Shader.Find("Diffuse")) { name = "Costume " + i }).ToList();
+		data.vehicleMaterials = Enumerable.Range(0, vehicles * Prefs.VEHICLE_MAT_COUNT).Select(i => new Material(Shader.Find("Diffuse")) { name = "Paint " + i }).ToList();
 		return data;
 	}
 
@@ -83,7 +83,7 @@ public static partial class Scene
 				p.stars = Sprites(p, "Star", 3);
 				var modes = new List<VehicleMode> { VehicleMode.Land, VehicleMode.Water, VehicleMode.Air, VehicleMode.Land };
 				p.tourOneModes = p.tourTwoModes = p.tourThreeModes = p.tourFourModes = modes;
-				for (int i = 0; i < 4; i++)
+				for (int i = 0; i < Prefs.NUM_TOURS; i++)
 				{
 					var tour = Make<TourOption>(p.transform, "Tour " + (i + 1), o => { o.tour = (Tour)i; o.gameObject.AddComponent<UIButtonColor>(); });
 					typeof(TourSelect).GetField("tour" + (i + 1)).SetValue(p, tour.gameObject.AddComponent<UIButtonKeys>());
@@ -102,10 +102,10 @@ public static partial class Scene
 				p.missionOptionPrefab = Make<MissionOption>(null, "Mission", o => o.gameObject.AddComponent<UIButtonColor>());
 				p.playerAvatar = Make<CharacterCostumeSelection>(p.transform, "Avatar", d => { d.costumeSelectAnims = Anims(); d.isAdventure = true; });
 				p.stars = Sprites(p, "Star", 3);
-				p.missionCharacterAssociations = Enumerable.Range(0, 20).Select(i => (Character)(i % 10)).ToList();
-				p.missionTypeAssociations = Enumerable.Range(0, 20).Select(i => (MissionType)(1 + i % 4)).ToList();
-				p.missionVehicleAssociations = Enumerable.Range(0, 20).Select(i => (VehicleMode)(i % 3)).ToList();
-				p.missionTrackAssociations = Enumerable.Range(1, 20).ToList();
+				p.missionCharacterAssociations = Enumerable.Range(0, Prefs.MISSION_COUNT).Select(i => (Character)(i % 10)).ToList();
+				p.missionTypeAssociations = Enumerable.Range(0, Prefs.MISSION_COUNT).Select(i => (MissionType)(1 + i % 4)).ToList();
+				p.missionVehicleAssociations = Enumerable.Range(0, Prefs.MISSION_COUNT).Select(i => (VehicleMode)(i % 3)).ToList();
+				p.missionTrackAssociations = Enumerable.Range(1, Prefs.MISSION_COUNT).ToList();
 			}, "upButton=OnUpArrow", "downButton=OnDownArrow", "Confirm=Confirm"),
 			Make<SettingsPanel>(null, "Settings", null, "gamePadButton=OnGamePadToggle", "Powerups=OnPowerupsToggle", "Clear Save=ClearSave", "Sign In=SignIn",
 				"fxLeftArrow=LessFX", "fxRightArrow=MoreFX", "musicLeftArrow=LessMusic", "musicRightArrow=MoreMusic", "uiLeftArrow=LessUI", "uiRightArrow=MoreUI"),

@@ -165,8 +165,8 @@ public static partial class Scene
 		foreach (VehicleDesign design in Enum.GetValues(typeof(VehicleDesign)))
 			data.vehicleModels[(int)mode * designs + (int)design] = VehicleModel(mode, design.ToString());
 		data.avatarModels = EnumUtil.Values<Character>().Select(c => RaceModel("Avatar " + c, typeof(Animator))).ToList();
-		data.vehicleMaterials = Enumerable.Range(0, 3 * designs * 3).Select(i => new Material(Shader.Find("Diffuse")) { name = "Vehicle " + i }).ToList();
-		data.avatarMaterials = Enumerable.Range(0, designs * 3).Select(i => new Material(Shader.Find("Diffuse")) { name = "Avatar " + i }).ToList();
+		data.vehicleMaterials = Enumerable.Range(0, 3 * designs * Prefs.VEHICLE_MAT_COUNT).Select(i => new Material(Shader.Find("Diffuse")) { name = "Vehicle " + i }).ToList();
+		data.avatarMaterials = Enumerable.Range(0, data.avatarModels.Count * Prefs.COSTUMES_PER_CHARACTER).Select(i => new Material(Shader.Find("Diffuse")) { name = "Avatar " + i }).ToList();
 		return data;
 	}
 
