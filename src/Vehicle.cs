@@ -441,7 +441,7 @@ public abstract class Vehicle : HKBehaviour {
 			}
 			rainbowParticle.Stop();
 			audioController.Stop((int)VehicleAudioClips.RainbowRide);
-			usingRainbowRide = false;;
+			usingRainbowRide = false;
 		}
 	}
 
@@ -587,13 +587,13 @@ public abstract class Vehicle : HKBehaviour {
 		grounded = false;
 	}
 
-	public void OnControllerColliderHit(ControllerColliderHit controllerCollider){
-		switch(controllerCollider.collider.tag){
+	public void OnControllerColliderHit(ControllerColliderHit hit){
+		switch(hit.collider.tag){
 		//normalize to the ground
 		case("Track"):	grounded = true;
 						break;
 		//possibly turn away from the wall
-		case("Wall"):	TurnAwayFromWall(controllerCollider.normal);
+		case("Wall"):	TurnAwayFromWall(hit.normal);
 						break;
 		case("Bridge"):	GoOverUnder();
 						break;
