@@ -66,7 +66,7 @@ public sealed class ControlIdentifier : MonoBehaviour
     private bool HasAccelerometer()
     {
         int index = (int)PersistentData.Sing.players[player].ControllerType;
-        return index == 2 || index == 0;
+        return index == InputManager.WIIREMOTE || index == InputManager.WIIUGAMEPAD;
     }
 
     void Next()

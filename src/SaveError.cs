@@ -31,7 +31,7 @@ public sealed class SaveError : MenuPanel
             case HKError.NotEnoughSpace:
                 return LocalisationUtility.GetLabel(LabelID.NotEnoughSpace);
             default:
-                return LocalisationUtility.GetLabel(LabelID.FileSystemError); ;
+                return LocalisationUtility.GetLabel(LabelID.FileSystemError);
         }
     }
 }
