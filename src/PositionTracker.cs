@@ -577,7 +577,7 @@ public sealed class PositionTracker : HKBehaviour
             return;
         }
 
-        if (newDistance - lastDistance > 200.0f)
+        if (newDistance - lastDistance > Prefs.WRONG_WAY_THRESHOLD)
         {
             WrongWay.Raise(this, playerData[i]);
         }
