@@ -81,7 +81,7 @@ public sealed class PositionTracker : HKBehaviour
     {
         get
         {
-            return Application.isPlaying && PersistentData.Sing.Mode == Mode.Adventure ? 1 : 10;
+            return Application.isPlaying && PersistentData.Sing.Mode == Mode.Adventure ? 1 : Prefs.NUM_RACERS;
         }
     }
 

@@ -39,7 +39,7 @@ public sealed class StartingLine : HKBehaviour {
     private int PlayerCount {
         get {
             if (!Application.isPlaying || PersistentData.Sing.Mode != Mode.Adventure) {
-                return 10;
+                return Prefs.NUM_RACERS;
             }
             if (pd.CurrentTrack.missionType == MissionType.TimeAttack) {
                 switch (pd.CurrentTrack.trackNumber) {
