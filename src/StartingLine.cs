@@ -207,8 +207,8 @@ public sealed class StartingLine : HKBehaviour {
                 } else {
                     player.aiCharacter = charPool[Random.Range(0, charPool.Count)];
                     player.aiVehicle = carPool[Random.Range(0, carPool.Count)];
-                    selectedCharacterMatIndices[player.id] = Random.Range(0, 3);
-                    selectedVehicleMatIndices[player.id] = Random.Range(0, 3);
+                    selectedCharacterMatIndices[player.id] = Random.Range(0, Prefs.COSTUMES_PER_CHARACTER);
+                    selectedVehicleMatIndices[player.id] = Random.Range(0, Prefs.VEHICLE_MAT_COUNT);
                 }
 
                 charPool.Remove(player.aiCharacter);
