@@ -258,7 +258,7 @@ public sealed class StartingLine : HKBehaviour {
         }
 
         audioController.SetVolume(0, VolumeType.FX, PersistentData.Sing.Mode == Mode.Adventure ? 1.0f : 0.25f);
-        while (countdownTime < 3.0f) {
+        while (countdownTime < Prefs.COUNTDOWN_IN_SECONDS) {
             if (!IsPaused) {
                 if (player.id == 0 && Mathf.CeilToInt(lastCountdownTime) < Mathf.CeilToInt(countdownTime)) {
                     lastCountdownTime = countdownTime;
