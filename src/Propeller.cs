@@ -51,7 +51,7 @@ public class Propeller : HKBehaviour {
             // Evaluated left to right as 2/wheelExtents*π*500/60. With extents 0.5 this is
             // 4*π*500/60 ≈ 104.7, so 0.2 travelled gives about 20.9, which is then scaled by
             // deltaTime below.
-            distanceTraveled *= 2 / wheelExtents * Mathf.PI * 500 / 60;
+            distanceTraveled *= 2 / wheelExtents * Mathf.PI * Prefs.PROPELLER_RPM / 60;
             cachedTransform.RotateAround(cachedTransform.forward, -distanceTraveled * Time.deltaTime);
         }
     }
