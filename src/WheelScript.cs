@@ -61,7 +61,7 @@ public class WheelScript : HKBehaviour
     {
         skidmarkHolder.gameObject.FadeTo(0f, 4f, 4f);
         // The detached trail is destroyed 8 seconds after drifting ends.
-        yield return new WaitForSeconds(8f);
+        yield return new WaitForSeconds(Prefs.SKID_FADE_TIME);
         Destroy(skidmarkHolder.GetComponent<TrailRenderer>().material);
         Destroy(skidmarkHolder);
     }
@@ -89,7 +89,7 @@ public class WheelScript : HKBehaviour
                                skidmarkHolder.AddComponent<TrailRenderer>();
                     // Trail segments last 8 seconds, and the trail's width matches the wheel
                     // mesh's x size.
-                    skidmark.time = 8f;
+                    skidmark.time = Prefs.SKID_FADE_TIME;
                     skidmark.endWidth = skidmark.startWidth = meshBounds.size.x;
                     skidmark.material.mainTexture = skidmarks;
                     skidmark.material.shader = transparentCutoutOverlay;
