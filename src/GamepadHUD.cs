@@ -91,11 +91,11 @@ public class GamepadHUD : HKBehaviour
 		vehicles.Sort((v1, v2) =>
 		{
 			// Each vehicle must carry a Player component, because its id is the sort key.
-			int p1 = v1.GetComponent<Player>().id;
-			int p2 = v2.GetComponent<Player>().id;
+			int id1 = v1.GetComponent<Player>().id;
+			int id2 = v2.GetComponent<Player>().id;
 			
-			if (p1 != p2)
-				return p1 < p2 ? -1 : 1;
+			if (id1 != id2)
+				return id1 < id2 ? -1 : 1;
 			
 			return 0;
 		});
