@@ -53,10 +53,10 @@ public class MultiPlayerAudioListener : HKBehaviour
 	
 	public void AddNewAudioSource(AudioSource audioSource)
 	{
-		GameObject tempGameObject = (GameObject)Instantiate(customAudioSource, transform.position, transform.rotation);
-		audioSourceList.Add(tempGameObject.GetComponent<HKAudioSource>());
-		tempGameObject.GetComponent<HKAudioSource>().SetAudioSource(audioSource);
-		tempGameObject.transform.parent = transform;
+		GameObject customSource = (GameObject)Instantiate(customAudioSource, transform.position, transform.rotation);
+		audioSourceList.Add(customSource.GetComponent<HKAudioSource>());
+		customSource.GetComponent<HKAudioSource>().SetAudioSource(audioSource);
+		customSource.transform.parent = transform;
 
 		
 		
@@ -64,7 +64,7 @@ public class MultiPlayerAudioListener : HKBehaviour
 		{
 			audioSource.gameObject.AddComponent<HKAudioController>();
 		}
-		audioSource.gameObject.GetComponent<HKAudioController>().AddAudioSource(tempGameObject.GetComponent<AudioSource>(), VolumeType.FX, 1.0f);
+		audioSource.gameObject.GetComponent<HKAudioController>().AddAudioSource(customSource.GetComponent<AudioSource>(), VolumeType.FX, 1.0f);
 		audioSource.gameObject.SendMessage("SetAudioController", audioSource.gameObject.GetComponent<HKAudioController>(), SendMessageOptions.DontRequireReceiver);
 		Destroy(audioSource);
 	}
