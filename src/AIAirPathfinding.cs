@@ -201,7 +201,7 @@ public class AIAirPathfinding : AIPathfinding
 
 	/// <summary>
 	/// Check if this AI has passed its current target node.
-	/// This is determined by checking if the viechle is positioned behind the node,
+	/// This is determined by checking if the vehicle is positioned past the node along the path,
 	/// or close enough to its position.
 	/// </summary>
 	private void CheckPassedNode()
