@@ -208,7 +208,7 @@ public abstract class Vehicle : HKBehaviour {
 		forwardVelocity = Mathf.MoveTowards (forwardVelocity, 0, decceleration * Time.deltaTime);
 	}
 
-	//this method sets if the vehicle is drifting. If it is, it will set the rotational speed to the maxDriftTurnSpeed
+	//this method sets if the vehicle is drifting. A drift only starts while turning, and plays the skid sound
 	public void Drift( bool drift ){
 		if ( drift )
 		{
@@ -226,7 +226,7 @@ public abstract class Vehicle : HKBehaviour {
 
 	public virtual void FlattenOut(){}
 
-	//raise the front, and spin
+	//spin the vehicle mesh around
 	//if player is controlling the car, haptics activate as well
 	protected virtual IEnumerator SpinOutCoroutine(){
 		float time = 0;
@@ -445,7 +445,7 @@ public abstract class Vehicle : HKBehaviour {
 		}
 	}
 
-	//Slow down the player, activated by cream pie or treacle time
+	//Slow down the player, activated by treacle time
 	public IEnumerator SlowDown(float duration){
 		float time = 0.0f;
 		
