@@ -57,7 +57,7 @@ public class Throttle : HKBehaviour {
     /// <summary>
     /// Called when the input is dragged.
     /// </summary>
-    /// <param name="delta">Finger position.</param>
+    /// <param name="delta">How far the finger moved.</param>
     private void OnDrag(Vector2 delta) {
         throttleY += delta.y / threshold;
         throttleX += delta.x / threshold;
