@@ -366,7 +366,7 @@ public sealed class StartingLine : HKBehaviour {
     /// </summary>
     /// <param name="player">Player.</param>
     /// <param name="controller">Controller.</param>
-    /// <param name="vehicle">The vehicle into which to position the avatar.</param>
+    /// <param name="vehicle">The vehicle whose parent the camera follows.</param>
     private void SetupHumanController(PlayerData player, Vehicle controller, GameObject vehicle) {
         
         VehicleCameraController cam = vehicleCameraPrefab.Instantiate();
@@ -450,7 +450,7 @@ public sealed class StartingLine : HKBehaviour {
     }
 
     /// <summary>
-    /// Handles a player winning the race.
+    /// Handles a player finishing the race.
     /// </summary>
     /// <param name="sender">Object sending the event. The position tracker calls the handler.</param>
     /// <param name="e">The player that finished.</param>
