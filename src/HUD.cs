@@ -3,8 +3,8 @@
  * anchored left for one or two human players and centred for three or four. In quick play or
  * tournament mode it creates one PlayerHUD per human, and in adventure mode a single AdventureHUD;
  * in every mode one GamepadHUD (the top-down second screen) from gamepad1HudPrefab.
- * The HUD camera and each gamepad HUD's cameras are enabled only while the in-game menu is Game,
- * both at start and on every menu change.
+ * The HUD camera and each gamepad HUD's GUI camera are enabled only while the in-game menu is Game,
+ * at start and on every menu change; a menu change sets the gamepad scene and water cameras too.
  */
 using System;
 using System.Linq;
