@@ -492,7 +492,7 @@ public sealed class PlayerHUD : HKBehaviour {
             else
                 StartCoroutine("FadePosToWhite");
         } else if(pos == 1) { //Still holding first, should oscillate
-            position.gameObject.ScaleUpdate(originalPosScale + Prefs.PLAYER_POS_BOUNCE * Mathf.Abs(Mathf.Sin(time / 0.75f)) * Vector3.one, 1.5f);
+            position.gameObject.ScaleUpdate(originalPosScale + Prefs.PLAYER_POS_BOUNCE * Mathf.Abs(Mathf.Sin(time / Prefs.PLAYER_POS_BOUNCE_TIME)) * Vector3.one, 1.5f);
         }
     }
 
