@@ -97,7 +97,7 @@ public abstract class Vehicle : HKBehaviour {
 
 	protected bool isHoldingPowerup = false;
 
-	//the speed of the vehicle
+	//the combined speed multiplier
 	protected float speedMultiplier = 1.0f;
 
 	private bool isSlowedDown;
