@@ -1,7 +1,7 @@
 public enum Mode { QuickPlay, Tournament, Adventure }
 
 /// <summary>
-/// Human is 0: Vehicle compares a player's type with 0.
+/// Human is 0, the default of PlayerData.type.
 /// </summary>
 public enum PlayerType { Human, AI }
 
