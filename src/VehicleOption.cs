@@ -80,8 +80,8 @@ public sealed class VehicleOption : Option
     }
 
     /// <summary>
-    /// Once unlocked, the placeholder sprite is replaced by the vehicle's own image for the current
-    /// mode.
+    /// Display calls this, locked or not: the foreground shows the vehicle's own image for the
+    /// current mode.
     /// </summary>
     protected override void OnUnlock()
     {
