@@ -163,7 +163,7 @@ public sealed class IngameMenuController : MonoBehaviour {
 
       newMenuInstance = menu.InstantiateToParentLocal(anchor.transform);
       newMenuInstance.transform.localPosition =
-        newMenuInstance.transform.localPosition.ScaleBy(0, 1, 1) + (Vector3.right * delta * 2000);
+        newMenuInstance.transform.localPosition.ScaleBy(0, 1, 1) + (Vector3.right * delta * Prefs.MENU_SWITCH_OFFSET);
     }
 
     currentMenuInstance = newMenuInstance;

@@ -29,7 +29,7 @@ public abstract class IngameMenuPanel : MonoBehaviour {
     iTween.Stop(gameObject);
     gameObject.GetComponents<iTween>().ForEach(DestroyImmediate);
 
-    gameObject.MoveTo(Vector3.right * delta * 2000, 0.5f, 0);
+    gameObject.MoveTo(Vector3.right * delta * Prefs.MENU_SWITCH_OFFSET, 0.5f, 0);
     StartCoroutine("DestroyAfterWait");
   }
 

@@ -159,7 +159,7 @@ public sealed class MenuController : MonoBehaviour
 			// ... and adjust it so that it slides in nicely
 			if (currentMenuInstance != null)
 			{
-				current.transform.localPosition = current.transform.localPosition.ScaleBy(0, 1, 1) + 2000f * delta * Vector3.right;
+				current.transform.localPosition = current.transform.localPosition.ScaleBy(0, 1, 1) + Prefs.MENU_SWITCH_OFFSET * delta * Vector3.right;
 			}
 		}
 

@@ -33,7 +33,7 @@ public abstract class MenuPanel : MonoBehaviour
 		if (delta == 0) delta = -1;
 		iTween.Stop(this.gameObject);
 		this.GetComponents<iTween>().ForEach(DestroyImmediate);
-		this.gameObject.MoveTo(2000f*delta*Vector3.right, 0.5f, 0f);
+		this.gameObject.MoveTo(Prefs.MENU_SWITCH_OFFSET*delta*Vector3.right, 0.5f, 0f);
 
 		this.StartCoroutine("DestroyAfterWait");
 	}
