@@ -434,9 +434,9 @@ public class PersistentData : MonoBehaviour
 			tourScores = new List<int>(),
 			powerupsEnabled = true,
 			gamepadStyle = GameUtility.IsTablet() ? GamepadStyle.Tilt : GamepadStyle.Stick,
-			fxVolume = 1.0f,
-			uiVolume = 1.0f,
-			musicVolume = 1.0f
+			fxVolume = Prefs.DEFAULT_FX_VOLUME,
+			uiVolume = Prefs.DEFAULT_UI_VOLUME,
+			musicVolume = Prefs.DEFAULT_MUSIC_VOLUME
 		};
 		
 		for (int track = 1; track <= 16; track++)
