@@ -102,7 +102,7 @@ public sealed class MissionSelect : MenuPanel
         CreateMissions(2);
         CreateMissions(3);
         missions[lastSelectedMission].SendMessage("OnClick");
-        UpdateScrollState((ScrollState)(lastSelectedMission / 5));
+        UpdateScrollState((ScrollState)(lastSelectedMission / Prefs.MISSIONS_PER_PAGE));
     }
 
     void CreateMissions(int offsetPage)
@@ -115,7 +115,7 @@ public sealed class MissionSelect : MenuPanel
 
         for (int i = 0; i < itemsPerRow; i++)
         {
-            int missionIndex = offsetPage * 5 + i;
+            int missionIndex = offsetPage * Prefs.MISSIONS_PER_PAGE + i;
             MissionOption mission = missionOptionPrefab.InstantiateToParentLocal(anchor.transform);
             mission.locked = UnlockUtility.DetermineAdventureLock(missionIndex);
             if (mission.locked)
