@@ -6,7 +6,7 @@ public class HKAudioSource : HKBehaviour
 	public Transform originalAudioSourceTransform;
 	Transform cachedTransform;
 	int i;
-	Vector3 tempPosition;
+	Vector3 nearestOffset;
 	
 	public void SetAudioSource(AudioSource originalAudioSource)
 	{
@@ -50,15 +50,15 @@ public class HKAudioSource : HKBehaviour
 		if(originalAudioSourceTransform)
 		{
 			// Find nearest racer
-			tempPosition = racerTransformArray[0].position - originalAudioSourceTransform.position;
+			nearestOffset = racerTransformArray[0].position - originalAudioSourceTransform.position;
 			for (i = 1; i < racerTransformArray.Length; i++)
 			{
-				if (tempPosition.sqrMagnitude > (racerTransformArray[i].position - originalAudioSourceTransform.position).sqrMagnitude)
+				if (nearestOffset.sqrMagnitude > (racerTransformArray[i].position - originalAudioSourceTransform.position).sqrMagnitude)
 				{
-					tempPosition = racerTransformArray[i].position - originalAudioSourceTransform.position;
+					nearestOffset = racerTransformArray[i].position - originalAudioSourceTransform.position;
 				}
 			}
-			cachedTransform.localPosition = tempPosition;
+			cachedTransform.localPosition = nearestOffset;
 		}
 	}
 }
