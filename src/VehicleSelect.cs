@@ -42,8 +42,8 @@ public sealed class VehicleSelect : MenuPanel
     /// </summary>
     public override void Back()
     {
-        var selectionInputControllers = this.FindMany<CharacterVehicleSelection>().ToList();
-        if (selectionInputControllers.All(c => c.state == ModelDisplay.MenuState.ModelSelect))
+        var vehicleSelectors = this.FindMany<CharacterVehicleSelection>().ToList();
+        if (vehicleSelectors.All(c => c.state == ModelDisplay.MenuState.ModelSelect))
         {
             base.Back();
         }
@@ -55,7 +55,7 @@ public sealed class VehicleSelect : MenuPanel
             {
                 if (InputManager.MenuBackButton((uint)i) || (i == 0 && (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.Backspace))))
                 {
-                    CharacterVehicleSelection vehicleSelector = selectionInputControllers.First(c => c.player == i);
+                    CharacterVehicleSelection vehicleSelector = vehicleSelectors.First(c => c.player == i);
                     // Complete goes back to MaterialSelect, re-selecting the current vehicle so
                     // its material choices show again.
                     if (vehicleSelector.state == ModelDisplay.MenuState.Complete)
