@@ -86,7 +86,6 @@ public sealed class ControlsPanel : MenuPanel
 
     void Update()
     {
-        List<PlayerData> players = PersistentData.Sing.HumanPlayers;
         identifiers.ForEach(id => id.gameObject.SetActive(true));
         errMessage.gameObject.SetActive(false);
         continueButton.gameObject.SetActive(true);

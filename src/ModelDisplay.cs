@@ -50,7 +50,6 @@ public abstract class ModelDisplay : MonoBehaviour
 
     private void IndicatePlayer()
     {
-        var data = PersistentData.Sing;
         uint playerNumber = (uint)(player);
 
         indicatorIcon.transform.localPosition = (5.5f + (11 * playerNumber) - 22) * Vector3.right + Vector3.up * 0.5f;
