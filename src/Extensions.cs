@@ -50,8 +50,7 @@ public static class SystemExtensions {
     public static string Replace(this string str, string replacement, params string[] toReplace) {
         // Runs string.Replace once per entry, each on the previous result; an empty toReplace
         // returns str unchanged.
-        str = System.Linq.Enumerable.Aggregate(toReplace, str, (current, c) => current.Replace(c, replacement));
-        return str;
+        return System.Linq.Enumerable.Aggregate(toReplace, str, (current, c) => current.Replace(c, replacement));
     }
     
     /// <summary>
